@@ -1,0 +1,52 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ElmeNex;
+
+/// <summary>
+/// Rescales grid cells to fill the cross-scroll axis and keep the cell aspect ratio.
+/// </summary>
+public class GridLayoutResizer : UnityEngine.MonoBehaviour
+{
+    public Direction scrollDirection;
+    private float previousWidth;
+    private float width;
+
+    void Start()
+    {
+        // Runs the width check at once so the first frame already has sized cells.
+        Update();
+    }
+
+    public void Resize()
+    {
+        float myWidth = GetComponent<RectTransform>().rect.width;
+        float myHeight = GetComponent<RectTransform>().rect.height;
+        GridLayoutGroup layout = GetComponent<GridLayoutGroup>();
+        float numRowsOrColumns = layout.constraintCount;
+        float aspect = layout.cellSize.x / layout.cellSize.y;
+        if (scrollDirection == Direction.VERTICAL)
+        {
+            // Example: width 500, padding 10+10, spacing 20, 3 columns gives (500-20-40)/3 =
+            // 146.67 per cell.
+            float wcell = (myWidth - layout.padding.left - layout.padding.right - layout.spacing.x * (numRowsOrColumns - 1)) / numRowsOrColumns;
+            layout.cellSize = new Vector2(wcell, wcell / aspect);
+        }
+        else if (scrollDirection == Direction.HORIZONTAL)
+        {
+            float wcell = (myHeight - layout.padding.top - layout.padding.bottom - layout.spacing.y * (numRowsOrColumns - 1)) / numRowsOrColumns;
+            layout.cellSize = new Vector2(wcell * aspect, wcell);
+        }
+        // Width is recorded even for horizontal scrolling, so height changes alone never trigger a
+        // resize.
+        previousWidth = myWidth;
+    }
+
+    void Update()
+    {
+        width = GetComponent<RectTransform>().rect.width;
+        if (width != previousWidth)
+        {
+            Resize();
+        }
+    }
+}

@@ -1,0 +1,2 @@
+public class IOSInApps : PurchaseManager {
+}

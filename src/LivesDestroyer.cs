@@ -1,0 +1,7 @@
+/*
+ * Declares a component with no fields or behaviour of its own.
+ */
+using UnityEngine;
+
+public class LivesDestroyer : MonoBehaviour {
+}

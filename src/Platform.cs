@@ -1,0 +1,12 @@
+using UnityEngine.UI;
+using UnityEngine;
+using System.Linq.Expressions;
+
+/// <summary>
+/// Only iOS and Android are targeted; other platforms have no value here.
+/// </summary>
+public enum Platform
+{
+    iOS,
+    Android
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ZoomingGlassOptimization : MonoBehaviour {
+    private RawImage _rawImage;
+
+    void Awake() {
+		if(Singleton<AppConfig>.Instance.Quality == AppConfig.QualityConfig.Medium)
+		{
+		    _rawImage = GetComponent<RawImage>();
+		
+		    if (_rawImage != null) {
+		        // Reading material gives this image its own copy, so the light shader does not
+		        // spread to other images.
+		        _rawImage.material.shader = Shader.Find("Custom/LensDistortionLight");
+		    }	
+		}
+    }
+}
