@@ -115,8 +115,8 @@ public class Backgrounds : MonoBehaviour
 
 		// Below top quality, and with no tutorial on the level, introTutorial.BackgroundsLoaded is
 		// called before loading begins.
-		if(AppConfig.Instance.Quality != AppConfig.QualityType.HIGH_PIXEL_AND_GEOMETRY && 
-		   Level.Instance.GetTutorialByLevel(Level.Instance.SelectedLevel.codifiedIndex) == Tutorial.Type.NONE)
+		if(AppConfig.Instance.Quality != QualityLevel.HIGH && 
+		   Level.Instance.GetTutorialByLevel(Level.Instance.SelectedLevel.codifiedIndex) == Tutorials.NONE)
 		{
 			introTutorial.BackgroundsLoaded(board);
 		}

@@ -14,7 +14,7 @@ public class BackgroundsLowQuality : MonoBehaviour
 	
 	private void Start()
 	{
-		if(AppConfig.Instance.Quality == AppConfig.QualityType.HIGH_PIXEL_AND_GEOMETRY)
+		if(AppConfig.Instance.Quality == QualityLevel.HIGH)
 		{
 			if(Level.Instance.SelectedLevel.branch > 0)
 			{

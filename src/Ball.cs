@@ -2,9 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Garviro;
-using Garviro.DataCenter.Utils;
-using HutongGames.PlayMaker;
 using System.Linq;
 
 public class Ball : MonoBehaviour

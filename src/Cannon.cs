@@ -295,7 +295,7 @@ public class Cannon : MonoBehaviour
 
 	private void OnPowerUpSelected(PowerUpType powerUp)
 	{
-		if(powerUp == PowerUpType.SUPERAIM)
+		if(powerUp == PowerUpType.SUPER_AIM)
 		{
 			drawer.superAim = true;
 			drawer.DrawLong(GetDrawLongData());

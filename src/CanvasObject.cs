@@ -136,7 +136,7 @@ public class CanvasObject : NoScoreUnbreakableObject
                 PaintedColor = (PaintColor)ball.PaintedColor;
                 IsPainted = true;
                 Messenger.Broadcast<CollisionableObject, Ball, PaintColor>("TileColored", this, ball, PaintedColor);
-                if (AppConfig.Instance.Quality != ParticleQuality.LOW && paintTrailParticles != null)
+                if (AppConfig.Instance.Quality != QualityLevel.LOW && paintTrailParticles != null)
                 {
                     GameObject trail = GameController.instance.GetPooledObject(paintTrailParticles);
                     if (trail == null)

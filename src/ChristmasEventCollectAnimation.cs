@@ -5,7 +5,6 @@ using ElmeNex.Core;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Vectrosity;
 
 /// <summary>
 /// Plays the event finale. Five presents fly to their slots and open together to show the last

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using ElmeNex.Core;
-using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

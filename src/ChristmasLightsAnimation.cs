@@ -1,5 +1,4 @@
 using System.Collections;
-using Spine.Unity;
 using UnityEngine;
 
 public class ChristmasLightsAnimation : MonoBehaviour

@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using AssetBundles;
 using MiniJSON;
 
 /// <summary>

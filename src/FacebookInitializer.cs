@@ -3,7 +3,6 @@ using System.Collections;
 using ElmeNex.App.Utils;
 using System.Collections.Generic;
 using ElmeNex.Core;
-using ElmeNex.Utilities;
 using UnityEngine.SceneManagement;
 using UnityEngine.Events;
 

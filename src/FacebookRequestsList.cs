@@ -9,11 +9,8 @@
  */
 using System;
 using System.Collections.Generic;
-using LitJson;
 using ElmeNex;
 using ElmeNex.Core;
-using Soomla;
-using Soomla.Store;
 
 using UnityEngine;
 using UnityEngine.UI;

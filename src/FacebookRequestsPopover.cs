@@ -4,7 +4,6 @@
  * is shown.
  */
 using UnityEngine;
-using LitJson;
 using ElmeNex;
 
 public class FacebookRequestsPopover : Popover

@@ -118,9 +118,9 @@ public class FinalParty : MonoBehaviour
 
         yield return new WaitForSeconds(0.47f);
         accum = 0f;
-        // When Quality equals Platform.ANDROID the lighter explosion plays; any other value plays
+        // At LOW quality the lighter explosion plays; any other value plays
         // the full explosion.
-        if (Singleton<AppConfig>.Instance.Quality != AppConfig.Platform.ANDROID)
+        if (Singleton<AppConfig>.Instance.Quality != QualityLevel.LOW)
         {
             explosion.Play();
         }

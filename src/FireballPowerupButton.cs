@@ -5,9 +5,6 @@
 using System.Collections.Generic;
 using ElmeNex;
 using UnityEngine;
-using Soomla;
-using Soomla.Store;
-using GGEnums;
 
 /// <summary>
 /// Fireball powerup button.

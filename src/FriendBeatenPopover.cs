@@ -5,7 +5,6 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-using LitJson;
 
 public class FriendBeatenPopover : Popover
 {

@@ -1,8 +1,6 @@
-using Backendless;
 using Facebook.Unity;
 using ElmeNex;
 using ElmeNex.Core;
-using ElmeNex.GeneraAnalytics;
 using ElmeNex.Interfaces.Facebook;
 using System;
 using System.Collections.Generic;

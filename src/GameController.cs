@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using LitJson;
 using MiniJSON;
 
 /// <summary>
@@ -265,7 +264,7 @@ public class GameController : Originator, ITargetFrameRateDefiner
 		}
 	
 		// The intro runs only off LOW quality and for a character intro.
-		waitForIntro = Singleton<AppConfig>.Instance.Quality != AppConfig.QualityType.LOW && IntroTutorial.IsCharacterIntro () ? true : false;
+		waitForIntro = Singleton<AppConfig>.Instance.Quality != QualityLevel.LOW && IntroTutorial.IsCharacterIntro () ? true : false;
 	
 		// Starting boosters go to the cannon only when playing with snowgies. Otherwise they are
 		// animated in after the start animation.
@@ -331,7 +330,7 @@ public class GameController : Originator, ITargetFrameRateDefiner
 		foreach (CompanionDummy companion in companions) {
 			// On LOW quality no companion is instantiated. The loop variable shadows the field,
 			// hence this.companion.
-			if (Singleton<AppConfig>.Instance.Quality != AppConfig.QualityType.LOW && companion.character == this.companion) {
+			if (Singleton<AppConfig>.Instance.Quality != QualityLevel.LOW && companion.character == this.companion) {
 				charactersToLoad.Add (companion.character);
 				costumesToLoad.Add(CostumesManager.GetSelectedCostumeByCharacter(this.companion));
 				companion.Instantiate (delegate(GameObject _instantiated) {
@@ -623,7 +622,7 @@ public class GameController : Originator, ITargetFrameRateDefiner
 			introTutorial.EnterAnimation ();
 		// This starts at once when forced or on LOW quality without a tutorial. Otherwise it waits
 		// for a GenerateLevel message.
-		if (generateLevelWithoutWaiting || (Level.Instance.GetTutorialByLevel (Level.Instance.SelectedLevel.codifiedIndex) == Tutorials.NONE && Singleton<AppConfig>.Instance.Quality == AppConfig.QualityType.LOW))
+		if (generateLevelWithoutWaiting || (Level.Instance.GetTutorialByLevel (Level.Instance.SelectedLevel.codifiedIndex) == Tutorials.NONE && Singleton<AppConfig>.Instance.Quality == QualityLevel.LOW))
 			OnGenerateLevel ();
 
 		if(Level.Instance.SelectedLevel.IsWeekendEvent){

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using ElmeNex.Core;
-using ElmeNex.Utilities;
 
 /// <summary>
 /// Win comes when the number of fully opened sunflowers equals the target. _numGoals holds the

@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using ElmeNex.Core;
-using Facebook.MiniJSON;
-using Globals;
-using ConfigDynamic;
 
 
 /// <summary>

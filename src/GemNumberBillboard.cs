@@ -28,7 +28,7 @@ public class GemNumberBillboard : MonoBehaviour {
             cameraTransform = Camera.main.transform;
         }
         // On LOW quality the label never follows camera drags, so UpdateBillboard is never called.
-        if (AppConfig.Instance.Quality != AppConfig.QualityValue.LOW){
+        if (AppConfig.Instance.Quality != QualityLevel.LOW){
             Messenger.AddListener("CameraDrag", UpdateBillboard);
             UpdateBillboard();
         }

@@ -11,7 +11,6 @@
 using System.Collections.Generic;
 using ElmeNex.Core;
 using UnityEngine;
-using Vectrosity;
 
 public class GeneraInputManager : PersistentSingleton<GeneraInputManager>
 {

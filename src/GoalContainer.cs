@@ -218,7 +218,7 @@ public class GoalContainer : MonoBehaviour {
 		{
 			onceTime = false;
 
-			if(Singleton<AppConfig>.Instance.Quality != AppConfig.Performance.LOW && IntroTutorial.IsCharacterIntro())
+			if(Singleton<AppConfig>.Instance.Quality != QualityLevel.LOW && IntroTutorial.IsCharacterIntro())
 			{
 				GameController.instance.introTutorial.GoalContainerLoaded();
 			}

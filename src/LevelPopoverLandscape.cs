@@ -256,11 +256,11 @@ public class LevelPopoverLandscape : LevelPopover
             bb.SetFireballSprite(selectedVirtualInApp);
             goalsLeft.SetActive(true);
             ElmeNex.Core.PersistentSingleton<Overlay>.Instance.Show();
-            if (AppConfig.Instance.Quality != QualityType.LOW)
+            if (AppConfig.Instance.Quality != QualityLevel.LOW)
             {
                 _animator.enabled = true;
                 CheckShowHighscores();
-                string animationState = AppConfig.Instance.Quality != QualityType.LOW ? "Show" : "ShowMoreBalls";
+                string animationState = AppConfig.Instance.Quality != QualityLevel.LOW ? "Show" : "ShowMoreBalls";
                 _animator.Play(animationState);
             }
             else
@@ -353,7 +353,7 @@ public class LevelPopoverLandscape : LevelPopover
             star2particles = star2.transform.GetChild(1).gameObject;
             star3particles = star3.transform.GetChild(1).gameObject;
 
-            if (AppConfig.Instance.Quality != QualityType.LOW)
+            if (AppConfig.Instance.Quality != QualityLevel.LOW)
             {
                 if (GameController.instance != null)
                 {
@@ -593,13 +593,13 @@ public class LevelPopoverLandscape : LevelPopover
 
         goalsLeft.GetComponentInChildren<GoalContainer>().SetGoal(GoalContainer.currentStatus);
 
-        if (AppConfig.Instance.Quality != QualityType.LOW)
+        if (AppConfig.Instance.Quality != QualityLevel.LOW)
         {
             _snowgiesAnimator.Play("Lose");
             CheckShowHighscores();
 
             // Si no es un caso especial usar la animacion original si es un SlipperyHand usar la animacion de que salga el botón de continue directamente.
-            if (!_showSimpleLose && loseType == LoseType.noMoreBalls)
+            if (!_showSimpleLose && loseType == LoseType.NO_MORE_BALLS)
             {
                 _animator.SetTrigger("Show");
             }
@@ -813,7 +813,7 @@ public class LevelPopoverLandscape : LevelPopover
         if (score >= Level.Instance.SelectedLevel.scores[2])
         {
             star3img.enabled = true;
-            if (!star3particles.activeSelf && AppConfig.Instance.Quality != QualityType.LOW)
+            if (!star3particles.activeSelf && AppConfig.Instance.Quality != QualityLevel.LOW)
             {
                 star3particles.SetActive(true);
                 SoundManager.Instance.PlayOneShot(SoundManager.Instance.starCollectedPopover[2]);
@@ -823,7 +823,7 @@ public class LevelPopoverLandscape : LevelPopover
         if (score >= Level.Instance.SelectedLevel.scores[1])
         {
             star2img.enabled = true;
-            if (!star2particles.activeSelf && AppConfig.Instance.Quality != QualityType.LOW)
+            if (!star2particles.activeSelf && AppConfig.Instance.Quality != QualityLevel.LOW)
             {
                 star2particles.SetActive(true);
                 SoundManager.Instance.PlayOneShot(SoundManager.Instance.starCollectedPopover[1]);
@@ -833,7 +833,7 @@ public class LevelPopoverLandscape : LevelPopover
         if (score >= Level.Instance.SelectedLevel.scores[0])
         {
             star1img.enabled = true;
-            if (!star1particles.activeSelf && AppConfig.Instance.Quality != QualityType.LOW)
+            if (!star1particles.activeSelf && AppConfig.Instance.Quality != QualityLevel.LOW)
             {
                 star1particles.SetActive(true);
                 SoundManager.Instance.PlayOneShot(SoundManager.Instance.starCollectedPopover[0]);
@@ -859,7 +859,7 @@ public class LevelPopoverLandscape : LevelPopover
             // Ocultar los elementos del override, por debajo del popaup.
             Overlay.Instance.Hide();
 
-            if (AppConfig.Instance.Quality != QualityType.LOW)
+            if (AppConfig.Instance.Quality != QualityLevel.LOW)
             {
                 Hide();
             }
@@ -1256,7 +1256,7 @@ public class LevelPopoverLandscape : LevelPopover
                     // Cerrar el popup
                     UIController.PopoverAction(default(bool?), GameUIController.Instance.extraBallsPopover.Hide, UISound.CANCEL);
                 }
-                else if (AppConfig.Instance.Quality != QualityType.LOW)
+                else if (AppConfig.Instance.Quality != QualityLevel.LOW)
                 {
                     Hide();
                 }
@@ -1277,7 +1277,7 @@ public class LevelPopoverLandscape : LevelPopover
                     // Ocultar los elementos del override, por debajo del popaup.
                     Overlay.Instance.Hide();
 
-                    if (AppConfig.Instance.Quality != QualityType.LOW)
+                    if (AppConfig.Instance.Quality != QualityLevel.LOW)
                     {
                         Hide();
                     }
@@ -1334,7 +1334,7 @@ public class LevelPopoverLandscape : LevelPopover
                     // Ocultar los elementos del override, por debajo del popaup.
                     Overlay.Instance.Hide();
 
-                    if (AppConfig.Instance.Quality != QualityType.LOW)
+                    if (AppConfig.Instance.Quality != QualityLevel.LOW)
                     {
                         Hide();
                     }
@@ -1356,7 +1356,7 @@ public class LevelPopoverLandscape : LevelPopover
                 continueDeal.SetActive(0);
                 _snowgiesAnimator.gameObject.SetActive(true);
 
-                if (AppConfig.Instance.Quality != QualityType.LOW)
+                if (AppConfig.Instance.Quality != QualityLevel.LOW)
                 {
                     _snowgiesAnimator.Play("Lose");
                 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ElmeNex.Platform.iOS;
+using LanguagePlugin = ElmeNex.Platform.iOS.LanguagePlugin;
 using System.Text;
 
 /// <summary>

@@ -215,6 +215,12 @@ public class MapBoxController : MonoBehaviour
 		showingMessages = false;
 	}
 
+	// The "RefreshMessages" listener: a Callback takes no arguments.
+	void Refresh()
+	{
+		Refresh(false);
+	}
+
 	public void Refresh(bool fromLogin=false)
 	{
 		// Only one refresh coroutine may run at a time. Calls made during a refresh, including

@@ -10,7 +10,7 @@ public class MapButton : MonoBehaviour {
 
 	protected virtual void Start() {
         //info: if quality is equal low, drag functionality is removed
-        if (Singleton<AppConfig>.Instance.Quality != Quality.Low) {
+        if (Singleton<AppConfig>.Instance.Quality != QualityLevel.LOW) {
             Messenger.AddListener ("CameraDrag", OnMapDragged);
         }
 	}

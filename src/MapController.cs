@@ -4,16 +4,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using GameDataEditor;
 
 using ElmeNex.Core;
-using ElmeNex.UI;
 
-using Prime31;
 
-using LitJson;
 
-using Vectrosity;
 
 
 // this class contains everything related to the map: which level has been selected or opened...

@@ -47,7 +47,7 @@ public abstract class Meltable : Originator {
 		if(SoundManager.Instance != null && SoundManager.Instance.GameSounds != null)
 			SoundManager.Instance.PlayOneShot(SoundManager.Instance.GameSounds.fireMeltsBlock[UnityEngine.Random.Range(0, SoundManager.Instance.GameSounds.fireMeltsBlock.Count)], 1f);
 
-		if(Singleton<AppConfig>.Instance.Quality >= AppConfig.QualityLevel.medium)
+		if(Singleton<AppConfig>.Instance.Quality >= QualityLevel.MEDIUM)
 		{
 			GameObject particles = Instantiate(meltParticles);
 			particles.transform.position = this.transform.position;

@@ -258,7 +258,7 @@ public class Overlay : PersistentSingleton<Overlay>
 
                 // Reference its prefab
                 summerTooltip = _summerTooltipPanel.GetComponent<TransitionTooltip>();
-                if (AppConfig.Instance.Quality == AppConfig.Qualities.LOW)
+                if (AppConfig.Instance.Quality == QualityLevel.LOW)
                 {
                     summerTooltip.animator.runtimeAnimatorController = summerTransitionAnimatorLight;
                 }

@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using UnityEngine;
-using System.Linq.Expressions;
 
 /// <summary>
 /// Only iOS and Android are targeted; other platforms have no value here.

@@ -5,7 +5,6 @@
  * arrow. ArrowRotationByPosition turns a direction into a rotation about z.
  */
 using UnityEngine;
-using Facebook.MiniJSON;
 using Facebook.Unity;
 
 

@@ -40,7 +40,7 @@ public class PowerUpsButtonsManager : MonoBehaviour
 
     private void Start()
     {
-        if (Singleton<AppConfig>.Instance.Quality != DeviceQuality.LOW && IntroTutorial.IsCharacterIntro())
+        if (Singleton<AppConfig>.Instance.Quality != QualityLevel.LOW && IntroTutorial.IsCharacterIntro())
             introTutorial.PowerupsLoaded();
     }
 

@@ -11,8 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
-using Core;
-using Values;
 
 public class RankedEvent : EventFFF2
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FrostyTech.Splines;
 
 public class ResizableMapButton : MapButton
 {

@@ -7,6 +7,7 @@
  */
 using UnityEngine;
 using System.Collections;
+using ElmeNex.Core;
 
 public class RoadblockPedestal : ResizableMapButton
 {

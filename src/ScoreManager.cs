@@ -134,7 +134,7 @@ public class ScoreManager : MonoBehaviour
         bool isGoal = objMonobehaviour is MortalObject ? (objMonobehaviour as MortalObject).isGoal : false;
 
         // The popup is skipped at lower quality, but the points are still added below.
-        if (AppConfig.Instance.Quality > QualityLevel.Medium) ShowScore(objMonobehaviour.transform.position, score, false, isGoal);
+        if (AppConfig.Instance.Quality > QualityLevel.MEDIUM) ShowScore(objMonobehaviour.transform.position, score, false, isGoal);
         #endregion
 
         AddScore(score);

@@ -73,7 +73,7 @@ public class SpriteMeltable : Meltable
 
         // Below medium quality there is no overlay, only the meltTime wait, which counts only
         // while physics runs.
-        if (Singleton<AppConfig>.Instance.Quality >= Quality.Medium)
+        if (Singleton<AppConfig>.Instance.Quality >= QualityLevel.MEDIUM)
         {
             var meltSpriteObject = GameController.instance.GetPooledObject(GameController.instance.meltingPrefab);
             Renderer meltRenderer = null;
@@ -202,7 +202,7 @@ public class SpriteMeltable : Meltable
     
     void EnableWaterDropParticles()
     {
-        if (Singleton<AppConfig>.Instance.Quality >= Quality.Medium)
+        if (Singleton<AppConfig>.Instance.Quality >= QualityLevel.MEDIUM)
         {
 	        // Keeps at most one particle instance per piece.
 	        if (_currentWaterDropParticles != null)

@@ -51,7 +51,7 @@ public class Torch : MortalObject {
 
 		// Personal score
 
-		if ( Singleton< AppConfig >.Instance.Quality > QualityMode.Medium ) GameController.instance.scoreManager.ShowScore( transform.position, GetScore( 1 ) );
+		if ( Singleton< AppConfig >.Instance.Quality > QualityLevel.MEDIUM ) GameController.instance.scoreManager.ShowScore( transform.position, GetScore( 1 ) );
 
 		if ( burnWood ) StartCoroutine( BurnWood() );
 	}

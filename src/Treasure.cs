@@ -74,7 +74,7 @@ public class Treasure{
 	public int GetCoins(){
 		int coins = -1;
 		foreach(TreasureElement element in elements){
-			if(element.name == FrozenUserProperty.COINS){
+			if(element.name == FrozenUserProperty.Coins){
 				coins = element.quantity;
 				break;
 			}

@@ -1,12 +1,7 @@
-using System.Security.Permissions;
-using pb.IO;
-using pb;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 /// <summary>

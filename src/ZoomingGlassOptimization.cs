@@ -5,7 +5,7 @@ public class ZoomingGlassOptimization : MonoBehaviour {
     private RawImage _rawImage;
 
     void Awake() {
-		if(Singleton<AppConfig>.Instance.Quality == AppConfig.QualityConfig.Medium)
+		if(Singleton<AppConfig>.Instance.Quality == QualityLevel.MEDIUM)
 		{
 		    _rawImage = GetComponent<RawImage>();
 		

@@ -1,0 +1,6 @@
+public enum ABError
+{
+	DOWNLOADING,
+	AB_WRONG,
+	UNKNOW
+}

@@ -1,0 +1,6 @@
+public enum ActionType
+{
+	SEND,
+	ASK_FOR,
+	INVITE
+}

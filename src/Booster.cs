@@ -1,0 +1,10 @@
+public enum Booster
+{
+	none,
+	doubleBall,
+	fireBall,
+	growingBall,
+	gummyBall,
+	scoreMultBall,
+	shockWaveBall
+}

@@ -1,0 +1,6 @@
+public enum BoxContent
+{
+	Promo,
+	Messages,
+	Costumes
+}

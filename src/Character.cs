@@ -1,0 +1,10 @@
+public enum Character
+{
+	ANNA,
+	KRISTOFF,
+	OLAF,
+	SVEN,
+	ELSA,
+	MARSHMALLOW,
+	Sophie
+}

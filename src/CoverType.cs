@@ -1,0 +1,6 @@
+public enum CoverType
+{
+	SNOW,
+	GRASS,
+	HONEY
+}

@@ -1,0 +1,8 @@
+namespace ElmeNex
+{
+	public enum Direction
+	{
+		VERTICAL,
+		HORIZONTAL
+	}
+}

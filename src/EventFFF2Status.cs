@@ -1,0 +1,9 @@
+public enum EventFFF2Status
+{
+	NotFound,
+	NotStarted,
+	ComingSoon,
+	Active,
+	Inactive,
+	Finished
+}

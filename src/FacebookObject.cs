@@ -1,0 +1,5 @@
+public enum FacebookObject
+{
+	LIVE = 0,
+	FLOWER
+}

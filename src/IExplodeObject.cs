@@ -1,0 +1,4 @@
+public interface IExplodeObject
+{
+	void Explode(Bomb bomb);
+}

@@ -1,0 +1,5 @@
+public interface IScoreObject
+{
+	string Category { get; }
+	int GetScore(int rebounds);
+}

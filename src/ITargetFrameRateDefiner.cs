@@ -1,0 +1,4 @@
+public interface ITargetFrameRateDefiner
+{
+	void SetTargetFrameRate();
+}

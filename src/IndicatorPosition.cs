@@ -1,0 +1,7 @@
+public enum IndicatorPosition
+{
+	UP,
+	DOWN,
+	LEFT,
+	RIGHT
+}

@@ -1,0 +1,5 @@
+public enum SoftCurrency
+{
+	COINS,
+	KEYS
+}

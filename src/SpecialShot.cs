@@ -1,0 +1,7 @@
+public enum SpecialShot
+{
+	colorDash,
+	longShot,
+	superSlide,
+	rimshotMaster
+}

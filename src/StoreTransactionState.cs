@@ -1,0 +1,8 @@
+public enum StoreTransactionState
+{
+	Purchased,
+	Purchasing,
+	Deferred,
+	Failed,
+	Refunded
+}

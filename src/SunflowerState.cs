@@ -1,0 +1,7 @@
+public enum SunflowerState
+{
+	Closed,
+	SemiOpened1,
+	SemiOpened2,
+	Opened
+}

@@ -1,0 +1,6 @@
+public enum SurpriseBoxCandidateAnimType
+{
+	Fade,
+	Scale,
+	ScaleAndFade
+}

@@ -1,0 +1,5 @@
+public enum TileForm
+{
+	circle,
+	square
+}

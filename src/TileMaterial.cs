@@ -1,0 +1,7 @@
+public enum TileMaterial
+{
+	Normal,
+	Ice,
+	Stone,
+	Wood
+}

@@ -1,0 +1,9 @@
+public enum UISound
+{
+	NONE,
+	CLICK,
+	PLAY_CLICK,
+	ACCEPT,
+	CANCEL,
+	BACK
+}

@@ -1,0 +1,7 @@
+public enum Zoom
+{
+	Fittable,
+	OlafSummer,
+	Snowgies,
+	Sven
+}

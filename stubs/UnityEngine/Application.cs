@@ -1,0 +1,190 @@
+// Stand-in for the Unity engine: Application (paths, platform, language, log event) and its enums.
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17
+	}
+
+	public enum NetworkReachability
+	{
+		NotReachable = 0,
+		ReachableViaCarrierDataNetwork = 1,
+		ReachableViaLocalAreaNetwork = 2
+	}
+
+	public enum SystemLanguage
+	{
+		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish,
+		French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish,
+		Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese,
+		ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
+	}
+
+	public enum LogType
+	{
+		Error = 0,
+		Assert = 1,
+		Warning = 2,
+		Log = 3,
+		Exception = 4
+	}
+
+	public class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		public static event LogCallback logMessageReceived;
+
+		internal static void Reset()
+		{
+			logMessageReceived = null;
+		}
+
+		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		{
+			logMessageReceived?.Invoke(condition, stackTrace, type);
+		}
+
+		static string Dir(string path)
+		{
+			Directory.CreateDirectory(path);
+			return path;
+		}
+
+		public static string persistentDataPath
+		{
+			get
+			{
+				string p = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+				return Dir(string.IsNullOrEmpty(p) ? Path.Combine(Path.GetTempPath(), "GameData") : p);
+			}
+		}
+
+		public static string temporaryCachePath
+		{
+			get { return Dir(Path.Combine(Path.GetTempPath(), "GameCache")); }
+		}
+
+		public static string dataPath
+		{
+			get { return AppContext.BaseDirectory; }
+		}
+
+		public static string streamingAssetsPath
+		{
+			get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
+		}
+
+		public static bool isPlaying
+		{
+			get { return true; }
+		}
+
+		public static bool isEditor
+		{
+			get { return false; }
+		}
+
+		public static bool isMobilePlatform
+		{
+			get { return true; }
+		}
+
+		public static bool isWebPlayer
+		{
+			get { return false; }
+		}
+
+		public static RuntimePlatform platform
+		{
+			get { return RuntimePlatform.Android; }
+		}
+
+		public static string version
+		{
+			get { return "1.0"; }
+		}
+
+		public static string identifier
+		{
+			get { return "com.game.app"; }
+		}
+
+		public static string bundleIdentifier
+		{
+			get { return identifier; }
+		}
+
+		public static string unityVersion
+		{
+			get { return "5.6.0f3"; }
+		}
+
+		public static int targetFrameRate { get; set; } = -1;
+
+		public static bool runInBackground { get; set; }
+
+		public static NetworkReachability internetReachability
+		{
+			get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
+		}
+
+		public static SystemLanguage systemLanguage
+		{
+			get
+			{
+				CultureInfo c = CultureInfo.CurrentUICulture;
+				if (c.TwoLetterISOLanguageName == "zh")
+					return c.Name.Contains("Hant") || c.Name.EndsWith("TW") || c.Name.EndsWith("HK") || c.Name.EndsWith("MO") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
+				while (!c.IsNeutralCulture && !c.Equals(CultureInfo.InvariantCulture))
+					c = c.Parent;
+				return Enum.TryParse(c.EnglishName, out SystemLanguage l) ? l : SystemLanguage.Unknown;
+			}
+		}
+
+		public static bool CanStreamedLevelBeLoaded(int levelIndex)
+		{
+			return levelIndex >= 0 && levelIndex < SceneManager.build.Length;
+		}
+
+		public static bool CanStreamedLevelBeLoaded(string levelName)
+		{
+			return Array.IndexOf(SceneManager.build, levelName) >= 0;
+		}
+
+		public static float GetStreamProgressForLevel(int levelIndex)
+		{
+			return 1f;
+		}
+
+		public static float GetStreamProgressForLevel(string levelName)
+		{
+			return 1f;
+		}
+
+		public static void OpenURL(string url)
+		{
+			Debug.Log("Application.OpenURL: " + url);
+		}
+
+		public static void Quit()
+		{
+			Runner.QuitRequested = true;
+			Debug.Log("Application.Quit");
+		}
+
+		public static void ExternalEval(string script)
+		{
+		}
+
+		public static void ExternalCall(string functionName, params object[] args)
+		{
+		}
+	}
+}

@@ -1,0 +1,99 @@
+// Stand-in for the Unity engine: Debug (log lines to the console and to Debug.Lines, Application.logMessageReceived).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Debug
+	{
+		public static readonly List<string> Lines = new List<string>();
+		[ThreadStatic]
+		static bool raising;
+
+		public static bool isDebugBuild
+		{
+			get { return true; }
+		}
+
+		static void Write(LogType type, string message, string stackTrace)
+		{
+			string line = type == LogType.Log ? message : type + ": " + message;
+			lock (Lines)
+				Lines.Add(line);
+			Console.Out.WriteLine(line);
+			if (raising)
+				return;
+			raising = true;
+			try
+			{
+				Application.RaiseLog(message, stackTrace, type);
+			}
+			catch (Exception)
+			{
+			}
+			finally
+			{
+				raising = false;
+			}
+		}
+
+		static string Text(object message)
+		{
+			return message == null ? "Null" : message.ToString();
+		}
+
+		public static void Log(object message, Object context = null)
+		{
+			Write(LogType.Log, Text(message), "");
+		}
+
+		public static void LogWarning(object message, Object context = null)
+		{
+			Write(LogType.Warning, Text(message), "");
+		}
+
+		public static void LogError(object message, Object context = null)
+		{
+			Write(LogType.Error, Text(message), "");
+		}
+
+		public static void LogFormat(string format, params object[] args)
+		{
+			Write(LogType.Log, string.Format(format, args), "");
+		}
+
+		public static void LogWarningFormat(string format, params object[] args)
+		{
+			Write(LogType.Warning, string.Format(format, args), "");
+		}
+
+		public static void LogErrorFormat(string format, params object[] args)
+		{
+			Write(LogType.Error, string.Format(format, args), "");
+		}
+
+		public static void LogException(Exception exception, Object context = null)
+		{
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+			Console.Out.WriteLine(exception.StackTrace);
+		}
+
+		public static void Assert(bool condition, object message = null)
+		{
+			if (!condition)
+				Write(LogType.Assert, message == null ? "Assertion failed" : Text(message), "");
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true)
+		{
+		}
+
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true)
+		{
+		}
+
+		public static void Break()
+		{
+		}
+	}
+}

@@ -1,0 +1,25 @@
+// Stand-in for the Unity engine: Screen (a 1080x1920 portrait phone unless SetResolution says otherwise) and SleepTimeout.
+namespace UnityEngine
+{
+	public static class Screen
+	{
+		public static int width { get; private set; } = 1080;
+		public static int height { get; private set; } = 1920;
+		public static float dpi { get; internal set; } = 440f;
+		public static bool fullScreen { get; set; } = true;
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+
+		public static void SetResolution(int width, int height, bool fullscreen)
+		{
+			Screen.width = width;
+			Screen.height = height;
+			fullScreen = fullscreen;
+		}
+	}
+
+	public sealed class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+}
