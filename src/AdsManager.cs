@@ -48,6 +48,9 @@ public class AdsManager : Singleton<AdsManager> {
 		if (Singleton<AdsManager>._instance == null) { 
 			Singleton<AdsManager>._instance = this; 
 			DontDestroyOnLoad(gameObject);
+			// No scene holds the provider: the manager adds its own before anyone subscribes.
+			if (adsProvider == null)
+				adsProvider = gameObject.AddComponent<AdsProvider>();
 		}
 	}
 

@@ -75,6 +75,9 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
         {
             enableLogs = false;
         }
+        // No scene holds the platform logger: the manager adds it as its own default.
+        if (Singleton<AnalyticsManager>._instance == this && GetComponent<AnalyticsWrapper>() == null)
+            gameObject.AddComponent<DisneyIOSAndroidLogger>();
     }
 
     // ***************************** Initialize *****************************
@@ -194,7 +197,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
     }
 
     // Send Game Action 
-    public void GameAction(string context, string action, string type, string message, int level, string player_id = "")
+    public void GameAction(string context, string action, string type = "", string message = "", int level = 0, string player_id = "")
     {
         if (!initialized)
         {
@@ -348,7 +351,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
     }
 
     // Page View
-    public void PageView(string location, string page_url, string message)
+    public void PageView(string location, string page_url = "", string message = "")
     {
         if (!initialized)
         {

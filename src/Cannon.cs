@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Booster = IntroTutorial.Booster;
 using System.Collections.Generic;
 
 /// <summary>

@@ -74,7 +74,7 @@ public class CoinsPopover : Popover {
 		}
 	}
 
-	public void ShowCoinsPopUp(bool showDarkBackground, Action<bool, int> inAppsManagerCallback, int inappPrice = -1) {
+	public void ShowCoinsPopUp(bool showDarkBackground = false, Action<bool, int> inAppsManagerCallback = null, int inappPrice = -1) {
 		_showDarkBackground = showDarkBackground;
 		if(null != _backgroundImage) {
 			//Toggle dark background

@@ -243,7 +243,7 @@ public abstract class CollisionableObject : Originator, IScoreObject
 					meshFilter.mesh = mesh;
 					meshRenderer.sharedMaterial = _renderer.sharedMaterial;
 
-					SpriteMeshRenderer.NormalizeMeshUVs(jointedParent.GetComponent<MeshFilter>().mesh);
+					SpriteMeshRenderer.NormalizeMeshUVs(jointedParent.GetComponent<MeshFilter>().mesh, null);
 
 					spriteMeshRenderer.sprite = _spriteMeshRenderer.sprite;
 					spriteMeshRenderer.layerId = _spriteMeshRenderer.layerId;

@@ -93,7 +93,7 @@ public class FacebookRequestsList : FacebookSelectableFriendList
 
 		// Always resets to the all-friends tab; SetListType swaps this for the INVITE list when
 		// inviting.
-		SetListType((int)FriendsListTypeEnum.ALL_FRIENDS);
+		SetListType((int)ListType.ALL_FRIENDS);
 	}
 
 	public void SendRequest()
@@ -288,9 +288,9 @@ public class FacebookRequestsList : FacebookSelectableFriendList
 	{
 		// In invite mode the all-friends tab maps to the INVITE list, so callers can always pass
 		// ALL_FRIENDS.
-		if (newType ==(int)FriendsListTypeEnum.ALL_FRIENDS && actionType == ActionType.INVITE)
+		if (newType ==(int)ListType.ALL_FRIENDS && actionType == ActionType.INVITE)
 		{
-			newType = (int)FriendsListTypeEnum.INVITE;
+			newType = (int)ListType.INVITABLE_FRIENDS;
 		}
 		
 		// Tab visuals and the click sound change only on a real switch; the base call below still
@@ -302,7 +302,7 @@ public class FacebookRequestsList : FacebookSelectableFriendList
 				SoundManager.Instance.PlayClickSound();
 			}
 			
-			if(newType == (int)FriendsListTypeEnum.ALL_FRIENDS || newType == (int)FriendsListTypeEnum.INVITE)
+			if(newType == (int)ListType.ALL_FRIENDS || newType == (int)ListType.INVITABLE_FRIENDS)
 			{
 				// Child 0 and child 1 of each tab button are taken as its selected and unselected
 				// looks; the active tab shows child 0.
@@ -311,7 +311,7 @@ public class FacebookRequestsList : FacebookSelectableFriendList
 				appFriendsButton.transform.GetChild(0).gameObject.SetActive(false);
 				appFriendsButton.transform.GetChild(1).gameObject.SetActive(true);
 			}
-			else if(newType == (int)FriendsListTypeEnum.APP_FRIENDS)
+			else if(newType == (int)ListType.APP_FRIENDS)
 			{
 				allFriendsButton.transform.GetChild(0).gameObject.SetActive(false);
 				allFriendsButton.transform.GetChild(1).gameObject.SetActive(true);

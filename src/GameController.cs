@@ -924,7 +924,7 @@ public class GameController : Originator, ITargetFrameRateDefiner
 	
 			// Pins start glowing one after another, 0.1 s apart, after a delay of NUM_BALLS_MAX *
 			// 2. The third pin starts 0.2 s after the first.
-			StartPinPivotGlowIncremental (0.1f, AppConfig.NUM_BALLS_MAX * 2);
+			StartPinPivotGlowIncremental (0.1f, MAX_BALLS_IN_SCENE * 2);
 		}
 		
 		// The game ends only when the cannon is empty, no ball is alive and no undo is running.
@@ -1174,7 +1174,7 @@ public class GameController : Originator, ITargetFrameRateDefiner
 		return stars;
 	}
 
-	public void Win (GameObject collisionableObject, Ball ball)
+	public void Win (GameObject collisionableObject = null, Ball ball = null)
 	{
 		// Deleting the key resets Tries to 0 for this level. Tries feeds the adaptive difficulty
 		// in LoadLevel.

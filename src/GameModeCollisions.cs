@@ -52,7 +52,7 @@ public class GameModeCollisions : GameMode
         Messenger.AddListener<CollisionableObject, Ball>("ObjectHit", OnObjectHit);
         Messenger.AddListener("TrollCrystalDestroyed", OnTrollCrystalDestroyed);
 
-        for (int i=0; i < gameController.colObjects.Length; i++)
+        for (int i=0; i < gameController.colObjects.Count; i++)
         {
             CollisionableObject colObj = gameController.colObjects[i];
 

@@ -506,7 +506,7 @@ public class GameUIController : UIController
     {
         // A weekend event takes precedence over a ranked event. With neither, onExit runs at once
         // and no popover is shown.
-        var ev = Singleton<EventsManager>.Instance.WeekendEvent != null ? Singleton<EventsManager>.Instance.WeekendEvent : Singleton<EventsManager>.Instance.RankedEvent;
+        var ev = Singleton<EventsManager>.Instance.WeekendEvent != null ? (EventFFF2)Singleton<EventsManager>.Instance.WeekendEvent : Singleton<EventsManager>.Instance.RankedEvent;
 
         if(ev == null) {
             onExit();

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using MathUtils = ElmeNex.MathUtils;
 
 /// <summary>
 /// Goal panel shown during the intro and again for the win animation; a tap can dismiss only the
@@ -157,14 +156,14 @@ public class GoalReminderPopover : Popover, IPointerDownHandler
             // Maps the particle height from the image's top edge (corner 1) to its bottom edge
             // (corner 0); above the top the image stays clipped at 1, below the bottom it is fully
             // revealed at 0.
-            childImages[i].material.SetFloat("_VerticalOffset", MathUtils.RemapClamped(particleHeight, res[1].y, res[0].y, 1f, 0f));
+            childImages[i].material.SetFloat("_VerticalOffset", ElmeNex.MathUtils.RemapClamped(particleHeight, res[1].y, res[0].y, 1f, 0f));
         }
 
         goalMessage.rectTransform.GetWorldCorners(res);
         Color col = goalMessage.material.color;
         // The same range runs the text alpha the opposite way, from 0 at the top edge to 1 at the
         // bottom.
-        col.a = MathUtils.RemapClamped(particleHeight, res[1].y, res[0].y, 0f, 1f);
+        col.a = ElmeNex.MathUtils.RemapClamped(particleHeight, res[1].y, res[0].y, 0f, 1f);
         goalMessage.material.color = col;
     }
 

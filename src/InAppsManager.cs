@@ -268,7 +268,7 @@ public class InAppsManager : Singleton<InAppsManager>
 
             Singleton<SaveManager>.Instance.SaveUser(null, false);
 
-            Messenger.Broadcast("ShowMessage", message, null);
+            Messenger.Broadcast("ShowMessage", message, (Action)null);
         }
     }
 
@@ -493,7 +493,7 @@ public class InAppsManager : Singleton<InAppsManager>
         UpdateCoins(inApp.coins);
         Messenger.Broadcast("ShowMessage",
                             Singleton<Localization>.Instance.Get("purchase_ok") + Singleton<Localization>.Instance.Get("you_have_more_coins").Replace("<coins>", inApp.coins.ToString())
-                            , null);
+                            , (Action)null);
 
         Singleton<SaveManager>.Instance.SaveUser(null, false);
     }

@@ -701,6 +701,11 @@ public class LevelPopoverLandscape : LevelPopover
         return ((int)num1);
     }
 
+    private void FlipCounterInProgress()
+    {
+        _counterInProgress = !_counterInProgress;
+    }
+
     /// <summary>
     /// Shows the score with an increment animation.
     /// </summary>

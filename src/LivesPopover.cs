@@ -75,7 +75,7 @@ public class LivesPopover : Popover
         }
     }
 
-    public void ShowLivesPopUp(bool showDarkBackground, Action onLivesRefilledAction, Action onCancelAction)
+    public void ShowLivesPopUp(bool showDarkBackground = false, Action onLivesRefilledAction = null, Action onCancelAction = null)
     {
         this.onLivesRefilled = onLivesRefilledAction;
 		this.onCancel = onCancelAction;

@@ -323,7 +323,7 @@ public class MapController : MonoBehaviour, ITargetFrameRateDefiner
 						// The loop yields one frame per checkpoint but never waits for the load
 						// callback. progressEventCheckpoints may still be filling after
 						// ProgressEventInitialized is set.
-						ABManager.Instance.LoadAssetAsync<GameObject>(EventsManager.Instance.ProgressEvent.prefabsAssetBundle, checkPoint.prefabName,
+						StartCoroutine(ABManager.Instance.LoadAssetAsync<GameObject>(EventsManager.Instance.ProgressEvent.prefabsAssetBundle, checkPoint.prefabName,
 						(_obj)  =>
 					   	{
 					    	// The pedestal sits on the main-branch node after the checkpoint
@@ -339,7 +339,7 @@ public class MapController : MonoBehaviour, ITargetFrameRateDefiner
 							newCheckpoint.distance = node.distance;
 					    	
 					    	progressEventCheckpoints[aux] = newCheckpoint;
-					   	});
+					   	}));
 						
 						yield return null;
 					}

@@ -83,7 +83,7 @@ public class MapOptimizationDynamic : OptimizationManager {
             {
                 // Each piece gets its own coroutine host, so Unload can stop that piece's load
                 // without touching the others.
-                resource.coroutineContainer = new GameObject(resource.name + "CouroutineCointainer").AddComponent<MonoBehaviour>();
+                resource.coroutineContainer = new GameObject(resource.name + "CouroutineCointainer").AddComponent<SortingLayerExposed>();
             }
 			Messenger.AddListener("CameraDrag", OnCameraDrag);
 			mapDragLinear.maxPos = sortedDynamicResources[sortedDynamicResources.Count - 1].maxZ - stopScrollOffset;
@@ -221,7 +221,7 @@ public class MapOptimizationDynamic : OptimizationManager {
         foreach (MapObjectOnDemand resource in sortedDynamicResources)
         {
             if (resource.coroutineContainer == null)
-                resource.coroutineContainer = new GameObject(resource.name + "CouroutineCointainer").AddComponent<MonoBehaviour>();
+                resource.coroutineContainer = new GameObject(resource.name + "CouroutineCointainer").AddComponent<SortingLayerExposed>();
         }
 		_firstLoadCoroutine = StartCoroutine(FirstLoadCoroutine());
     }

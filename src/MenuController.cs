@@ -63,8 +63,8 @@ public class MenuController : MonoBehaviour {
 
         // The event button is shown if either the weekend or the ranked event exists and has
         // started. animateButtons repeats this test.
-        if((Singleton<EventsManager>.Instance.WeekendEvent != null && Singleton<EventsManager>.Instance.WeekendEvent.Status != EventFFF2.EventStatus.NOT_STARTED) ||
-            (Singleton<EventsManager>.Instance.RankedEvent != null && Singleton<EventsManager>.Instance.RankedEvent.Status != EventFFF2.EventStatus.NOT_STARTED))
+        if((Singleton<EventsManager>.Instance.WeekendEvent != null && Singleton<EventsManager>.Instance.WeekendEvent.Status != EventFFF2Status.NotStarted) ||
+            (Singleton<EventsManager>.Instance.RankedEvent != null && Singleton<EventsManager>.Instance.RankedEvent.Status != EventFFF2Status.NotStarted))
         {
             WeekendEventBtn.SetActive(true);
         }
@@ -103,7 +103,7 @@ public class MenuController : MonoBehaviour {
 
     IEnumerator showEventIcon(bool ranked = false)
     {
-        EventFFF2 eventFF2 = ranked? Singleton<EventsManager>.Instance.RankedEvent : Singleton<EventsManager>.Instance.WeekendEvent;
+        EventFFF2 eventFF2 = ranked? (EventFFF2)Singleton<EventsManager>.Instance.RankedEvent : Singleton<EventsManager>.Instance.WeekendEvent;
 
         // Polls every 0.1 s and keeps waiting for as long as the bundle is not downloaded.
         while (!eventFF2.prefabsAssetBundle.downloaded)
@@ -191,8 +191,8 @@ public class MenuController : MonoBehaviour {
             {
                 WheelBtn.transform.localScale = new Vector3(scaleValueX, scaleValueY, 1);
             }
-            if ((Singleton<EventsManager>.Instance.WeekendEvent != null && Singleton<EventsManager>.Instance.WeekendEvent.Status != EventFFF2.EventStatus.NOT_STARTED) ||
-                (Singleton<EventsManager>.Instance.RankedEvent != null && Singleton<EventsManager>.Instance.RankedEvent.Status != EventFFF2.EventStatus.NOT_STARTED))
+            if ((Singleton<EventsManager>.Instance.WeekendEvent != null && Singleton<EventsManager>.Instance.WeekendEvent.Status != EventFFF2Status.NotStarted) ||
+                (Singleton<EventsManager>.Instance.RankedEvent != null && Singleton<EventsManager>.Instance.RankedEvent.Status != EventFFF2Status.NotStarted))
             {
                 WeekendEventBtn.transform.localScale = new Vector3(scaleValueX, scaleValueY, 1);
             }

@@ -196,7 +196,7 @@ public class MobileUser : FacebookUser {
 		get{ return this.coinsDirty || this.wheelTimeDirty || this.userPrefsDirty || this.pendingTransactionsDirty || this.progressPrefsDirty || this.progressDirty || this.starsDirty; }
 	}
 
-	public string GetStringUserPref(string key, string defaultValue){
+	public string GetStringUserPref(string key, string defaultValue = ""){
 		if(this.UserPrefsDict.ContainsKey("string_"+key)){
 			return this.UserPrefsDict["string_"+key].ToString();
 		}else{

@@ -108,7 +108,7 @@ public class Overlay : PersistentSingleton<Overlay>
         Messenger.Broadcast("OverlayHidden");
     }
 
-    public void LoadLevel(string level, GameObject toDestroy, bool additive = false, bool showEffect = true,
+    public void LoadLevel(string level, GameObject toDestroy = null, bool additive = false, bool showEffect = true,
                                   Action<float> progressCallback = null)
     {
         _toDestroy = toDestroy;
@@ -147,7 +147,7 @@ public class Overlay : PersistentSingleton<Overlay>
         ShowLevel(additive, showEffect, null, progressCallback);
     }
 
-    public void LoadLevel(string level, string assetbundle, GameObject toDestroy, bool additive = false, bool showEffect = true,
+    public void LoadLevel(string level, string assetbundle, GameObject toDestroy = null, bool additive = false, bool showEffect = true,
                           Action<float> progressCallback = null)
     {
         _toDestroy = toDestroy;

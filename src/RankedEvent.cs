@@ -215,7 +215,7 @@ public class RankedEvent : EventFFF2
             });
     }
 
-    public void UpdateScore(int score, Action<BackendResponse.BackendErrorResponse, int> callback)
+    public void UpdateScore(int score, Action<BackendResponse.BackendErrorResponse, int> callback = null)
     {
         // Points rise locally before the request is sent and are not reduced if the request fails.
         points += score;

@@ -12,6 +12,7 @@ public class WeekendEvent : EventFFF2 {
 	public string name, desc, desc2, completedText, rewardsText, collectText;
 	public int _replayable;
 	public DateTime comingSoonTime;
+	public BackgroundConfig gameConfig;
     public LevelData[] levels;
 	private WeekendEventSavegame _progress;
 

@@ -39,6 +39,9 @@ namespace UnityEngine
 				if (t != null)
 					return t;
 			}
+			Type p = Assembly.Load("Plugins").GetType(className.Replace('/', '.'));
+			if (p != null)
+				return p;
 			throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
 		}
 

@@ -10,9 +10,10 @@ namespace UnityEngine
 		[ThreadStatic]
 		static bool raising;
 
+		// A release player: debug-only paths of the game (simulated payments, debug buttons) stay off.
 		public static bool isDebugBuild
 		{
-			get { return true; }
+			get { return false; }
 		}
 
 		static void Write(LogType type, string message, string stackTrace)

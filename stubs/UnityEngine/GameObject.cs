@@ -49,6 +49,11 @@ namespace UnityEngine
 			get { return _transform; }
 		}
 
+		public GameObject gameObject
+		{
+			get { return this; }
+		}
+
 		public string tag { get; set; } = "Untagged";
 
 		public int layer { get; set; }
@@ -211,6 +216,7 @@ namespace UnityEngine
 				Debug.LogException(e.InnerException);
 				return null;
 			}
+			Object.InitSerialized(c, 0);
 			Attach(c);
 			Enable(c);
 			return c;

@@ -328,6 +328,33 @@ namespace UnityEngine
 			return true;
 		}
 
+		// Like Unity's serializer, a new component's serialized strings, arrays, lists and serializable objects are never null.
+		internal static void InitSerialized(object o, int depth)
+		{
+			if (depth > 7 || o.GetType().Assembly == typeof(Object).Assembly)
+				return;
+			foreach (FieldInfo f in Fields(o.GetType()))
+			{
+				Type t = f.FieldType;
+				if (f.GetValue(o) != null || typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t) || t.IsValueType || t.IsAbstract || t.IsInterface)
+					continue;
+				object v = null;
+				if (t == typeof(string))
+					v = "";
+				else if (t.IsArray)
+					v = t.GetArrayRank() == 1 ? Array.CreateInstance(t.GetElementType(), 0) : null;
+				else if (t.IsGenericType)
+					v = t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t) : null;
+				else if ((t.Assembly == typeof(Object).Assembly || t.IsDefined(typeof(SerializableAttribute), false) && (t.Namespace == null || !t.Namespace.StartsWith("System"))) && t.GetConstructor(Type.EmptyTypes) != null)
+				{
+					v = Activator.CreateInstance(t);
+					InitSerialized(v, depth + 1);
+				}
+				if (v != null)
+					f.SetValue(o, v);
+			}
+		}
+
 		internal static List<T> LiveComponents<T>() where T : class
 		{
 			var r = new List<T>();

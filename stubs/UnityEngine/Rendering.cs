@@ -99,10 +99,33 @@ namespace UnityEngine
 		public Color startColor { get; set; } = Color.white;
 		public Color endColor { get; set; } = Color.white;
 
+		Vector3[] positions = new Vector3[0];
+
 		public void SetColors(Color start, Color end)
 		{
 			startColor = start;
 			endColor = end;
+		}
+
+		public int positionCount
+		{
+			get { return positions.Length; }
+			set { System.Array.Resize(ref positions, value); }
+		}
+
+		public void SetPositions(Vector3[] p)
+		{
+			System.Array.Copy(p, positions, System.Math.Min(p.Length, positions.Length));
+		}
+
+		public void SetPosition(int index, Vector3 p)
+		{
+			positions[index] = p;
+		}
+
+		public Vector3 GetPosition(int index)
+		{
+			return positions[index];
 		}
 	}
 

@@ -30,6 +30,9 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			// Frames run faster than real time: while a web transfer is under way, let real time pass too.
+			if (WebTransfer.pending > 0)
+				System.Threading.Thread.Sleep(2);
 			Input.BeginFrame();
 			Action[] p;
 			lock (posts)
@@ -120,6 +123,7 @@ namespace UnityEngine
 			Time.Reset();
 			SceneManager.Reset();
 			Guard(Physics2D.ResetState);
+			Input.ResetState();
 			PlayerPrefs.Reload();
 			Resources.Reset();
 			Application.Reset();

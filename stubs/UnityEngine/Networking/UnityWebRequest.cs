@@ -18,7 +18,7 @@ namespace UnityEngine.Networking
 
 		public string text
 		{
-			get { return received != null ? Encoding.UTF8.GetString(received).TrimStart('\uFEFF') : null; }
+			get { return received != null ? Encoding.UTF8.GetString(received).TrimStart('\uFEFF') : ""; }
 		}
 
 		internal void Receive(byte[] bytes)

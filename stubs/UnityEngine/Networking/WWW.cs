@@ -86,7 +86,8 @@ namespace UnityEngine
 				Dictionary<string, string> h = new Dictionary<string, string>();
 				if (!isDone || web.error != null)
 					return h;
-				h["STATUS"] = "HTTP/1.1 " + web.status + " " + web.reason;
+				if (web.reason != null)
+					h["STATUS"] = "HTTP/1.1 " + web.status + " " + web.reason;
 				foreach (KeyValuePair<string, string> e in web.headers)
 					h[e.Key.ToUpperInvariant()] = e.Value;
 				return h;

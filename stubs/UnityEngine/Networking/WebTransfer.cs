@@ -12,23 +12,21 @@ namespace UnityEngine
 	internal sealed class WebTransfer
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+		internal static int pending;
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		volatile bool aborted;
-		bool done;
 		internal long status;
 		internal string reason, error;
 		internal byte[] data;
 		internal readonly Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-		internal bool Done
-		{
-			get { return done; }
-		}
+		internal bool Done { get; private set; }
 
 		internal WebTransfer(string url, string method, byte[] body, Dictionary<string, string> requestHeaders, int timeout, Action<WebTransfer> finish)
 		{
 			if (timeout > 0)
 				cancel.CancelAfter(timeout * 1000);
+			Interlocked.Increment(ref pending);
 			Task.Run(async () =>
 			{
 				try
@@ -51,9 +49,10 @@ namespace UnityEngine
 					status = 0;
 				Runner.Post(() =>
 				{
-					done = true;
+					Done = true;
 					finish?.Invoke(this);
 				});
+				Interlocked.Decrement(ref pending);
 			});
 		}
 
@@ -94,7 +93,7 @@ namespace UnityEngine
 
 		internal void Abort()
 		{
-			if (done)
+			if (Done)
 				return;
 			aborted = true;
 			cancel.Cancel();

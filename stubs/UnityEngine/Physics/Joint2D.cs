@@ -33,6 +33,8 @@ namespace UnityEngine
 
 	public class FixedJoint2D : AnchoredJoint2D
 	{
+		public float frequency { get; set; }
+		public float dampingRatio { get; set; }
 	}
 
 	public class HingeJoint2D : AnchoredJoint2D

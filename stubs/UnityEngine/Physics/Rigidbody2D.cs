@@ -15,7 +15,6 @@ namespace UnityEngine
 		Vector2 _velocity, force, movePosition;
 		float _angularVelocity, torque, moveRotation, sleepTime, _inertia;
 		bool hasMovePosition, hasMoveRotation, sleeping, started;
-		RigidbodySleepMode2D _sleepMode = RigidbodySleepMode2D.StartAwake;
 
 		public RigidbodyType2D bodyType { get; set; }
 		public float gravityScale { get; set; } = 1f;
@@ -28,6 +27,7 @@ namespace UnityEngine
 		public RigidbodyInterpolation2D interpolation { get; set; }
 		public CollisionDetectionMode2D collisionDetectionMode { get; set; }
 		public Vector2 centerOfMass { get; set; }
+		public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
 
 		public bool isKinematic
 		{
@@ -39,12 +39,6 @@ namespace UnityEngine
 		{
 			get { return (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; }
 			set { constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
-		}
-
-		public RigidbodySleepMode2D sleepMode
-		{
-			get { return _sleepMode; }
-			set { _sleepMode = value; }
 		}
 
 		public Vector2 velocity
@@ -164,7 +158,7 @@ namespace UnityEngine
 			if (!started)
 			{
 				started = true;
-				if (_sleepMode == RigidbodySleepMode2D.StartAsleep)
+				if (sleepMode == RigidbodySleepMode2D.StartAsleep)
 					sleeping = true;
 			}
 			if (bodyType == RigidbodyType2D.Static)
@@ -173,9 +167,10 @@ namespace UnityEngine
 			{
 				_velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
 				_velocity *= 1f / (1f + dt * drag);
-				_angularVelocity += torque / inertia * Mathf.Rad2Deg * dt;
+				if (torque != 0f)
+					_angularVelocity += torque / inertia * Mathf.Rad2Deg * dt;
 				_angularVelocity *= 1f / (1f + dt * angularDrag);
-				if (_sleepMode != RigidbodySleepMode2D.NeverSleep && _velocity.sqrMagnitude < 0.0001f && Mathf.Abs(_angularVelocity) < 2f)
+				if (sleepMode != RigidbodySleepMode2D.NeverSleep && _velocity.sqrMagnitude < 0.0001f && Mathf.Abs(_angularVelocity) < 2f)
 				{
 					sleepTime += dt;
 					if (sleepTime >= 0.5f)

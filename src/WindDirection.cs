@@ -1,0 +1,5 @@
+public enum WindDirection
+{
+	LEFT,
+	RIGHT
+}
