@@ -241,7 +241,7 @@ public class CanvasObject : NoScoreUnbreakableObject
     /// </summary>
     public void Paint(PaintColor newColor)
     {
-        if (newColor != PaintedColor)
+        if (!IsPainted || newColor != PaintedColor)
         {
             PaintedColor = newColor;
             IsPainted = true;

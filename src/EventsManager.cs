@@ -209,7 +209,7 @@ public class EventsManager : Singleton<EventsManager>
 		type = Nullable.GetUnderlyingType(type) ?? type;
 		Dictionary<string, object> d = value as Dictionary<string, object>;
 		if (type == typeof(DateTime))
-			return DateTime.Parse((string)value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+			return DateTime.Parse((string)value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 		if (type == typeof(TimeSpan))
 			return TimeSpan.Parse((string)value, CultureInfo.InvariantCulture);
 		if (type.IsEnum)

@@ -302,6 +302,7 @@ public static class FrozenPeggleFacebookManager
 
 		FriendsCalled = false;
 		friendsIds = null;
+		friendsScores = null;
 
 		Singleton<FacebookManager>.Instance.Logout();
 	}

@@ -205,13 +205,13 @@ public class GameModeSnowgies : GameModeCollisions
     }
 
     /// <summary>
-    /// In duckling levels, snowgies already in holes are subtracted, e.g. 5 goals left with 2 in
-    /// holes leaves 3 to generate.
+    /// In duckling levels, every duckling that went into a hole (rescued or not) is subtracted
+    /// from the total, e.g. 5 goals with 2 in holes leaves 3 to generate.
     /// </summary>
     public int GetRemainingSnowgiesToGenerate()
     {         
         if(_levelType == LevelType.DUCKLINGS)
-            return GetRemainingGoals() - SnowgiesInHoles;
+            return _totalSnowgiesGoals - SnowgiesInHoles;
         else
             return GetRemainingGoals();
     }

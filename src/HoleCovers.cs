@@ -10,7 +10,7 @@ public class HoleCovers : MonoBehaviour
 
 	/// <summary>
 	/// Keys are cover slot indices into coversPositions. Out-of-range keys and non-positive
-	/// resistances are skipped, leaving those slots null.
+	/// resistances are skipped: covers holds only the covers made.
 	/// </summary>
 	public void Init(Dictionary<Int32, Int32> holeCoversResistances, Boolean showSnowgieCovers)
 	{
@@ -32,6 +32,7 @@ public class HoleCovers : MonoBehaviour
                 covers[pair.Key].hitsResistance = pair.Value;
             }
 		}
+		covers = Array.FindAll(covers, cover => cover != null);
 	}
 
     /// <summary>

@@ -193,6 +193,9 @@ public class InAppsManager : Singleton<InAppsManager>
                         Messenger.Broadcast("ShowMessage", 
                                             string.Format(Singleton<Localization>.Instance.Get("pending_payments"), InAppsManager.Instance.PendingPayments)
                                             , onPendingCallback);
+                        lastRealMoneyInApp = realMoneyInApp;
+                        lastOnSuccessCallback = onSuccessCallback;
+                        Messenger.Broadcast<Action, string>("ShowCheckTransactionPopUp", SuccessInLastPurchaseWithRealMoney, requestId);
                         break;
                         
                     case StoreTransactionState.Failed:

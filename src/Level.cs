@@ -550,9 +550,9 @@ public class Level
 	public string GetLoseDescription(LoseType loseType)
 	{
 		string text = string.Empty;
-		// With no specific cause, the message follows the selected level's goal type; a specific
+		// Running out of balls, the plain loss, follows the selected level's goal type; a specific
 		// lose type overrides the level type.
-		if (loseType == LoseType.NONE)
+		if (loseType == LoseType.NO_MORE_BALLS)
 		{
 			switch (SelectedLevel.type)
 			{

@@ -137,6 +137,8 @@ public class SaveManager : Singleton<SaveManager> {
 
         if (FrozenPeggleFacebookManager.IsUserLogged)
 			SaveRemoteUser(callback, forceProgress);
+		else if (callback != null)
+			callback();
 	}
 
 	/// <summary>

@@ -45,6 +45,8 @@ public class SuperAimPowerUpButton : PowerUpButton {
 		if(IsAvailable) {
 			ScaleUp();
 			Messenger.Broadcast("SuperAimSelected");
+			// Elsa casts the magic that reaches the cannon when her power-up animation ends.
+			StartCoroutine(GameController.instance.elsaController.DoPowerUp("SuperAim", () => Messenger.Broadcast("TravelParticleArrived", "Magic")));
 
 			if(SoundManager.Instance.GameSounds != null) {
 				SoundManager.Instance.PlayOneShot(SoundManager.Instance.GameSounds.superAimPowerUp, 1f);

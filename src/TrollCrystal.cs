@@ -6,7 +6,7 @@ public class TrollCrystalMemento : CollisionableObjectMemento
 }
 
 /// <summary>
-/// Crystal that steps through two looks over repeated hits and then stays on the second.
+/// Crystal that steps through two looks over repeated hits and breaks on the next one.
 /// </summary>
 public class TrollCrystal : ImmortalObject
 {
@@ -39,15 +39,16 @@ public class TrollCrystal : ImmortalObject
 	{
 		Animator anim = GetComponent<Animator> ();
 
-		// _hits is capped at 2, so a third hit leaves it at 2 without replaying the danger
-		// animation.
+		// The hit after the danger animation destroys the crystal, once: _hits then stays at 3.
 		_hits++;
 		if (_hits == 1) {
 			anim.Play ("TrollCrystalIlluminate");
 		} else if (_hits == 2) {
 			anim.Play ("TrollCrystalDanger");
-		} else if (_hits >= 2) {
-			_hits = 2;
+		} else if (_hits == 3) {
+			Messenger.Broadcast ("TrollCrystalDestroyed");
+		} else {
+			_hits = 3;
 		}
 	
 		//Sound of hit

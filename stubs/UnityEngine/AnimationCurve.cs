@@ -38,6 +38,10 @@ namespace UnityEngine
 	{
 		Keyframe[] m_Keys;
 
+		public AnimationCurve() : this(new Keyframe[0])
+		{
+		}
+
 		public AnimationCurve(params Keyframe[] keys)
 		{
 			this.keys = keys;

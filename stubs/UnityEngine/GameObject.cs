@@ -270,12 +270,18 @@ namespace UnityEngine
 		internal List<Component> Search(Type t, int mode, bool inactive, bool first)
 		{
 			var r = new List<Component>();
+			// The object called on is searched whether active or not, as in Unity.
 			if (mode == 1)
-				Down(this, t, r, inactive, first);
+			{
+				if (!Scan(this, t, r, true, first) || !first)
+					foreach (Transform ch in _transform.children)
+						if (Down(ch.go, t, r, inactive, first))
+							break;
+			}
 			else if (mode == 2)
 			{
 				for (Transform x = _transform; x is not null; x = x.parent_)
-					if (Scan(x.go, t, r, inactive, first))
+					if (Scan(x.go, t, r, inactive || x == _transform, first))
 						break;
 			}
 			else

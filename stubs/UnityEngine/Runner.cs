@@ -88,10 +88,18 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			// Teardown as in Unity: enabled behaviours hear OnDisable before OnDestroy.
 			foreach (GameObject g in GameObject.all.ToArray())
 				foreach (Component c in g.comps.ToArray())
+				{
+					if (c is Behaviour b && b.onEnabled && !c.destroyed)
+					{
+						b.onEnabled = false;
+						Send(b, "OnDisable");
+					}
 					if (c.awoken && !c.destroyed)
 						Send(c, "OnDestroy");
+				}
 			Object[] assets;
 			lock (Object.assets)
 				assets = new List<Object>(Object.assets).ToArray();
@@ -141,7 +149,7 @@ namespace UnityEngine
 			Broadcast("OnApplicationFocus", focused);
 		}
 
-		static void Broadcast(string message, object arg)
+		internal static void Broadcast(string message, object arg)
 		{
 			foreach (Behaviour b in behaviours.ToArray())
 				if (b is MonoBehaviour && !b.destroyed && b.go.activeInHierarchy)

@@ -241,6 +241,7 @@ namespace UnityEngine.SceneManagement
 						Runner.Guard(() => sceneUnloaded?.Invoke(new Scene(o.handle)));
 					}
 					Runner.Guard(() => activeSceneChanged?.Invoke(prev, new Scene(d.handle)));
+					Runner.Broadcast("OnLevelWasLoaded", l.index);
 				}
 				else
 					loaded.Add(d);

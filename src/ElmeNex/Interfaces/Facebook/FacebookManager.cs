@@ -27,7 +27,7 @@ namespace ElmeNex.Interfaces.Facebook
 		/// </summary>
 		public FacebookUser User { get; set; }
 
-		public List<FacebookUser> UserFriends { get; private set; }
+		public List<FacebookUser> UserFriends { get; private set; } = new List<FacebookUser>();
 		public List<FacebookUser> UserInvitableFriends { get; private set; }
 
 		public bool IsInitialized
@@ -60,7 +60,7 @@ namespace ElmeNex.Interfaces.Facebook
 		public void Logout()
 		{
 			FB.LogOut();
-			UserFriends = null;
+			UserFriends = new List<FacebookUser>();
 			UserInvitableFriends = null;
 			OnUserLoggedOutEvent?.Invoke(true);
 		}

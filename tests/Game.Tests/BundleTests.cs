@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class BundleTests : GameTest
+{
+	// Bundles on the CDN and the config that lists them (name, version, crc, order) and the assets they hold.
+	static void Bundles(Dictionary<string, string> served, Dictionary<string, object> resources, bool force = false, params string[] unserved)
+	{
+		foreach (var bundle in served)
+			EventTests.Serve("AssetBundle/1.0.0/Android/" + bundle.Key, bundle.Value);
+		EventTests.LoadConfig(c =>
+		{
+			c["assetBundles"] = served.Keys.Concat(unserved).Select((name, i) => (object)new Dictionary<string, object> { ["name"] = name, ["version"] = 1, ["crc"] = 0, ["order"] = i }).ToList();
+			c["resources"] = resources;
+			c["forceOptionalAssetBundles"] = force;
+		});
+	}
+
+	static string Bundle(string asset, string text) => "ASSETBUNDLE\n" + asset + "=" + Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
+
+	[Fact]
+	public void ANameListedInTheConfigComesFromItsBundleAndAnyOtherFromResources()
+	{
+		Bundles(new() { ["a"] = Bundle("Piece", "from the bundle") }, new() { ["Piece"] = "a" });
+		Assert.False(ResourcesLoader.AssetIsDownloaded("OnDemand/Map/Piece"));
+		TextAsset piece = null, texts = null;
+		ABManager manager = Singleton<ABManager>.Instance;
+		manager.StartCoroutine(ResourcesLoader.LoadAsync<TextAsset>("OnDemand/Map/Piece", a => piece = a));
+		manager.StartCoroutine(ResourcesLoader.LoadAsync<TextAsset>("translations", a => texts = a));
+		Assert.True(Runner.RunUntil(() => piece != null && texts != null, 300));
+		Assert.Equal("from the bundle", piece.text);
+		Assert.True(ResourcesLoader.AssetIsDownloaded("OnDemand/Map/Piece"));
+		Assert.Equal("from the bundle", ((TextAsset)ResourcesLoader.Load("OnDemand/Map/Piece")).text);
+		Assert.Equal(Resources.Load<TextAsset>("translations").text, texts.text);
+	}
+
+	[Fact]
+	public void ABundleThatCannotBeHadTellsItsCallerWhy()
+	{
+		Bundles(new() { ["broken"] = "not a bundle" }, new() { ["Gone"] = "missing", ["Bad"] = "broken" }, false, "missing");
+		var errors = new Dictionary<string, ABError>();
+		ABManager manager = Singleton<ABManager>.Instance;
+		foreach (string name in new[] { "Gone", "Bad" })
+			manager.StartCoroutine(ResourcesLoader.LoadAsync<TextAsset>(name, a => throw new Exception("loaded"), (bundle, error) => errors[bundle.name] = error));
+		Assert.True(Runner.RunUntil(() => errors.Count == 2, 300));
+		Assert.Equal(ABError.DOWNLOADING, errors["missing"]);
+		Assert.Equal(ABError.AB_WRONG, errors["broken"]);
+	}
+
+	[Fact]
+	public void DownloadProgressRisesAsTheQueuedBundlesArrive()
+	{
+		ABManager manager = Singleton<ABManager>.Instance;
+		// The shipped config's special offer brings its own bundle, fetched last.
+		EventTests.Serve("AssetBundle/1.0.0/Android/specialoffer_starter", Bundle("Offer", "o"));
+		Bundles(new() { ["a"] = Bundle("A", "a"), ["b"] = Bundle("B", "b") }, new(), true);
+		var seen = new List<float>();
+		Assert.True(Runner.RunUntil(() =>
+		{
+			seen.Add(manager.DownloadProgress);
+			if (!manager.GetAssetBundleInfo("a").downloaded)
+				Assert.Equal(0f, manager.GetDownloadProgressFor(manager.GetAssetBundleInfo("b")));
+			return seen[^1] == 1f;
+		}, 300));
+		Assert.Equal(new[] { 0f, 1 / 3f, 2 / 3f, 1f }, seen.Distinct());
+	}
+
+	[Fact]
+	public void AMapPieceWhoseBundleCannotBeDownloadedOffersTheRetryThatLoadsIt()
+	{
+		Bundles(new(), new() { ["Piece"] = "missing" }, false, "missing");
+		Overlay overlay = EventTests.MakeOverlay();
+		GameObject menu = new GameObject("Menu");
+		menu.SetActive(false);
+		EventTests.Held<MapUIController>().menuController = menu.AddComponent<MenuController>();
+		// The map scene: its controller and camera, the first level's node, the pedestals, the scroll and the streamed piece.
+		GameObject map = new GameObject("Map");
+		map.SetActive(false);
+		MapController controller = map.AddComponent<MapController>();
+		controller.mapCamera = Make<Camera>("Camera", map.transform);
+		LevelNode node = Make<LevelNode>("Node", map.transform);
+		node.buttonPrefab = EventTests.Prefab<ResizableMapButton>("Button", (b, t) => { }).gameObject;
+		map.AddComponent<PedestalsManager>();
+		MapDragLinear drag = Make<MapDragLinear>("Drag", map.transform);
+		drag.scrollRect = Make<ScrollRect>("Scroll", map.transform);
+		drag.scrollRect.content = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform;
+		MapOptimizationDynamic streaming = map.AddComponent<MapOptimizationDynamic>();
+		streaming.mapDragLinear = drag;
+		streaming.resources = new ObjectOnDemand[0];
+		streaming.deactivateObjects = new DeactivateObjectInGame[0];
+		streaming.dynamicResources = new[] { new MapOptimizationDynamic.MapObjectOnDemand { name = "Piece", minZ = -1000, maxZ = 1000, quality = QualityLevel.LOWEST } };
+		map.SetActive(true);
+
+		TransitionTooltip panel = overlay.GetComponentInChildren<TransitionTooltip>(true);
+		Assert.True(Runner.RunUntil(() => panel.acceptButton.gameObject.activeSelf, 300));
+		Assert.False(MapOptimizationDynamic.LoadedCorrectly);
+
+		// The piece's bundle is there now: the retry loads it and the map finishes loading.
+		EventTests.Serve("AssetBundle/1.0.0/Android/missing", "ASSETBUNDLE\nPiece");
+		Resources.Register("Piece", new GameObject("Piece"));
+		panel.AcceptButtonClicked();
+		Assert.True(Runner.RunUntil(() => controller.ResourcesLoaded, 600));
+		Assert.NotNull(streaming.dynamicResources[0].instantiatedObject);
+	}
+}
