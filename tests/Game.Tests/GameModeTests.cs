@@ -201,8 +201,7 @@ public class GameModeTests : GameTest
 
 	void Hit(CollisionableObject piece)
 	{
-		Ball ball = NewBall();
-		Engine(() => piece.Hit(ball, piece.transform.position, Vector2.down));
+		Engine(() => piece.Hit(NewBall(), piece.transform.position, Vector2.down));
 	}
 
 	// The last ball in play leaves the board and reports its death.
@@ -212,18 +211,13 @@ public class GameModeTests : GameTest
 		Engine(() => Messenger.Broadcast("BallDied", NewBall(), true));
 	}
 
-	// The last ball leaves the board with the cannon empty.
-	void LastBallDies()
+	// With goals left, the last ball leaves the board with the cannon empty: the continue offer comes; declined, the
+	// level is lost.
+	void AssertLostForBalls()
 	{
 		gc.cannon.pool.RemoveBalls(gc.cannon.RemainingBalls());
 		TurnEnds();
 		Runner.RunUntil(() => lost || won, 1200);
-	}
-
-	// With goals left and no balls, the continue offer comes; declined, the level is lost.
-	void AssertLostForBalls()
-	{
-		LastBallDies();
 		Assert.True(offered);
 		Assert.True(lost);
 		Assert.False(won);
@@ -256,8 +250,7 @@ public class GameModeTests : GameTest
 	[Fact]
 	public void CollisionLevelWithGoalsLeftIsLostWhenTheBallsRunOut()
 	{
-		MultiStateMortalObject peg = null;
-		Play(LevelType.COLORED, l => peg = Piece<MultiStateMortalObject>(l, 0f));
+		Play(LevelType.COLORED, l => Piece<MultiStateMortalObject>(l, 0f));
 		AssertLostForBalls();
 	}
 
@@ -319,7 +312,6 @@ public class GameModeTests : GameTest
 				}
 				drops.Add(d);
 			}
-			Droppable<Candy>(l, -3f);
 		});
 		Assert.IsType(type == LevelType.DROP_HEART ? typeof(GameModeDrop) : typeof(GameModeCrystalBall), mode);
 		Assert.Equal(2, mode.GetRemainingGoals());
@@ -444,14 +436,16 @@ public class GameModeTests : GameTest
 		foreach (Snowgie snowgie in snowgies.actualSnowgies.ToList())
 			Hit(snowgie.tile);
 		Assert.True(Runner.RunUntil(() => mode.GetRemainingGoals() == 1, 300));
-		Runner.RunUntil(() => false, 30);
+		// The tiles hit die; then the turn ends.
+		Runner.Frames(30);
 		TurnEnds();
 		Assert.Equal(!win, lost);
 		Assert.False(offered);
 		if (!win)
 			return;
 		Assert.Equal(3, snowgies.actualSnowgies.Count);
-		Runner.RunUntil(() => false, 200);
+		// The new snowgie lands.
+		Runner.Frames(200);
 		Hit(snowgies.actualSnowgies[2].tile);
 		Assert.True(Runner.RunUntil(() => won, 300));
 	}
@@ -480,11 +474,12 @@ public class GameModeTests : GameTest
 		{
 			foreach (Snowgie duckling in ducklings.actualSnowgies.Where(d => !d.dead).ToList())
 				Hit(duckling.tile);
-			Runner.RunUntil(() => false, 300);
+			// They fall into the hole.
+			Runner.Frames(300);
 			Assert.Equal(4 - 2 * turn, mode.GetRemainingGoals());
 			Engine(() => Messenger.Broadcast("BallInTheHole", hole, NewBall()));
 			TurnEnds();
-			Runner.RunUntil(() => false, 200);
+			Runner.Frames(200);
 		}
 		Assert.True(won);
 	}
@@ -565,11 +560,11 @@ public class GameModeTests : GameTest
 			AssertLostForBalls();
 			return;
 		}
-		foreach (SunflowerObject flower in flowers)
+		for (int i = 0; i < 4; i++)
 		{
 			Assert.False(won);
-			Hit(flower);
-			Assert.Equal(flower == flowers[0] ? 3 : 3 - flowers.IndexOf(flower), mode.GetRemainingGoals());
+			Hit(flowers[i]);
+			Assert.Equal(new[] { 3, 2, 1, 0 }[i], mode.GetRemainingGoals());
 		}
 		Assert.True(won);
 	}

@@ -448,10 +448,12 @@ public class GameplayTests : GameTest
 			Assert.True(Runner.RunUntil(() => gc.ballsAlive.Single() is Fireball, 10));
 	}
 
+	// No part of the play may fail on the way.
 	public override void Dispose()
 	{
-		System.IO.File.AppendAllLines("/tmp/t6a/ex.txt", Debug.Lines.Where(x => x.StartsWith("Exc") || x.StartsWith("Error")).Select(x => GetType().Name + ": " + x));
+		string failure = Debug.Lines.FirstOrDefault(l => l.StartsWith("Exception"));
 		base.Dispose();
+		Assert.Null(failure);
 	}
 
 	int Stock(PowerUpType type) => PowerUpsManager.Instance.PowerUpsAvailable(type);
