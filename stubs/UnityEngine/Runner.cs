@@ -54,6 +54,7 @@ namespace UnityEngine
 				Time.inFixed = false;
 			}
 			RunStarts();
+			Guard(SendMouseEvents);
 			Each("Update");
 			Resume(0);
 			RunInvokes();
@@ -67,6 +68,32 @@ namespace UnityEngine
 					Object.Kill(d.Key);
 			}
 			SceneManager.Process();
+		}
+
+		static GameObject mouseDownObject;
+
+		// OnMouseDown / OnMouseUp / OnMouseUpAsButton for the 2D collider under the mouse, seen from the main camera.
+		static void SendMouseEvents()
+		{
+			if (!Input.GetMouseButtonDown(0) && !Input.GetMouseButtonUp(0))
+				return;
+			Camera cam = Camera.main;
+			Collider2D c = cam != null ? Physics2D.OverlapPoint(cam.ScreenToWorldPoint(Input.mousePosition)) : null;
+			GameObject hit = c != null ? c.gameObject : null;
+			if (Input.GetMouseButtonDown(0))
+			{
+				mouseDownObject = hit;
+				if (hit != null)
+					hit.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+			}
+			if (Input.GetMouseButtonUp(0) && mouseDownObject != null)
+			{
+				GameObject down = mouseDownObject;
+				mouseDownObject = null;
+				down.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+				if (down == hit)
+					down.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+			}
 		}
 
 		public static void Frames(int n)

@@ -342,6 +342,26 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void SettledBallFliesBackToTheCannonAndEndsTheTurn()
+	{
+		Play(l => Peg(l, 5f, -5f));
+		Ball ball = Shot();
+		ball.extraBallParticle = Prefab("Fx");
+		ball.extraBallElevationCurve = ball.extraBallTravelCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
+		ball.simulatedBounces = 0;
+		Assert.True(Runner.RunUntil(() => !ball.simulated, 10));
+		// At rest on the board: the rigidbody held still.
+		ball.RigidBody.velocity = Vector2.zero;
+		ball.RigidBody.gravityScale = 0f;
+		Assert.True(Runner.RunUntil(() => ball == null, 600));
+		Assert.Equal(0, gc.numBallsAlive);
+		Assert.Empty(gc.ballsToUndo);
+		Assert.Equal(10, gc.cannon.RemainingBalls());
+		Runner.Frame();
+		Assert.NotEmpty(gc.cannon.drawer.CurrentDrawerPoints);
+	}
+
+	[Fact]
 	public void RunningOutOfBallsOffersMoreThatCoinsBuy()
 	{
 		Play(ThreeGoals, 2);

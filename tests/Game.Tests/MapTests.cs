@@ -1,0 +1,98 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class MapTests : GameTest
+{
+	public override void Dispose()
+	{
+		MenuController.menuShowed = false;
+		base.Dispose();
+	}
+
+	static void Tap(Vector3 at)
+	{
+		Input.SetMousePosition(at);
+		Input.SetMouseButton(0, true);
+		Runner.Frame();
+		Input.SetMouseButton(0, false);
+		Runner.Frame();
+	}
+
+	[Fact]
+	public void DraggingTheMapMovesTheCameraAndATapOnAStillMapSelectsTheLevelButton()
+	{
+		CoreTests.LoadConfig();
+		EventTests.MakeOverlay();
+		new GameObject("EventSystem").AddComponent<EventSystem>();
+		GameObject menu = new GameObject("Menu");
+		menu.SetActive(false);
+		EventTests.Held<MapUIController>().menuController = menu.AddComponent<MenuController>();
+		MenuController.menuShowed = true;
+		MapController.comingFromLevelZero = false;
+		// The map scene as BundleTests builds it: the scroll moves the camera rig, the first level's node holds a tappable button.
+		GameObject map = new GameObject("Map");
+		map.SetActive(false);
+		MapController controller = map.AddComponent<MapController>();
+		MapDragLinear drag = Make<MapDragLinear>("Drag", map.transform);
+		drag.scrollRect = Make<ScrollRect>("Scroll", map.transform);
+		drag.scrollRect.content = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform;
+		controller.mapCamera = Make<Camera>("Camera", drag.transform);
+		controller.mapCamera.orthographic = true;
+		controller.mapCamera.tag = "MainCamera";
+		controller.mapCamera.gameObject.AddComponent<TapRecognizer>();
+		controller.mapCamera.gameObject.AddComponent<MapGesturesHandler>();
+		LevelNode node = Make<LevelNode>("Node", map.transform);
+		node.number = 1;
+		node.buttonPrefab = EventTests.Prefab<LevelButton>("Button", (b, t) =>
+		{
+			b.gameObject.AddComponent<BoxCollider2D>();
+			b.pivot = new GameObject("Pivot").transform;
+			b.pivot.SetParent(t, false);
+			new GameObject("Marker").transform.SetParent(b.pivot, false);
+			b.activeObject = b.inactiveObject = b.star1 = b.star2 = b.star3 = b.hollowStar1 = b.hollowStar2 = b.hollowStar3 = new GameObject("Part");
+		}).gameObject;
+		controller.friendIndicatorPrefab = EventTests.Prefab<PlayerIndicator>("Indicator", (p, t) =>
+		{
+			p.userFrame = p.friendFrame = p.arrow = p.userDefaultImage = new GameObject("Part");
+			p.userImage = Make<FacebookFriendAvatarImage>("Avatar", t);
+		}).gameObject;
+		map.AddComponent<PedestalsManager>();
+		MapOptimizationDynamic streaming = map.AddComponent<MapOptimizationDynamic>();
+		streaming.mapDragLinear = drag;
+		streaming.resources = new ObjectOnDemand[0];
+		streaming.deactivateObjects = new DeactivateObjectInGame[0];
+		streaming.dynamicResources = new[] { new MapOptimizationDynamic.MapObjectOnDemand { name = "Piece", minZ = -1000, maxZ = 100, quality = QualityLevel.LOWEST } };
+		Resources.Register("OnDemand/Map/Piece", new GameObject("Piece"));
+		map.SetActive(true);
+		Assert.True(Runner.RunUntil(() => controller.ResourcesLoaded, 600));
+		Runner.Frames(2);
+		Level.LevelIndex? selected = null;
+		Messenger.AddListener<Level.LevelIndex>("LevelSelected", i => selected = i);
+		Vector3 tapped = Vector3.one;
+		Messenger.AddListener<Vector3>("Tap", p => tapped = p);
+		Vector3 button = controller.mapCamera.WorldToScreenPoint(node.instantiatedButton.position);
+		button.z = 0;
+
+		// A drag moves the camera along the map; the tap let go while it moves is no selection.
+		float z = drag.transform.localPosition.z;
+		Input.SetMousePosition(button);
+		Input.SetMouseButton(0, true);
+		Runner.Frame();
+		drag.scrollRect.verticalNormalizedPosition = 0f;
+		Runner.Frame();
+		Assert.True(drag.drag);
+		Assert.Equal(Mathf.Lerp(drag.minPos, drag.maxPos, drag.elasticPortion), drag.transform.localPosition.z, 3);
+		Assert.NotEqual(z, drag.transform.localPosition.z);
+		Input.SetMouseButton(0, false);
+		Runner.Frames(30);
+		Assert.Null(selected);
+
+		// Still again: a tap on the button selects its level and reports the tap's world point.
+		Tap(button);
+		Runner.Frames(30);
+		Assert.Equal(new Level.LevelIndex(1, 0), selected);
+		Assert.Equal(controller.mapCamera.ScreenToWorldPoint(button), tapped);
+	}
+}
