@@ -305,4 +305,23 @@ public class ServiceTests : GameTest
 		Assert.Equal(new[] { "WheelAttempt" }, sdkRewards);
 		Assert.False(rewarded);
 	}
+
+	// ---- Referral store ----
+
+	[Fact]
+	public void ReferralStoreButtonOpensTheStoreActivityOnceUntilTheAppResumes()
+	{
+		GameObject go = new GameObject("XPromo");
+		AndroidReferalStore store = go.AddComponent<AndroidReferalStore>();
+		ReferalStoreButton button = go.AddComponent<ReferalStoreButton>();
+		button.ShowreferalStore();
+		button.ShowreferalStore();
+		Assert.Single(Debug.Lines, l => l.StartsWith("[Android] startActivity com.mobilenetwork.referralstore.DMNReferralStoreActivity"));
+		Assert.True(AdsPolicy.coverUserInteraction);
+		Assert.True(button.disabled);
+
+		Runner.Pause(true);
+		Runner.Pause(false);
+		Assert.False(button.disabled);
+	}
 }
