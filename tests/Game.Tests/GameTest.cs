@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
 		Runner.Reset();
 		Messenger.Cleanup();
+		// As the start does: the code's own CDN setting points at this machine, so no request leaves it.
+		PlayerPrefs.SetString("S3_PREFIX", "http://127.0.0.1:9/");
 	}
 
 	public virtual void Dispose()
