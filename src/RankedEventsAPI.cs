@@ -13,14 +13,6 @@ public class RankedEventsAPI : Singleton<RankedEventsAPI>
 	public static string URL_FILES_RE = "http://127.0.0.1:8089/re/files/";
 
 	/// <summary>
-	/// A ranking read less than this many seconds ago is answered again without a reload.
-	/// </summary>
-	const float RELOAD_SECONDS = 60f;
-
-	Dictionary<string, string[]> rankings = new Dictionary<string, string[]>();
-	Dictionary<string, float> loadTimes = new Dictionary<string, float>();
-
-	/// <summary>
 	/// Puts the user with their first points into a group of the event's league that has fewer than
 	/// maxGroupItems members (a new one when all are full) and answers the group, -1 on error.
 	/// </summary>
@@ -44,17 +36,11 @@ public class RankedEventsAPI : Singleton<RankedEventsAPI>
 	}
 
 	/// <summary>
-	/// Answers the group's "userId:points" rows and whether they were read now (true) or are the
-	/// ones read less than RELOAD_SECONDS ago (false, unless forceReload).
+	/// Answers the group's "userId:points" rows. The score file is read anew on every call, so the
+	/// rows are always reloaded (true), whether or not the caller forces a reload.
 	/// </summary>
 	public void GetScores(string eventId, int league, int group, int groupsPerFile, Action<BackendResponse.BackendErrorResponse, string[], bool> callback, bool forceReload = false)
 	{
-		string key = eventId + "/" + league + "/" + group;
-		if (!forceReload && rankings.ContainsKey(key) && Time.realtimeSinceStartup - loadTimes[key] < RELOAD_SECONDS)
-		{
-			callback(null, (string[])rankings[key].Clone(), false);
-			return;
-		}
 		string url = URL_FILES_RE + eventId + "/" + league + "/" + group / Mathf.Max(1, groupsPerFile) + ".json?groups=" + Mathf.Max(1, groupsPerFile);
 		Singleton<BackendManager>.Instance.Send(url, null, response =>
 		{
@@ -70,8 +56,6 @@ public class RankedEventsAPI : Singleton<RankedEventsAPI>
 				foreach (object row in (List<object>)rows)
 					ranking.Add(row.ToString());
 			}
-			rankings[key] = ranking.ToArray();
-			loadTimes[key] = Time.realtimeSinceStartup;
 			callback(null, ranking.ToArray(), true);
 		});
 	}
