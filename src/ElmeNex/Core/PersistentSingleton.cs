@@ -3,28 +3,11 @@ using UnityEngine;
 namespace ElmeNex.Core
 {
 	/// <summary>
-	/// Scene object kept across scene loads. The first instance stays; a later copy destroys
-	/// itself in Awake. Instance finds the existing object of type T, else creates one.
+	/// Scene object kept across scene loads, reached through Singleton's Instance. The first
+	/// instance stays; a later copy destroys itself in Awake.
 	/// </summary>
-	public abstract class PersistentSingleton<T> : MonoBehaviour where T : MonoBehaviour
+	public abstract class PersistentSingleton<T> : Singleton<T> where T : MonoBehaviour
 	{
-		protected static T _instance;
-
-		public static T Instance
-		{
-			get
-			{
-				if (_instance == null)
-				{
-					_instance = FindObjectOfType<T>();
-					if (_instance == null)
-						_instance = new GameObject(typeof(T).Name).AddComponent<T>();
-					DontDestroyOnLoad(_instance.gameObject);
-				}
-				return _instance;
-			}
-		}
-
 		protected virtual void Awake()
 		{
 			if (_instance == null || _instance == this)
@@ -36,12 +19,6 @@ namespace ElmeNex.Core
 			{
 				Destroy(gameObject);
 			}
-		}
-
-		public virtual void OnDestroy()
-		{
-			if (_instance == this)
-				_instance = null;
 		}
 	}
 }
