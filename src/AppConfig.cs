@@ -559,10 +559,12 @@ public class AppConfig:Singleton<AppConfig> {
             PlayerPrefs.SetInt("unbiasedOffset", (int)serverDate.Subtract(UnbiasedTime.Instance.SimpleNow()).TotalSeconds);
         }
 
-        // The text is saved before parsing. SaveConfig writes nothing when the text is not a JSON
-        // object, but ParseConfig still runs on it.
-        SaveConfig(sender.Response.text);
-        ParseConfig(sender.Response.text);
+        // The text is saved before parsing. A text that is not a JSON object is not saved and takes
+        // the path of a failed request, to the cache or the bundled config.
+        if (SaveConfig(sender.Response.text))
+            ParseConfig(sender.Response.text);
+        else
+            OnErrorConfig(sender);
     }
 
     /// <summary>

@@ -58,6 +58,9 @@ public class PedestalsManager : MonoBehaviour
 		{
 			levelButton.number = node.number;
 			levelButton.branch = node.branch;
+			// A map loaded after the start finds the user loaded: no "UserInfoLoaded" comes to set it up.
+			if (Singleton<SaveManager>.Instance.UserInfoLoaded)
+				levelButton.Init();
 		}
 		node.instantiatedButton = pedestal.transform;
 

@@ -9,8 +9,12 @@
 //   POST /re/register   {user, event, league, points, maxGroupItems}     -> {group}: the user's group in that league, else the first with room, else a new one
 //   POST /re/score      {user, event, league, group, score}              -> {points}: the user's new total in the group
 //   GET  /re/files/<event>/<league>/<file>.json?groups=<groupsPerFile>   -> {"<group>": ["userId:points", ...]} for the groups file*groupsPerFile .. +groupsPerFile-1, best first
+// It also stands in for the config and bundle server (the game's S3_PREFIX): GET /s3/<path> answers the file <path> of its folder
+// (by default s3/ beside this assembly: <environment>/Config/<version>/<platform>/..., <environment>/Events/<version>/Events.json,
+// <environment>/AssetBundle/<version>/...), else 404.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -23,10 +27,12 @@ public sealed class GameServer : IDisposable
 	readonly Dictionary<string, JsonObject> users = new Dictionary<string, JsonObject>();
 	readonly Dictionary<string, List<Dictionary<string, long>>> leagues = new Dictionary<string, List<Dictionary<string, long>>>();
 	readonly object gate = new object();
+	readonly string folder;
 
-	public GameServer(int port = 8089)
+	public GameServer(int port = 8089, string folder = null)
 	{
 		Port = port;
+		this.folder = folder ?? Path.Combine(AppContext.BaseDirectory, "s3");
 		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 	}
 
@@ -74,10 +80,16 @@ public sealed class GameServer : IDisposable
 	{
 		JsonNode reply;
 		int status = 200;
+		string path = context.Request.Url.AbsolutePath;
+		string file = path.StartsWith("/s3/") ? Path.Combine(folder, Uri.UnescapeDataString(path.Substring(4))) : null;
+		if (file != null && File.Exists(file))
+		{
+			Write(context, 200, "application/octet-stream", File.ReadAllBytes(file));
+			return;
+		}
 		try
 		{
 			JsonObject body = context.Request.HasEntityBody ? JsonNode.Parse(context.Request.InputStream).AsObject() : new JsonObject();
-			string path = context.Request.Url.AbsolutePath;
 			lock (gate)
 				reply = path.StartsWith("/re/files/") ? ScoresFile(path.Substring(10), int.Parse(context.Request.QueryString["groups"] ?? "1")) : path switch
 				{
@@ -101,9 +113,13 @@ public sealed class GameServer : IDisposable
 			status = 400;
 			reply = Error(400, "bad_request", e.Message);
 		}
-		byte[] bytes = Encoding.UTF8.GetBytes(reply.ToJsonString());
+		Write(context, status, "application/json", Encoding.UTF8.GetBytes(reply.ToJsonString()));
+	}
+
+	static void Write(HttpListenerContext context, int status, string type, byte[] bytes)
+	{
 		context.Response.StatusCode = status;
-		context.Response.ContentType = "application/json";
+		context.Response.ContentType = type;
 		context.Response.ContentLength64 = bytes.Length;
 		context.Response.OutputStream.Write(bytes);
 		context.Response.Close();

@@ -427,6 +427,23 @@ public class GameplayTests : GameTest
 		Assert.Equal(index, PlayerPrefs.GetInt("LastLevelWon"));
 	}
 
+	[Fact]
+	public void AtAWinTheGoalReminderTellsTheGoalReached()
+	{
+		Play(l => Peg(l, 0f, 0f).category = "goal");
+		AppConfig.Instance.goalReminderConfig.showAtEnd = true;
+		GameObject go = new GameObject("GoalReminder", typeof(RectTransform), typeof(Animator));
+		go.SetActive(false);
+		go.transform.SetParent(gc.uIController.transform, false);
+		GoalReminderPopover reminder = go.AddComponent<GoalReminderPopover>();
+		reminder.goalImage = new GameObject("Goal", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+		reminder.goalSprites = reminder.summerGoalSprites = new string[10];
+		gc.uIController.goalReminderPopover = Fill(reminder);
+		Shot();
+		Assert.True(Runner.RunUntil(() => go.activeSelf, 300));
+		Assert.Equal("You broke all the pink pegs!", reminder.goalMessage.text);
+	}
+
 	[Theory]
 	[InlineData(typeof(BallDoublerObject))]
 	[InlineData(typeof(ScoreMultiplierObject))]

@@ -21,10 +21,16 @@ public class MapTests : GameTest
 	}
 
 	[Fact]
-	public void DraggingTheMapMovesTheCameraAndATapOnAStillMapSelectsTheLevelButton()
+	public void DraggingTheMapMovesTheCameraAndATapOnAStillMapSelectsAWonLevelButNotALockedOne()
 	{
-		CoreTests.LoadConfig();
-		EventTests.MakeOverlay();
+		// A player who won 6 levels starts the game; the map loads after the start scene.
+		SaveManager.Instance.Init();
+		for (int n = 1; n <= 6; n++)
+			SaveManager.Instance.User.SetScore(Level.Instance.GetLevel(n).codifiedIndex, 10000);
+		SaveManager.Instance.SaveUser();
+		Runner.Reset();
+		Messenger.Cleanup();
+		StartTests.Boot(dataPath);
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 		GameObject menu = new GameObject("Menu");
 		menu.SetActive(false);
@@ -43,9 +49,11 @@ public class MapTests : GameTest
 		controller.mapCamera.tag = "MainCamera";
 		controller.mapCamera.gameObject.AddComponent<TapRecognizer>();
 		controller.mapCamera.gameObject.AddComponent<MapGesturesHandler>();
-		LevelNode node = Make<LevelNode>("Node", map.transform);
-		node.number = 1;
-		node.buttonPrefab = EventTests.Prefab<LevelButton>("Button", (b, t) =>
+		LevelNode node = Make<LevelNode>("Node", map.transform), locked = Make<LevelNode>("Locked", map.transform);
+		node.number = 6;
+		locked.number = 8;
+		locked.transform.localPosition = new Vector3(3f, 0f, 0f);
+		node.buttonPrefab = locked.buttonPrefab = EventTests.Prefab<LevelButton>("Button", (b, t) =>
 		{
 			b.gameObject.AddComponent<BoxCollider2D>();
 			b.pivot = new GameObject("Pivot").transform;
@@ -89,10 +97,18 @@ public class MapTests : GameTest
 		Runner.Frames(30);
 		Assert.Null(selected);
 
-		// Still again: a tap on the button selects its level and reports the tap's world point.
+		// Still again: a tap on the won level's button selects it and reports the tap's world point; a tap on the
+		// locked one selects nothing.
 		Tap(button);
 		Runner.Frames(30);
-		Assert.Equal(new Level.LevelIndex(1, 0), selected);
+		Assert.Equal(new Level.LevelIndex(6, 0), selected);
 		Assert.Equal(controller.mapCamera.ScreenToWorldPoint(button), tapped);
+		selected = null;
+		button = controller.mapCamera.WorldToScreenPoint(locked.instantiatedButton.position);
+		button.z = 0;
+		Tap(button);
+		Runner.Frames(30);
+		Assert.Equal(controller.mapCamera.ScreenToWorldPoint(button), tapped);
+		Assert.Null(selected);
 	}
 }

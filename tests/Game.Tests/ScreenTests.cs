@@ -406,7 +406,7 @@ public class ScreenTests : GameTest
 	}
 
 	[Fact]
-	public void WheelSpinsBuysASpinAndOpensAChestWithKeys()
+	public void TheWheelsFirstVisitSpinsOpensTheSilverChestAndLetsThePlayerBuyASpinAndLeave()
 	{
 		MapUIController map = Map();
 		Prefab<OakenPopover>(o =>
@@ -438,28 +438,38 @@ public class ScreenTests : GameTest
 			o.Elements = Node(o.transform, typeof(Image));
 			o.ElementImage = Node(o.transform, typeof(Image), typeof(Animator)).GetComponent<Image>();
 			o.TimerText = Child<Text>(Node(o.transform).transform);
+			o.oakenTutorial = Node(o.transform, typeof(Animator));
+			o.oakenTutoAutoPos = Child<OakenTutoAutoPos>(o.transform);
 		});
-		User.SetIntProgressPref("WheelSpinTutorial", 1);
-		User.SetIntProgressPref("WheelChestTutorial", 1);
-		User.Keys = 49;
-		User.Coins = 20;
+		// The first visit is the tutorial: the wheel can't be left until its spin has paid the silver chest, the only
+		// one it opens, and the prize is collected.
 		map.ShowOakenPopover();
-		Runner.Frames(5);
+		Runner.Frames(60);
 		OakenPopover wheel = map.oakenPopover;
+		wheel.HidePopover();
 		Assert.True(WheelManager.Instance.SpinAvailable);
 		wheel.Spin();
-		Assert.Contains(User.Keys - 49, WheelManager.Instance.KeysDistribution);
+		Assert.Equal(25, User.Keys);
 		Assert.False(WheelManager.Instance.SpinAvailable);
 		Runner.Frames(600);
-		wheel.BuySpin();
-		Assert.Equal(0, User.Coins);
-		Assert.True(WheelManager.Instance.SpinAvailable);
-		int keys = User.Keys;
-		wheel.OpenChest("gold");
-		Assert.Equal(keys - 50, User.Keys);
+		wheel.OpenChest("wood");
+		wheel.OpenChest("silver");
+		Assert.Equal(0, User.Keys);
 		Runner.Frames(300);
 		Assert.True(wheel.CollectButton.activeSelf);
 		Assert.NotEqual(string.Empty, wheel.WinText.text);
+		wheel.Collect();
+		Runner.Frames(60);
+		Assert.True(Shown(wheel));
+
+		// After it a spin can be bought, and the wheel closes.
+		User.Coins = 20;
+		wheel.BuySpin();
+		Assert.Equal(0, User.Coins);
+		Assert.True(WheelManager.Instance.SpinAvailable);
+		wheel.HidePopover();
+		Runner.Frames(60);
+		Assert.False(Shown(wheel));
 	}
 
 	static GameObject Chest(Component parent)

@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
-using ElmeNex.App.Utils;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -45,44 +44,44 @@ public class StartTests : GameTest
 		SaveManager.Instance.Init();
 	}
 
-	[Fact]
-	public void BootLoadsConfigUserAndEventsAndAsksForTheNextScene()
+	// The start as host/Program.cs runs it, with the server stand-in serving its shipped folder plus the config of the
+	// player's segment.
+	internal static void Boot(string dataPath, string segmentConfig = null)
 	{
-		PlayerPrefs.SetString("S3_PREFIX", "http://127.0.0.1:9/");
-		// The start scene as host/Program.cs builds it, plus the persistent overlay the scene holds.
-		Overlay overlay = Add<Overlay>("Overlay", null);
-		Add<Image>("Fade", overlay.transform);
-		TransitionTooltip tooltip = Add<TransitionTooltip>("TooltipPanel", null);
-		tooltip.gameObject.AddComponent<CanvasGroup>();
-		tooltip.tooltip = Add<Image>("Tooltip", tooltip.transform).gameObject;
-		tooltip.assetBundleSlider = Add<Slider>("Slider", tooltip.transform);
-		tooltip.backButton = Add<Button>("Back", tooltip.transform);
-		tooltip.acceptButton = Add<Button>("Accept", tooltip.transform);
-		tooltip.connectionErrorText = Add<Text>("Error", tooltip.transform);
-		Resources.Register("UI/TooltipPanel", tooltip.gameObject);
-		overlay.tooltipPanelPrefabPath = "UI/TooltipPanel";
-		overlay.gameObject.SetActive(true);
+		string folder = Path.Combine(dataPath, "s3");
+		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "s3"), "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(folder, Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, "s3"), file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+		if (segmentConfig != null)
+		{
+			Directory.CreateDirectory(Path.Combine(folder, "Development", "Config", "1.0.0", "Android"));
+			File.WriteAllText(Path.Combine(folder, "Development", "Config", "1.0.0", "Android", "Config_" + (Segment)5 + ".json"), segmentConfig);
+		}
+		PlayerPrefs.SetInt("ActualSegment", 5);
+		using (GameServer server = new GameServer(8089, folder))
+		{
+			server.Start();
+			Assert.True(Program.Boot(server, 3000));
+		}
+	}
 
-		LoadingInitial loading = Add<LoadingInitial>("LoadingInitial", null);
-		loading.userId = Add<Text>("UserId", loading.transform);
-		loading.downloadingText = Add<Text>("DownloadingText", loading.transform);
-		loading.loadingSlider = Add<Slider>("LoadingSlider", loading.transform);
-		FacebookInitializer initializer = Add<FacebookInitializer>("FacebookInitializer", null);
-		initializer.loadingInitial = loading;
-		WaitForNextLevelIdx wait = Add<WaitForNextLevelIdx>("WaitForNextLevel", initializer.transform);
-		wait.WaitForLevelIdx = FacebookInitializer.MAP_SCENE_LOAD_ORDER;
-		wait.LoadLevelOnFinish = false;
-		wait.LoadLevelAsync = true;
-		initializer.FacebookDataLoadedEvent.AddListener(() => wait.LoadNextLevelDelayed());
-		loading.gameObject.SetActive(true);
-		initializer.gameObject.SetActive(true);
+	[Theory]
+	[InlineData("\"rateCoinsReward\": 77", 77)]
+	[InlineData("<html>", 20)]
+	public void BootLoadsTheServedConfigAndEventsAndAsksForTheNextSceneAndANonJsonConfigFallsBack(string served, int rateReward)
+	{
+		string config = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Config.json"));
+		Boot(dataPath, served.StartsWith("<") ? served : config.Replace("\"rateCoinsReward\": 20", served));
 
-		Assert.True(Runner.RunUntil(() => SceneManager.GetActiveScene().buildIndex != 0, 3000));
 		// A first run goes straight to the game scene.
 		Assert.Equal(AppConfig.GAME_SCENE, SceneManager.GetActiveScene().name);
-		Assert.True(AppConfig.Instance.ConfigLoaded);
+		Assert.Equal(rateReward, AppConfig.Instance.RateCoinsReward);
 		Assert.True(SaveManager.Instance.UserInfoLoaded);
-		Assert.True(EventsManager.Instance.EventsLoaded);
+		EventsManager events = EventsManager.Instance;
+		Assert.Equal(new[] { "weekend", "progress", "ranked" }, new[] { events.WeekendEvent.id, events.ProgressEvent.id, events.RankedEvent.id });
 		Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Exception"));
 	}
 

@@ -273,22 +273,23 @@ public class StoreTests : GameTest
 		Boot();
 		WheelManager wheel = WheelManager.Instance;
 		Assert.True(wheel.SpinAvailable);
-		// The first spin (tutorial) gives the most keys it can towards the silver chest.
-		Assert.Equal(10, wheel.Spin());
+		// The first spin (tutorial) gives the fewest keys that open the silver chest.
+		Assert.Equal(25, wheel.Spin());
 		Assert.False(wheel.SpinAvailable);
 		Assert.Contains(wheel.SecondsForNextSpinFormatted(), new[] { "24:00:00", "23:59:59" });
-		Assert.Null(wheel.OpenChest("silver"));
+		Assert.Null(wheel.OpenChest("gold"));
 		bool refreshed = false;
 		Messenger.AddListener("RefreshKeys", () => refreshed = true);
-		WheelChestElem prize = wheel.OpenChest("wood");
+		WheelChestElem prize = wheel.OpenChest("silver");
 		Assert.True(refreshed);
 		Assert.Equal(0, User.Keys);
-		Assert.Equal(prize.Elem == FrozenUserProperty.Coins ? 120 : 100, User.Coins);
+		// 60 coins, or 3 lives past the maximum, worth as much.
+		Assert.Equal(prize.Elem == FrozenUserProperty.FireballPowerUps ? 100 : 160, User.Coins);
 		bool bought = false;
 		wheel.BuySpin(() => bought = true);
 		Assert.True(bought && wheel.SpinAvailable);
 		Assert.Contains(wheel.Spin(), wheel.KeysDistribution);
-		Assert.Equal(prize.Elem == FrozenUserProperty.Coins ? 100 : 80, User.Coins);
+		Assert.Equal(prize.Elem == FrozenUserProperty.FireballPowerUps ? 80 : 140, User.Coins);
 		Assert.False(wheel.SpinAvailable);
 		PlayerPrefs.SetInt("unbiasedOffset", 86400);
 		Assert.True(wheel.SpinAvailable);
