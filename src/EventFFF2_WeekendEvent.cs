@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using AssetBundles;
 using MiniJSON;
 
 /// <summary>

@@ -9,8 +9,11 @@
  */
 using System;
 using System.Collections.Generic;
+using LitJson;
 using ElmeNex;
 using ElmeNex.Core;
+using Soomla;
+using Soomla.Store;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -128,7 +128,7 @@ public class FinalParty : MonoBehaviour
 		accum = 0f;
 
 		// Light quality uses the cheaper explosion system.
-		if (Singleton<AppConfig>.Instance.Quality != QualityLevel.LOW)
+		if (Singleton<AppConfig>.Instance.Quality != VectorArtQuality.LIGHT)
 		{
 			explosion.Play();
 		}

@@ -296,7 +296,7 @@ public static class FrozenPeggleFacebookManager
 	{
 		// Clearing AutoLogin stops the next launch from logging in automatically. Resetting
 		// FriendsCalled and friendsIds makes the next login request friends and profile data
-		// again.
+		// again. Clearing friendsScores drops the friends' scores of the account that left.
 		PlayerPrefs.SetInt("AutoLogin", 0);
 		PlayerPrefs.SetInt("Logout", 1);
 

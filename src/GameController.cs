@@ -922,7 +922,7 @@ public class GameController : Originator, ITargetFrameRateDefiner
 					goalGlows [i].StartGlow ();
 			}
 	
-			// Pins start glowing one after another, 0.1 s apart, after a delay of NUM_BALLS_MAX *
+			// Pins start glowing one after another, 0.1 s apart, after a delay of MAX_BALLS_IN_SCENE *
 			// 2. The third pin starts 0.2 s after the first.
 			StartPinPivotGlowIncremental (0.1f, MAX_BALLS_IN_SCENE * 2);
 		}
