@@ -19,7 +19,6 @@ public class BackendManager : Singleton<BackendManager>
 
 	public class PaymentInfo
 	{
-		public string Id { get; set; }
 		public string Status { get; set; }
 	}
 
@@ -93,7 +92,7 @@ public class BackendManager : Singleton<BackendManager>
 				foreach (object payment in response.Success.List)
 				{
 					Dictionary<string, object> dict = payment as Dictionary<string, object>;
-					payments.Add(new PaymentInfo { Id = dict["id"].ToString(), Status = dict["status"].ToString() });
+					payments.Add(new PaymentInfo { Status = dict["status"].ToString() });
 				}
 			}
 			callback(response.Error, payments);
