@@ -90,16 +90,6 @@ namespace UnityEngine
 			return Wrap<T>(Member(methodName, Instance | BindingFlags.InvokeMethod, args));
 		}
 
-		public T Get<T>(string fieldName)
-		{
-			return Wrap<T>(Member(fieldName, Instance | BindingFlags.GetField | BindingFlags.GetProperty, new object[0]));
-		}
-
-		public void CallStatic(string methodName, params object[] args)
-		{
-			Member(methodName, Static | BindingFlags.InvokeMethod, args);
-		}
-
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
 			return Wrap<T>(Member(methodName, Static | BindingFlags.InvokeMethod, args));

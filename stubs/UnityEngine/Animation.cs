@@ -17,15 +17,6 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public bool GetBool(string name) { return Get<bool>(name); }
-		public float GetFloat(string name) { return Get<float>(name); }
-		public int GetInteger(string name) { return Get<int>(name); }
-
-		T Get<T>(string name)
-		{
-			object o;
-			return parameters.TryGetValue(name, out o) && o is T ? (T)o : default(T);
-		}
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { states[Mathf.Max(layer, 0)] = stateName; }
 		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f) { Play(stateName, layer); }

@@ -6,12 +6,9 @@ namespace UnityEngine
 {
 	public enum WrapMode
 	{
-		Once = 1,
 		Loop = 2,
 		PingPong = 4,
-		Default = 0,
-		ClampForever = 8,
-		Clamp = 1
+		ClampForever = 8
 	}
 
 	[Serializable]
@@ -51,7 +48,6 @@ namespace UnityEngine
 		public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
 		public Keyframe[] keys { get { return (Keyframe[])m_Keys.Clone(); } set { m_Keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); } }
 		public int length { get { return m_Keys.Length; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
 
 		public float Evaluate(float time)
 		{
@@ -114,20 +110,6 @@ namespace UnityEngine
 			}
 			return i;
 		}
-
-		public int MoveKey(int index, Keyframe key)
-		{
-			RemoveKey(index);
-			keys = m_Keys.Append(key).ToArray();
-			return Array.FindIndex(m_Keys, k => k.time == key.time);
-		}
-
-		public void RemoveKey(int index)
-		{
-			m_Keys = m_Keys.Where((k, i) => i != index).ToArray();
-		}
-
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) { return Linear(timeStart, value, timeEnd, value); }
 
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Application (paths, platform, language, log event) and its enums.
 using System;
-using System.Globalization;
 using System.IO;
 using UnityEngine.SceneManagement;
 
@@ -8,13 +7,12 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17
+		IPhonePlayer = 8, Android = 11
 	}
 
 	public enum NetworkReachability
 	{
 		NotReachable = 0,
-		ReachableViaCarrierDataNetwork = 1,
 		ReachableViaLocalAreaNetwork = 2
 	}
 
@@ -29,7 +27,6 @@ namespace UnityEngine
 	public enum LogType
 	{
 		Error = 0,
-		Assert = 1,
 		Warning = 2,
 		Log = 3,
 		Exception = 4
@@ -66,21 +63,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static string temporaryCachePath
-		{
-			get { return Dir(Path.Combine(Path.GetTempPath(), "GameCache")); }
-		}
-
-		public static string dataPath
-		{
-			get { return AppContext.BaseDirectory; }
-		}
-
-		public static string streamingAssetsPath
-		{
-			get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
-		}
-
 		public static bool isPlaying
 		{
 			get { return true; }
@@ -89,11 +71,6 @@ namespace UnityEngine
 		public static bool isEditor
 		{
 			get { return false; }
-		}
-
-		public static bool isMobilePlatform
-		{
-			get { return true; }
 		}
 
 		public static bool isWebPlayer
@@ -106,46 +83,16 @@ namespace UnityEngine
 			get { return RuntimePlatform.Android; }
 		}
 
-		public static string version
-		{
-			get { return "1.0"; }
-		}
-
 		public static string identifier
 		{
 			get { return "com.game.app"; }
 		}
 
-		public static string bundleIdentifier
-		{
-			get { return identifier; }
-		}
-
-		public static string unityVersion
-		{
-			get { return "5.6.0f3"; }
-		}
-
 		public static int targetFrameRate { get; set; } = -1;
-
-		public static bool runInBackground { get; set; }
 
 		public static NetworkReachability internetReachability
 		{
 			get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
-		}
-
-		public static SystemLanguage systemLanguage
-		{
-			get
-			{
-				CultureInfo c = CultureInfo.CurrentUICulture;
-				if (c.TwoLetterISOLanguageName == "zh")
-					return c.Name.Contains("Hant") || c.Name.EndsWith("TW") || c.Name.EndsWith("HK") || c.Name.EndsWith("MO") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
-				while (!c.IsNeutralCulture && !c.Equals(CultureInfo.InvariantCulture))
-					c = c.Parent;
-				return Enum.TryParse(c.EnglishName, out SystemLanguage l) ? l : SystemLanguage.Unknown;
-			}
 		}
 
 		public static bool CanStreamedLevelBeLoaded(int levelIndex)
@@ -180,10 +127,6 @@ namespace UnityEngine
 		}
 
 		public static void ExternalEval(string script)
-		{
-		}
-
-		public static void ExternalCall(string functionName, params object[] args)
 		{
 		}
 	}

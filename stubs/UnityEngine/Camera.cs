@@ -24,7 +24,6 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture { get; set; }
 
@@ -37,8 +36,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 		public float aspect { get { return aspectSet ?? pixelRect.width / pixelRect.height; } set { aspectSet = value; } }
 		public Matrix4x4 worldToCameraMatrix { get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; } }
 		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }

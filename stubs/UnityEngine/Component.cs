@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Component and Behaviour (enabled with OnEnable/OnDisable).
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -29,29 +27,9 @@ namespace UnityEngine
 			return go.tag == tag;
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return go.GetComponent(type);
-		}
-
 		public T GetComponent<T>()
 		{
 			return go.GetComponent<T>();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return go.GetComponents(type);
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return go.GetComponents<T>();
-		}
-
-		public Component GetComponentInChildren(Type type, bool includeInactive = false)
-		{
-			return go.GetComponentInChildren(type, includeInactive);
 		}
 
 		public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -59,29 +37,14 @@ namespace UnityEngine
 			return go.GetComponentInChildren<T>(includeInactive);
 		}
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return go.GetComponentsInChildren(type, includeInactive);
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			return go.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public Component GetComponentInParent(Type type)
-		{
-			return go.GetComponentInParent(type);
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return go.GetComponentInParent<T>();
-		}
-
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-		{
-			return go.GetComponentsInParent(type, includeInactive);
 		}
 
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)
@@ -92,26 +55,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			go.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			go.SendMessage(methodName, null, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			go.SendMessageUpwards(methodName, value, options);
-		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			go.BroadcastMessage(methodName, value, options);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			go.BroadcastMessage(methodName, null, options);
 		}
 	}
 

@@ -58,43 +58,10 @@ namespace UnityEngine
 			Write(LogType.Error, Text(message), "");
 		}
 
-		public static void LogFormat(string format, params object[] args)
-		{
-			Write(LogType.Log, string.Format(format, args), "");
-		}
-
-		public static void LogWarningFormat(string format, params object[] args)
-		{
-			Write(LogType.Warning, string.Format(format, args), "");
-		}
-
-		public static void LogErrorFormat(string format, params object[] args)
-		{
-			Write(LogType.Error, string.Format(format, args), "");
-		}
-
 		public static void LogException(Exception exception, Object context = null)
 		{
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
 			Console.Out.WriteLine(exception.StackTrace);
-		}
-
-		public static void Assert(bool condition, object message = null)
-		{
-			if (!condition)
-				Write(LogType.Assert, message == null ? "Assertion failed" : Text(message), "");
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true)
-		{
-		}
-
-		public static void Break()
-		{
 		}
 	}
 }

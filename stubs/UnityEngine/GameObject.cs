@@ -68,11 +68,6 @@ namespace UnityEngine
 			get { return active && !destroyed && (_transform.parent_ is null ? !asset : _transform.parent_.go.activeInHierarchy); }
 		}
 
-		public Scene scene
-		{
-			get { return new Scene(_transform.root.go.sceneHandle); }
-		}
-
 		public bool CompareTag(string tag)
 		{
 			return this.tag == tag;
@@ -318,11 +313,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			return Search(type, 0, true, false).ToArray();
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return Arr<T>(Search(typeof(T), 0, true, false));
@@ -338,11 +328,6 @@ namespace UnityEngine
 			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 		}
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return Search(type, 1, includeInactive, false).ToArray();
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			return Arr<T>(Search(typeof(T), 1, includeInactive, false));
@@ -356,11 +341,6 @@ namespace UnityEngine
 		public T GetComponentInParent<T>()
 		{
 			return (T)(object)GetComponentInParent(typeof(T));
-		}
-
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-		{
-			return Search(type, 2, includeInactive, false).ToArray();
 		}
 
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)
@@ -401,34 +381,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
 			SendMessage(methodName, null, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (Transform t = _transform; t is not null; t = t.parent_)
-				any |= Deliver(t.go, methodName, value);
-			NoReceiver(any, methodName, options);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			SendMessageUpwards(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			var nodes = new List<GameObject>();
-			Nodes(this, nodes);
-			bool any = false;
-			foreach (GameObject g in nodes)
-				any |= Deliver(g, methodName, value);
-			NoReceiver(any, methodName, options);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
 		}
 
 		public static GameObject Find(string name)

@@ -53,22 +53,6 @@ namespace UnityEngine
 
 		public static string ToJson(object obj) { return ToJson(obj, false); }
 		public static string ToJson(object obj, bool prettyPrint) { return obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : plain); }
-		public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-		public static object FromJson(string json, Type type) { return string.IsNullOrEmpty(json) ? null : JsonSerializer.Deserialize(json, type, plain); }
-
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			using (JsonDocument d = JsonDocument.Parse(json))
-			{
-				foreach (FieldInfo f in Fields(objectToOverwrite.GetType()))
-				{
-					if (d.RootElement.TryGetProperty(f.Name, out JsonElement e))
-					{
-						f.SetValue(objectToOverwrite, e.Deserialize(f.FieldType, plain));
-					}
-				}
-			}
-		}
 
 		class StringConverter : JsonConverter<string>
 		{

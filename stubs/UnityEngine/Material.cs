@@ -19,16 +19,10 @@ namespace UnityEngine
 			return d.TryGetValue(name, out o) && o is T ? (T)o : default(T);
 		}
 
-		public bool isEmpty { get { return values.Count == 0; } }
 		public void Clear() { values.Clear(); }
 		public void SetFloat(string name, float value) { values[name] = value; }
 		public void SetColor(string name, Color value) { values[name] = value; }
-		public void SetVector(string name, Vector4 value) { values[name] = value; }
 		public void SetTexture(string name, Texture value) { values[name] = value; }
-		public float GetFloat(string name) { return Get<float>(values, name); }
-		public Color GetColor(string name) { return Get<Color>(values, name); }
-		public Vector4 GetVector(string name) { return Get<Vector4>(values, name); }
-		public Texture GetTexture(string name) { return Get<Texture>(values, name); }
 	}
 
 	public class Material : Object
@@ -67,7 +61,6 @@ namespace UnityEngine
 
 		public bool HasProperty(string name) { return values.ContainsKey(name); }
 		public void SetFloat(string name, float value) { Values[name] = value; }
-		public void SetInt(string name, int value) { Values[name] = (float)value; }
 		public void SetColor(string name, Color value) { Values[name] = value; }
 		public void SetVector(string name, Vector4 value) { Values[name] = value; }
 		public void SetTexture(string name, Texture value) { Values[name] = value; }

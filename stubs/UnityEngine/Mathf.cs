@@ -7,62 +7,19 @@ namespace UnityEngine
 	{
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI * 2f / 360f;
 		public const float Rad2Deg = 1f / Deg2Rad;
 		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Acos(float f) { return (float)Math.Acos(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
-
-		public static float Min(params float[] values)
-		{
-			float m = values.Length > 0 ? values[0] : 0f;
-			foreach (float v in values)
-			{
-				m = v < m ? v : m;
-			}
-			return m;
-		}
-
-		public static int Min(params int[] values)
-		{
-			int m = values.Length > 0 ? values[0] : 0;
-			foreach (int v in values)
-			{
-				m = v < m ? v : m;
-			}
-			return m;
-		}
-
-		public static float Max(params float[] values)
-		{
-			float m = values.Length > 0 ? values[0] : 0f;
-			foreach (float v in values)
-			{
-				m = v > m ? v : m;
-			}
-			return m;
-		}
-
-		public static int Max(params int[] values)
-		{
-			int m = values.Length > 0 ? values[0] : 0;
-			foreach (int v in values)
-			{
-				m = v > m ? v : m;
-			}
-			return m;
-		}
 
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
@@ -95,9 +52,6 @@ namespace UnityEngine
 			return to * t + from * (1f - t);
 		}
 
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) { return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime); }
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) { return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime); }
-
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
 		{
 			smoothTime = Math.Max(0.0001f, smoothTime);
@@ -116,7 +70,6 @@ namespace UnityEngine
 		}
 
 		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime) { return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime); }
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) { return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime); }
 
 		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
 		{

@@ -11,14 +11,6 @@ namespace UnityEngine
 	{
 		public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
 
-		public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-		{
-			m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-			m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-			m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-			m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-		}
-
 		public float this[int row, int column]
 		{
 			get { return this[row + column * 4]; }
@@ -33,38 +25,6 @@ namespace UnityEngine
 
 		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; } }
-
-		public Vector4 GetColumn(int index) { return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]); }
-		public Vector4 GetRow(int index) { return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]); }
-
-		public void SetColumn(int index, Vector4 column)
-		{
-			for (int i = 0; i < 4; i++)
-			{
-				this[i, index] = column[i];
-			}
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			for (int i = 0; i < 4; i++)
-			{
-				this[index, i] = row[i];
-			}
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 m = new Matrix4x4();
-				for (int i = 0; i < 16; i++)
-				{
-					m[i / 4, i % 4] = this[i % 4, i / 4];
-				}
-				return m;
-			}
-		}
 
 		public Matrix4x4 inverse
 		{
@@ -135,13 +95,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public static Matrix4x4 Translate(Vector3 vector)
-		{
-			Matrix4x4 m = identity;
-			m.m03 = vector.x; m.m13 = vector.y; m.m23 = vector.z;
-			return m;
-		}
-
 		public static Matrix4x4 Scale(Vector3 vector)
 		{
 			Matrix4x4 m = identity;
@@ -160,12 +113,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			float w = 1f / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
-			return MultiplyPoint3x4(p) * w;
-		}
-
 		public Vector3 MultiplyPoint3x4(Vector3 p) { return MultiplyVector(p) + new Vector3(m03, m13, m23); }
 		public Vector3 MultiplyVector(Vector3 v) { return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z); }
 
@@ -180,11 +127,6 @@ namespace UnityEngine
 				}
 			}
 			return m;
-		}
-
-		public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-		{
-			return new Vector4(Vector4.Dot(m.GetRow(0), v), Vector4.Dot(m.GetRow(1), v), Vector4.Dot(m.GetRow(2), v), Vector4.Dot(m.GetRow(3), v));
 		}
 	}
 }

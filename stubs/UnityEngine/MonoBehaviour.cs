@@ -23,11 +23,6 @@ namespace UnityEngine
 			return Runner.StartRoutine(this, e, methodName);
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Runner.StopRoutines(this, c => c.root == routine);
-		}
-
 		public void StopCoroutine(Coroutine routine)
 		{
 			Runner.StopRoutines(this, c => c == routine);
@@ -61,21 +56,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName)
 		{
 			Runner.CancelInvokes(this, methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return Runner.invokes.Exists(i => !i.dead && i.owner == this);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Runner.invokes.Exists(i => !i.dead && i.owner == this && i.name == methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 }

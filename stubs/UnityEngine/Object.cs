@@ -9,13 +9,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags
-	{
-		None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-		DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
-	}
-
 	public class Object
 	{
 		static int lastId;
@@ -42,8 +35,6 @@ namespace UnityEngine
 					_name = value;
 			}
 		}
-
-		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID()
 		{
@@ -151,24 +142,9 @@ namespace UnityEngine
 			return Clone(original, null, false, null, null);
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Clone(original, parent, false, null, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Clone(original, parent, instantiateInWorldSpace, null, null);
-		}
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return Clone(original, null, false, position, rotation);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Clone(original, parent, false, position, rotation);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
@@ -189,11 +165,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Clone(original, null, false, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Clone(original, parent, false, position, rotation);
 		}
 
 		static Object Clone(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)

@@ -37,10 +37,6 @@ namespace UnityEngine
 		public EmissionModule emission { get { return new EmissionModule { system = this }; } }
 		public ShapeModule shape { get { return new ShapeModule { system = this }; } }
 		public bool isPlaying { get; private set; }
-		public bool isPaused { get; private set; }
-		public bool isStopped { get { return !isPlaying && !isPaused; } }
-		public bool isEmitting { get { return isPlaying && emitting; } }
-		public int particleCount { get { return particles.Count; } }
 		public float time { get; set; }
 		public Color startColor { get; set; } = Color.white;
 		public float startLifetime { get; set; } = 5f;
@@ -50,16 +46,14 @@ namespace UnityEngine
 		public float playbackSpeed { get; set; } = 1f;
 		public int maxParticles { get; set; } = 1000;
 
-		public void Play(bool withChildren = true) { SetState(withChildren, true, false); }
-		public void Stop(bool withChildren = true) { SetState(withChildren, false, false); }
-		public void Pause(bool withChildren = true) { SetState(withChildren, false, true); }
+		public void Play(bool withChildren = true) { SetState(withChildren, true); }
+		public void Stop(bool withChildren = true) { SetState(withChildren, false); }
 
-		void SetState(bool withChildren, bool playing, bool paused)
+		void SetState(bool withChildren, bool playing)
 		{
 			foreach (ParticleSystem p in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
 			{
 				p.isPlaying = playing;
-				p.isPaused = paused;
 			}
 		}
 

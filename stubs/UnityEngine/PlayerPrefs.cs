@@ -95,15 +95,6 @@ namespace UnityEngine
 			Set(key, null);
 		}
 
-		public static void DeleteAll()
-		{
-			lock (gate)
-			{
-				Data.Clear();
-				Save();
-			}
-		}
-
 		public static void Save()
 		{
 			lock (gate)

@@ -22,7 +22,6 @@ namespace UnityEngine
 		}
 
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-		public Quaternion normalized { get { return Normalize(this); } }
 
 		public Vector3 eulerAngles
 		{
@@ -140,8 +139,6 @@ namespace UnityEngine
 			return m < Mathf.Epsilon ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
 		}
 
-		public void Normalize() { this = Normalize(this); }
-
 		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 
 		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
@@ -149,8 +146,6 @@ namespace UnityEngine
 			float u = 1f - t, v = Dot(a, b) >= 0f ? t : -t;
 			return Normalize(new Quaternion(a.x * u + b.x * v, a.y * u + b.y * v, a.z * u + b.z * v, a.w * u + b.w * v));
 		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
 
 		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
 		{
@@ -187,9 +182,6 @@ namespace UnityEngine
 			float xx = q.x * x2, yy = q.y * y2, zz = q.z * z2, xy = q.x * y2, xz = q.x * z2, yz = q.y * z2, wx = q.w * x2, wy = q.w * y2, wz = q.w * z2;
 			return new Vector3((1f - (yy + zz)) * p.x + (xy - wz) * p.y + (xz + wy) * p.z, (xy + wz) * p.x + (1f - (xx + zz)) * p.y + (yz - wx) * p.z, (xz - wy) * p.x + (yz + wx) * p.y + (1f - (xx + yy)) * p.z);
 		}
-
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 1f - kEpsilon; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
 		public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
 		public override bool Equals(object other) { return other is Quaternion q && Equals(q); }

@@ -117,16 +117,6 @@ namespace UnityEngine
 		{
 			System.Array.Copy(p, positions, System.Math.Min(p.Length, positions.Length));
 		}
-
-		public void SetPosition(int index, Vector3 p)
-		{
-			positions[index] = p;
-		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return positions[index];
-		}
 	}
 
 	public class TrailRenderer : Renderer

@@ -105,11 +105,6 @@ namespace UnityEngine
 			return r;
 		}
 
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
 			return (T[])LoadAll(path, typeof(T));
@@ -141,11 +136,6 @@ namespace UnityEngine
 			var op = new AsyncOperation();
 			op.Complete();
 			return op;
-		}
-
-		public static Object[] FindObjectsOfTypeAll(Type type)
-		{
-			return Object.FindAll(type, true);
 		}
 
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object

@@ -171,11 +171,6 @@ namespace UnityEngine
 			Broadcast("OnApplicationPause", paused);
 		}
 
-		public static void Focus(bool focused)
-		{
-			Broadcast("OnApplicationFocus", focused);
-		}
-
 		internal static void Broadcast(string message, object arg)
 		{
 			foreach (Behaviour b in behaviours.ToArray())
@@ -277,7 +272,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var c = new Coroutine { owner = owner, root = routine, method = method };
+			var c = new Coroutine { owner = owner, method = method };
 			c.stack.Push(routine);
 			routines.Add(c);
 			Step(c);

@@ -29,11 +29,6 @@ namespace UnityEngine.SceneManagement
 			}
 		}
 
-		public int handle
-		{
-			get { return h; }
-		}
-
 		public string name
 		{
 			get { return D?.name; }
@@ -42,37 +37,6 @@ namespace UnityEngine.SceneManagement
 		public int buildIndex
 		{
 			get { return D?.index ?? -1; }
-		}
-
-		public bool isLoaded
-		{
-			get { return D != null && D.loaded; }
-		}
-
-		public bool IsValid()
-		{
-			return D != null;
-		}
-
-		public int rootCount
-		{
-			get { return GetRootGameObjects().Length; }
-		}
-
-		public GameObject[] GetRootGameObjects()
-		{
-			int s = h;
-			return GameObject.all.FindAll(g => g._transform.parent_ is null && !g.asset && g.sceneHandle == s).ToArray();
-		}
-
-		public static bool operator ==(Scene a, Scene b)
-		{
-			return a.h == b.h;
-		}
-
-		public static bool operator !=(Scene a, Scene b)
-		{
-			return a.h != b.h;
 		}
 
 		public override bool Equals(object other)
@@ -92,7 +56,6 @@ namespace UnityEngine.SceneManagement
 		{
 			internal int handle, index;
 			internal string name;
-			internal bool loaded;
 		}
 
 		sealed class Load
@@ -111,8 +74,6 @@ namespace UnityEngine.SceneManagement
 		static int next;
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		public static event UnityAction<Scene> sceneUnloaded;
-		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
 		static SceneManager()
 		{
@@ -121,7 +82,7 @@ namespace UnityEngine.SceneManagement
 
 		static Data Make(string name, int index)
 		{
-			var d = new Data { handle = ++next, name = name, index = index, loaded = true };
+			var d = new Data { handle = ++next, name = name, index = index };
 			known[d.handle] = d;
 			return d;
 		}
@@ -132,47 +93,14 @@ namespace UnityEngine.SceneManagement
 			loaded.Clear();
 			pending.Clear();
 			sceneLoaded = null;
-			sceneUnloaded = null;
-			activeSceneChanged = null;
 			dontDestroy = Make("DontDestroyOnLoad", -1);
 			active = Make(build[0], 0);
 			loaded.Add(active);
 		}
 
-		public static int sceneCount
-		{
-			get { return loaded.Count; }
-		}
-
-		public static int sceneCountInBuildSettings
-		{
-			get { return build.Length; }
-		}
-
 		public static Scene GetActiveScene()
 		{
 			return new Scene(active.handle);
-		}
-
-		public static Scene GetSceneAt(int index)
-		{
-			return new Scene(loaded[index].handle);
-		}
-
-		public static Scene GetSceneByName(string name)
-		{
-			return new Scene(loaded.Find(d => d.name == name)?.handle ?? 0);
-		}
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			Data d = loaded.Find(x => x.handle == scene.handle);
-			if (d == null)
-				return false;
-			var old = new Scene(active.handle);
-			active = d;
-			Runner.Guard(() => activeSceneChanged?.Invoke(old, scene));
-			return true;
 		}
 
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
@@ -229,18 +157,9 @@ namespace UnityEngine.SceneManagement
 					foreach (GameObject g in GameObject.all.ToArray())
 						if (g._transform.parent_ is null && !g.asset && g.sceneHandle != dontDestroy.handle)
 							Object.Kill(g);
-					Data[] old = loaded.ToArray();
-					var prev = new Scene(active.handle);
 					loaded.Clear();
 					loaded.Add(d);
 					active = d;
-					Time._levelLoad = Time._time;
-					foreach (Data o in old)
-					{
-						o.loaded = false;
-						Runner.Guard(() => sceneUnloaded?.Invoke(new Scene(o.handle)));
-					}
-					Runner.Guard(() => activeSceneChanged?.Invoke(prev, new Scene(d.handle)));
 					Runner.Broadcast("OnLevelWasLoaded", l.index);
 				}
 				else

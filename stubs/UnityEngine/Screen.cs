@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Screen (a 1080x1920 portrait phone unless SetResolution says otherwise) and SleepTimeout.
+// Stand-in for the Unity engine: Screen (a 1080x1920 portrait phone) and SleepTimeout.
 namespace UnityEngine
 {
 	public static class Screen
@@ -8,13 +8,6 @@ namespace UnityEngine
 		public static float dpi { get; internal set; } = 440f;
 		public static bool fullScreen { get; set; } = true;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			Screen.width = width;
-			Screen.height = height;
-			fullScreen = fullscreen;
-		}
 	}
 
 	public sealed class SleepTimeout

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Texture, Texture2D, RenderTexture and Sprite (sizes, rects and the sprite's quad; no pixels drawn).
-using System;
-
 namespace UnityEngine
 {
 	public class Texture : Object
@@ -11,9 +9,6 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		static readonly byte[] blankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=");
-		byte[] image;
-
 		public Texture2D() : this(100, 100) { }
 
 		public Texture2D(int width, int height)
@@ -21,19 +16,6 @@ namespace UnityEngine
 			this.width = width;
 			this.height = height;
 		}
-
-		public bool LoadImage(byte[] data)
-		{
-			image = data;
-			if (data.Length > 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-			{
-				width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
-				height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
-			}
-			return true;
-		}
-
-		public byte[] EncodeToPNG() { return image ?? blankPng; }
 	}
 
 	public class RenderTexture : Texture

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public class Time
 	{
-		internal static float _time, _delta, _unscaledTime, _unscaledDelta, _fixedTime, _realtime, _levelLoad;
+		internal static float _time, _delta, _unscaledTime, _unscaledDelta, _fixedTime, _realtime;
 		internal static int _frame;
 		internal static bool inFixed;
 
@@ -29,28 +29,13 @@ namespace UnityEngine
 
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 
-		public static float fixedTime
-		{
-			get { return _fixedTime; }
-		}
-
 		public static float timeScale { get; set; } = 1f;
 
 		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 
-		public static float smoothDeltaTime
-		{
-			get { return _delta; }
-		}
-
 		public static float realtimeSinceStartup
 		{
 			get { return _realtime; }
-		}
-
-		public static float timeSinceLevelLoad
-		{
-			get { return time - _levelLoad; }
 		}
 
 		public static int frameCount
@@ -70,7 +55,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			_time = _delta = _unscaledTime = _unscaledDelta = _fixedTime = _realtime = _levelLoad = 0f;
+			_time = _delta = _unscaledTime = _unscaledDelta = _fixedTime = _realtime = 0f;
 			_frame = 0;
 			inFixed = false;
 			fixedDeltaTime = 0.02f;

@@ -18,15 +18,12 @@ namespace UnityEngine
 		Vector3 lp, ls = Vector3.one;
 		Quaternion lr = Quaternion.identity;
 
-		public bool hasChanged { get; set; } = true;
-
 		public Vector3 localPosition
 		{
 			get { return lp; }
 			set
 			{
 				lp = value;
-				hasChanged = true;
 			}
 		}
 
@@ -36,7 +33,6 @@ namespace UnityEngine
 			set
 			{
 				lr = value;
-				hasChanged = true;
 			}
 		}
 
@@ -46,7 +42,6 @@ namespace UnityEngine
 			set
 			{
 				ls = value;
-				hasChanged = true;
 			}
 		}
 
@@ -204,14 +199,6 @@ namespace UnityEngine
 			return Find(n);
 		}
 
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t is not null; t = t.parent_)
-				if (ReferenceEquals(t, parent))
-					return true;
-			return false;
-		}
-
 		List<Transform> Siblings()
 		{
 			return parent_?.children ?? GameObject.all.FindAll(g => g._transform.parent_ is null && g.sceneHandle == go.sceneHandle).ConvertAll(g => g._transform);
@@ -240,12 +227,6 @@ namespace UnityEngine
 			SetSiblingIndex(int.MaxValue);
 		}
 
-		public void DetachChildren()
-		{
-			foreach (Transform c in children.ToArray())
-				c.SetParent(null);
-		}
-
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
 		{
 			position += relativeTo == Space.World ? translation : TransformDirection(translation);
@@ -265,23 +246,6 @@ namespace UnityEngine
 			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
 		}
 
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position);
-		}
-
-		public void LookAt(Vector3 worldPosition)
-		{
-			rotation = Quaternion.LookRotation(worldPosition - position);
-		}
-
 		public Vector3 TransformPoint(Vector3 position)
 		{
 			return localToWorldMatrix.MultiplyPoint3x4(position);
@@ -295,11 +259,6 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		public Vector3 TransformVector(Vector3 vector)
@@ -322,12 +281,6 @@ namespace UnityEngine
 
 	public sealed class RectTransform : Transform
 	{
-		public enum Axis
-		{
-			Horizontal = 0,
-			Vertical = 1
-		}
-
 		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
 
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
@@ -382,16 +335,6 @@ namespace UnityEngine
 				Vector2 s = sizeDelta + Vector2.Scale(anchorMax - anchorMin, ParentSize);
 				return new Rect(-pivot.x * s.x, -pivot.y * s.y, s.x, s.y);
 			}
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Vector2 d = sizeDelta, p = ParentSize;
-			if (axis == Axis.Horizontal)
-				d.x = size - p.x * (anchorMax.x - anchorMin.x);
-			else
-				d.y = size - p.y * (anchorMax.y - anchorMin.y);
-			sizeDelta = d;
 		}
 
 		public void GetLocalCorners(Vector3[] fourCornersArray)

@@ -36,7 +36,7 @@ namespace com.amazon.device.iap.cpt
 		public RequestOutput GetProductData(SkusInput skusInput)
 		{
 			RequestOutput output = new RequestOutput();
-			productData?.Invoke(new GetProductDataResponse { RequestId = output.RequestId, Status = "SUCCESSFUL", ProductDataMap = new Dictionary<string, ProductData>(), UnavailableSkus = new List<string>(skusInput.Skus) });
+			productData?.Invoke(new GetProductDataResponse { Status = "SUCCESSFUL", ProductDataMap = new Dictionary<string, ProductData>(), UnavailableSkus = new List<string>(skusInput.Skus) });
 			return output;
 		}
 
@@ -50,7 +50,7 @@ namespace com.amazon.device.iap.cpt
 		public RequestOutput GetPurchaseUpdates(ResetInput resetInput)
 		{
 			RequestOutput output = new RequestOutput();
-			purchaseUpdates?.Invoke(new GetPurchaseUpdatesResponse { RequestId = output.RequestId, Status = "SUCCESSFUL", Receipts = new List<PurchaseReceipt>() });
+			purchaseUpdates?.Invoke(new GetPurchaseUpdatesResponse { Status = "SUCCESSFUL", Receipts = new List<PurchaseReceipt>() });
 			return output;
 		}
 
@@ -119,7 +119,6 @@ namespace com.amazon.device.iap.cpt
 
 	public class GetProductDataResponse
 	{
-		public string RequestId { get; set; }
 		public Dictionary<string, ProductData> ProductDataMap { get; set; }
 		public List<string> UnavailableSkus { get; set; }
 		public string Status { get; set; }
@@ -127,7 +126,6 @@ namespace com.amazon.device.iap.cpt
 
 	public class GetPurchaseUpdatesResponse
 	{
-		public string RequestId { get; set; }
 		public List<PurchaseReceipt> Receipts { get; set; }
 		public string Status { get; set; }
 		public bool HasMore { get; set; }

@@ -15,8 +15,7 @@ namespace Facebook.Unity
 	public enum OGActionType
 	{
 		SEND,
-		ASKFOR,
-		TURN
+		ASKFOR
 	}
 
 	public enum HttpMethod
@@ -30,13 +29,11 @@ namespace Facebook.Unity
 	{
 		string Error { get; }
 		IDictionary<string, object> ResultDictionary { get; }
-		string RawResult { get; }
 		bool Cancelled { get; }
 	}
 
 	public interface ILoginResult : IResult
 	{
-		AccessToken AccessToken { get; }
 	}
 
 	public interface IGraphResult : IResult
@@ -46,8 +43,6 @@ namespace Facebook.Unity
 
 	public interface IAppRequestResult : IResult
 	{
-		string RequestID { get; }
-		IEnumerable<string> To { get; }
 	}
 
 	class Result : ILoginResult, IGraphResult, IAppRequestResult
@@ -56,17 +51,12 @@ namespace Facebook.Unity
 		{
 			ResultDictionary = data;
 			Error = error;
-			RawResult = global::MiniJSON.Json.Serialize(error != null ? new Dictionary<string, object> { { "error", error } } : data);
 		}
 
 		public string Error { get; }
 		public IDictionary<string, object> ResultDictionary { get; }
-		public string RawResult { get; }
 		public bool Cancelled { get; set; }
-		public AccessToken AccessToken { get; set; }
 		public Texture2D Texture { get; set; }
-		public string RequestID { get; set; }
-		public IEnumerable<string> To { get; set; }
 	}
 
 	public class AccessToken
@@ -89,7 +79,7 @@ namespace Facebook.Unity
 	// One app request as sent; To loses each recipient whose request is deleted.
 	public class AppRequestRecord
 	{
-		public string RequestId, From, Message, Data, Title, ObjectId;
+		public string RequestId, From, Message, Data, ObjectId;
 		public OGActionType? ActionType;
 		public List<string> To;
 		public DateTime CreatedTime;
@@ -153,7 +143,7 @@ namespace Facebook.Unity
 				{ "access_token", token.TokenString },
 				{ "granted_permissions", string.Join(",", granted) },
 				{ "expiration_timestamp", new DateTimeOffset(token.ExpirationTime).ToUnixTimeSeconds() }
-			}) { AccessToken = token });
+			}));
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
@@ -209,9 +199,9 @@ namespace Facebook.Unity
 				callback?.Invoke(Cancel());
 				return;
 			}
-			AppRequestRecord request = new AppRequestRecord { RequestId = NewId(), From = AccessToken.CurrentAccessToken.UserId, Message = message, Data = data, Title = title, ObjectId = objectId, ActionType = actionType, To = new List<string>(ids), CreatedTime = DateTime.UtcNow };
+			AppRequestRecord request = new AppRequestRecord { RequestId = NewId(), From = AccessToken.CurrentAccessToken.UserId, Message = message, Data = data, ObjectId = objectId, ActionType = actionType, To = new List<string>(ids), CreatedTime = DateTime.UtcNow };
 			SentRequests.Add(request);
-			callback?.Invoke(new Result(new Dictionary<string, object> { { "request", request.RequestId }, { "to", ids.Cast<object>().ToList() } }) { RequestID = request.RequestId, To = ids });
+			callback?.Invoke(new Result(new Dictionary<string, object> { { "request", request.RequestId }, { "to", ids.Cast<object>().ToList() } }));
 		}
 
 		// "<request>_<recipient>" removes one recipient's request, "<request>" the whole request.
@@ -280,15 +270,5 @@ namespace Facebook.Unity
 			lastId = Math.Max(lastId + 1, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
 			return lastId.ToString();
 		}
-	}
-}
-
-namespace Facebook.MiniJSON
-{
-	public static class Json
-	{
-		public static object Deserialize(string json) => global::MiniJSON.Json.Deserialize(json);
-
-		public static string Serialize(object obj) => global::MiniJSON.Json.Serialize(obj);
 	}
 }

@@ -46,11 +46,6 @@ public class FingerGestures : MonoBehaviour
 		}
 	}
 
-	public static Finger GetFinger(int index)
-	{
-		return Instance.Poll()[index];
-	}
-
 	internal static void Fire(Gesture gesture)
 	{
 		if (OnGestureEvent != null)

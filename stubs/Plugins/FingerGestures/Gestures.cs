@@ -14,7 +14,6 @@ public class Gesture
 	public GameObject Selection { get; internal set; }
 	public GestureRecognitionState State { get; internal set; }
 	public List<FingerGestures.Finger> Fingers { get; internal set; }
-	public GestureRecognizer Recognizer { get; internal set; }
 }
 
 public class TapGesture : Gesture
@@ -46,8 +45,6 @@ public class FingerEvent
 {
 	public string Name { get; internal set; }
 	public GameObject Selection { get; internal set; }
-	public Vector2 Position { get; internal set; }
-	public FingerGestures.Finger Finger { get; internal set; }
 }
 
 public class FingerDownEvent : FingerEvent

@@ -25,8 +25,6 @@ public abstract class FGComponent : MonoBehaviour
 	protected void Raise(FingerEvent e, string name, Finger f, GameObject selection)
 	{
 		e.Name = name;
-		e.Finger = f;
-		e.Position = f.Position;
 		e.Selection = selection;
 		FingerGestures.Fire(e);
 		if (UseSendMessage)
@@ -68,7 +66,7 @@ public abstract class GestureRecognizer : FGComponent
 
 	protected T Make<T>(Finger f) where T : Gesture, new()
 	{
-		return new T { Position = f.Position, StartPosition = f.StartPosition, Selection = Pick(f.StartPosition), Fingers = new List<Finger> { f }, Recognizer = this };
+		return new T { Position = f.Position, StartPosition = f.StartPosition, Selection = Pick(f.StartPosition), Fingers = new List<Finger> { f } };
 	}
 
 	protected void Raise(string message, Gesture g)
@@ -158,33 +156,5 @@ public class FingerUpDetector : FGComponent
 		foreach (Finger f in fingers)
 			if (f.WasDown && !f.IsDown)
 				Raise(new FingerUpEvent(), "OnFingerUp", f, Pick(f.Position));
-	}
-}
-
-public class FingerMotionDetector : FGComponent
-{
-	protected override void Step(Finger[] fingers)
-	{
-		foreach (Finger f in fingers)
-			if (f.Phase == FingerGestures.FingerPhase.Moving || f.Phase == FingerGestures.FingerPhase.Stationary)
-				Raise(new FingerMotionEvent(), f.Phase == FingerGestures.FingerPhase.Moving ? "OnFingerMove" : "OnFingerStationary", f, Pick(f.Position));
-	}
-}
-
-public class FingerHoverDetector : FGComponent
-{
-	readonly GameObject[] hovered = new GameObject[FingerGestures.MaxFingers];
-
-	// Raised when the object under a pressed finger changes; Selection is the new one, null when the finger left it.
-	protected override void Step(Finger[] fingers)
-	{
-		foreach (Finger f in fingers)
-		{
-			GameObject now = f.IsDown ? Pick(f.Position) : null;
-			if (now == hovered[f.Index])
-				continue;
-			hovered[f.Index] = now;
-			Raise(new FingerHoverEvent(), "OnFingerHover", f, now);
-		}
 	}
 }

@@ -62,49 +62,6 @@ namespace UnityEngine
 			return b;
 		}
 
-		public static AssetBundle LoadFromFile(string path, uint crc = 0, ulong offset = 0)
-		{
-			AssetBundle b = File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
-			if (b != null)
-				b.name = Path.GetFileName(path);
-			return b;
-		}
-
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc = 0, ulong offset = 0)
-		{
-			return new AssetBundleCreateRequest(LoadFromFile(path, crc, offset));
-		}
-
-		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary, uint crc = 0)
-		{
-			return new AssetBundleCreateRequest(LoadFromMemory(binary, crc));
-		}
-
-		public bool isStreamedSceneAssetBundle
-		{
-			get { return names.Exists(IsScene); }
-		}
-
-		public bool Contains(string name)
-		{
-			return Find(name) != null;
-		}
-
-		public string[] GetAllAssetNames()
-		{
-			return names.FindAll(n => !IsScene(n)).ToArray();
-		}
-
-		public string[] GetAllScenePaths()
-		{
-			return names.FindAll(IsScene).ToArray();
-		}
-
-		public Object LoadAsset(string name)
-		{
-			return LoadAsset(name, typeof(Object));
-		}
-
 		public T LoadAsset<T>(string name) where T : Object
 		{
 			return LoadAsset(name, typeof(T)) as T;
@@ -121,11 +78,6 @@ namespace UnityEngine
 			return Resources.Load(n, type) ?? Resources.Load(Path.GetFileNameWithoutExtension(n), type);
 		}
 
-		public AssetBundleRequest LoadAssetAsync(string name)
-		{
-			return LoadAssetAsync(name, typeof(Object));
-		}
-
 		public AssetBundleRequest LoadAssetAsync<T>(string name)
 		{
 			return LoadAssetAsync(name, typeof(T));
@@ -137,69 +89,15 @@ namespace UnityEngine
 			return new AssetBundleRequest(o != null ? new[] { o } : new Object[0]);
 		}
 
-		public Object[] LoadAssetWithSubAssets(string name)
-		{
-			return LoadAssetWithSubAssets(name, typeof(Object));
-		}
-
-		public T[] LoadAssetWithSubAssets<T>(string name) where T : Object
-		{
-			return Array.ConvertAll(LoadAssetWithSubAssets(name, typeof(T)), o => (T)o);
-		}
-
-		public Object[] LoadAssetWithSubAssets(string name, Type type)
-		{
-			return LoadAssetAsync(name, type).allAssets;
-		}
-
-		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name)
-		{
-			return LoadAssetAsync(name, typeof(Object));
-		}
-
 		public AssetBundleRequest LoadAssetWithSubAssetsAsync<T>(string name)
 		{
 			return LoadAssetAsync(name, typeof(T));
-		}
-
-		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name, Type type)
-		{
-			return LoadAssetAsync(name, type);
-		}
-
-		public Object[] LoadAllAssets()
-		{
-			return LoadAllAssets(typeof(Object));
-		}
-
-		public T[] LoadAllAssets<T>() where T : Object
-		{
-			return Array.ConvertAll(LoadAllAssets(typeof(T)), o => (T)o);
-		}
-
-		public Object[] LoadAllAssets(Type type)
-		{
-			List<Object> all = new List<Object>();
-			foreach (string n in GetAllAssetNames())
-				all.AddRange(LoadAssetAsync(n, type).allAssets);
-			return all.ToArray();
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)
 		{
 			unloaded = true;
 		}
-	}
-
-	public class AssetBundleCreateRequest : AsyncOperation
-	{
-		internal AssetBundleCreateRequest(AssetBundle bundle)
-		{
-			assetBundle = bundle;
-			Complete();
-		}
-
-		public AssetBundle assetBundle { get; private set; }
 	}
 
 	public class AssetBundleRequest : AsyncOperation
@@ -218,47 +116,8 @@ namespace UnityEngine
 		}
 	}
 
-	public struct Hash128
-	{
-		readonly uint a, b, c, d;
-
-		public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3)
-		{
-			a = u32_0;
-			b = u32_1;
-			c = u32_2;
-			d = u32_3;
-		}
-
-		public bool isValid
-		{
-			get { return (a | b | c | d) != 0; }
-		}
-
-		public static Hash128 Parse(string hashString)
-		{
-			string s = hashString.PadRight(32, '0');
-			uint[] u = new uint[4];
-			for (int i = 0; i < 4; i++)
-				uint.TryParse(s.Substring(i * 8, 8), System.Globalization.NumberStyles.HexNumber, null, out u[i]);
-			return new Hash128(u[0], u[1], u[2], u[3]);
-		}
-
-		public override string ToString()
-		{
-			return a.ToString("x8") + b.ToString("x8") + c.ToString("x8") + d.ToString("x8");
-		}
-	}
-
 	public static class Caching
 	{
-		public static bool ready
-		{
-			get { return true; }
-		}
-
-		public static int expirationDelay { get; set; } = 12960000;
-
 		static string Root
 		{
 			get { return Path.Combine(Application.persistentDataPath, "UnityCache"); }
@@ -273,23 +132,6 @@ namespace UnityEngine
 		public static bool IsVersionCached(string url, int version)
 		{
 			return File.Exists(PathFor(url, version.ToString()));
-		}
-
-		public static bool IsVersionCached(string url, Hash128 hash)
-		{
-			return File.Exists(PathFor(url, hash.ToString()));
-		}
-
-		public static bool ClearCache()
-		{
-			if (Directory.Exists(Root))
-				Directory.Delete(Root, true);
-			return true;
-		}
-
-		public static bool CleanCache()
-		{
-			return ClearCache();
 		}
 	}
 }

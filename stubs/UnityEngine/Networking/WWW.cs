@@ -20,24 +20,13 @@ namespace UnityEngine
 		{
 		}
 
-		public WWW(string url, byte[] postData) : this(url, url, postData, null, null)
-		{
-		}
-
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, url, postData, headers, null)
-		{
-		}
-
 		WWW(string url, string source, byte[] postData, Dictionary<string, string> headers, Action<WebTransfer> finish)
 		{
-			this.url = url;
 			headers = headers != null ? new Dictionary<string, string>(headers, StringComparer.OrdinalIgnoreCase) : new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 			if (postData != null && !headers.ContainsKey("Content-Type"))
 				headers["Content-Type"] = "application/x-www-form-urlencoded";
 			web = new WebTransfer(source, postData != null ? "POST" : "GET", postData, headers, 0, finish);
 		}
-
-		public string url { get; private set; }
 
 		public bool isDone
 		{
@@ -50,11 +39,6 @@ namespace UnityEngine
 		}
 
 		public float progress
-		{
-			get { return isDone ? 1f : 0f; }
-		}
-
-		public float uploadProgress
 		{
 			get { return isDone ? 1f : 0f; }
 		}
@@ -94,21 +78,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Texture2D texture
-		{
-			get
-			{
-				Texture2D t = new Texture2D(2, 2);
-				t.LoadImage(bytes);
-				return t;
-			}
-		}
-
-		public Texture2D textureNonReadable
-		{
-			get { return texture; }
-		}
-
 		public AssetBundle assetBundle
 		{
 			get { return bundle ?? (bundle = isDone ? AssetBundle.LoadFromMemory(bytes) : null); }
@@ -134,11 +103,6 @@ namespace UnityEngine
 			return FromCache(url, version.ToString());
 		}
 
-		public static WWW LoadFromCacheOrDownload(string url, Hash128 hash, uint crc = 0)
-		{
-			return FromCache(url, hash.ToString());
-		}
-
 		static WWW FromCache(string url, string version)
 		{
 			string file = Caching.PathFor(url, version);
@@ -158,22 +122,6 @@ namespace UnityEngine
 		readonly List<(string name, byte[] value, string file, string type)> fields = new List<(string, byte[], string, string)>();
 		readonly string boundary = Guid.NewGuid().ToString("N");
 		bool binary;
-
-		public void AddField(string fieldName, string value)
-		{
-			fields.Add((fieldName, Encoding.UTF8.GetBytes(value), null, "text/plain; charset=\"utf-8\""));
-		}
-
-		public void AddField(string fieldName, int i)
-		{
-			AddField(fieldName, i.ToString());
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
-		{
-			binary = true;
-			fields.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
-		}
 
 		public Dictionary<string, string> headers
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: 2D colliders (circle, oriented box, polygon, edge) and the 2D physics material.
+// Stand-in for the Unity engine: 2D colliders (circle, oriented box, polygon) and the 2D physics material.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,11 +11,6 @@ namespace UnityEngine
 		public PhysicsMaterial2D()
 		{
 		}
-
-		public PhysicsMaterial2D(string name)
-		{
-			this.name = name;
-		}
 	}
 
 	public abstract class Collider2D : Behaviour
@@ -23,8 +18,6 @@ namespace UnityEngine
 		public bool isTrigger { get; set; }
 		public Vector2 offset { get; set; }
 		public PhysicsMaterial2D sharedMaterial { get; set; }
-		public float density { get; set; } = 1f;
-		public bool usedByEffector { get; set; }
 
 		public Rigidbody2D attachedRigidbody
 		{
@@ -38,21 +31,6 @@ namespace UnityEngine
 				Shape2D s = WorldShape();
 				return new Bounds(new Vector3((s.min.x + s.max.x) / 2f, (s.min.y + s.max.y) / 2f, transform.position.z), s.max - s.min);
 			}
-		}
-
-		public bool OverlapPoint(Vector2 point)
-		{
-			return WorldShape().Contains(point);
-		}
-
-		public bool IsTouching(Collider2D collider)
-		{
-			return Physics2D.Touching(this, c => c == collider);
-		}
-
-		public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers)
-		{
-			return Physics2D.Touching(this, c => ((1 << c.gameObject.layer) & layerMask) != 0);
 		}
 
 		internal abstract Shape2D WorldShape();
@@ -102,60 +80,9 @@ namespace UnityEngine
 	{
 		List<Vector2[]> paths = new List<Vector2[]> { new Vector2[0] };
 
-		public int pathCount
-		{
-			get { return paths.Count; }
-			set
-			{
-				while (paths.Count < value)
-					paths.Add(new Vector2[0]);
-				if (value < paths.Count)
-					paths.RemoveRange(value, paths.Count - value);
-			}
-		}
-
-		public Vector2[] points
-		{
-			get { return GetPath(0); }
-			set { pathCount = 1; SetPath(0, value); }
-		}
-
-		public Vector2[] GetPath(int index)
-		{
-			return (Vector2[])paths[index].Clone();
-		}
-
-		public void SetPath(int index, Vector2[] points)
-		{
-			paths[index] = (Vector2[])points.Clone();
-		}
-
 		internal override Shape2D WorldShape()
 		{
 			return Poly(true, 0f, paths.ToArray());
-		}
-	}
-
-	public class EdgeCollider2D : Collider2D
-	{
-		Vector2[] _points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-
-		public float edgeRadius { get; set; }
-
-		public Vector2[] points
-		{
-			get { return (Vector2[])_points.Clone(); }
-			set { _points = (Vector2[])value.Clone(); }
-		}
-
-		public int pointCount
-		{
-			get { return _points.Length; }
-		}
-
-		internal override Shape2D WorldShape()
-		{
-			return Poly(false, edgeRadius, _points);
 		}
 	}
 }

@@ -22,58 +22,30 @@ namespace UnityEngine
 		{
 			get { return rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null; }
 		}
-
-		public static implicit operator bool(RaycastHit2D hit)
-		{
-			return hit.collider != null;
-		}
 	}
 
 	public struct ContactPoint2D
 	{
 		public Vector2 point { get; internal set; }
 		public Vector2 normal { get; internal set; }
-		public float separation { get; internal set; }
-		public float normalImpulse { get; internal set; }
-		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
-		public Rigidbody2D rigidbody { get; internal set; }
-		public Rigidbody2D otherRigidbody { get; internal set; }
 	}
 
 	public class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
 		public Rigidbody2D rigidbody { get; internal set; }
-		public Rigidbody2D otherRigidbody { get; internal set; }
 		public ContactPoint2D[] contacts { get; internal set; }
 		public Vector2 relativeVelocity { get; internal set; }
-		public bool enabled { get; internal set; } = true;
-
-		public Transform transform
-		{
-			get { return rigidbody != null ? rigidbody.transform : collider.transform; }
-		}
 
 		public GameObject gameObject
 		{
 			get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; }
 		}
-
-		public int GetContacts(ContactPoint2D[] contacts)
-		{
-			int n = Math.Min(contacts.Length, this.contacts.Length);
-			Array.Copy(this.contacts, contacts, n);
-			return n;
-		}
 	}
 
 	public static class Physics2D
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
 		public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 		public static bool queriesHitTriggers { get; set; } = true;
@@ -85,7 +57,6 @@ namespace UnityEngine
 			public Collider2D a, b;
 			public Rigidbody2D ra, rb;
 			public Vector2 point, normal;
-			public float sep;
 		}
 
 		static Dictionary<(int, int, bool), Contact> contacts = new Dictionary<(int, int, bool), Contact>();
@@ -115,42 +86,9 @@ namespace UnityEngine
 			queriesHitTriggers = queriesStartInColliders = autoSimulation = true;
 		}
 
-		public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
-		{
-			if (ignore)
-				ignored.Add(Key(collider1, collider2));
-			else
-				ignored.Remove(Key(collider1, collider2));
-		}
-
-		public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2)
-		{
-			return ignored.Contains(Key(collider1, collider2));
-		}
-
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-		{
-			if (ignore)
-			{
-				layerMatrix[layer1] &= ~(1 << layer2);
-				layerMatrix[layer2] &= ~(1 << layer1);
-			}
-			else
-			{
-				layerMatrix[layer1] |= 1 << layer2;
-				layerMatrix[layer2] |= 1 << layer1;
-			}
-		}
-
 		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
 		{
 			return (layerMatrix[layer1] & (1 << layer2)) == 0;
-		}
-
-		public static bool Simulate(float step)
-		{
-			Run(step);
-			return true;
 		}
 
 		internal static void Step(float dt)
@@ -208,39 +146,6 @@ namespace UnityEngine
 			return list;
 		}
 
-		static int Fill<T>(List<T> list, T[] results)
-		{
-			int n = Math.Min(list.Count, results.Length);
-			list.CopyTo(0, results, 0, n);
-			return n;
-		}
-
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			List<RaycastHit2D> hits = Cast(origin, 0f, direction, distance, layerMask, minDepth, maxDepth);
-			return hits.Count > 0 ? hits[0] : new RaycastHit2D();
-		}
-
-		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			return Cast(origin, 0f, direction, distance, layerMask, minDepth, maxDepth).ToArray();
-		}
-
-		public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			return Fill(Cast(origin, 0f, direction, distance, layerMask, minDepth, maxDepth), results);
-		}
-
-		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			return Raycast(start, end - start, (end - start).magnitude, layerMask, minDepth, maxDepth);
-		}
-
-		public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			return RaycastAll(start, end - start, (end - start).magnitude, layerMask, minDepth, maxDepth);
-		}
-
 		public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
 		{
 			List<RaycastHit2D> hits = Cast(origin, radius, direction, distance, layerMask, minDepth, maxDepth);
@@ -252,11 +157,6 @@ namespace UnityEngine
 			return Cast(origin, radius, direction, distance, layerMask, minDepth, maxDepth).ToArray();
 		}
 
-		public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			return Fill(Cast(origin, radius, direction, distance, layerMask, minDepth, maxDepth), results);
-		}
-
 		static List<Collider2D> Circle(Vector2 point, float radius, int layerMask, float minDepth, float maxDepth)
 		{
 			Vector2 e = new Vector2(radius, radius), p, n;
@@ -264,39 +164,15 @@ namespace UnityEngine
 			return Overlap(s => s.CircleHit(point, radius, out p, out n, out sep), point - e, point + e, layerMask, minDepth, maxDepth);
 		}
 
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			List<Collider2D> list = Circle(point, radius, layerMask, minDepth, maxDepth);
-			return list.Count > 0 ? list[0] : null;
-		}
-
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
 		{
 			return Circle(point, radius, layerMask, minDepth, maxDepth).ToArray();
-		}
-
-		public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			return Fill(Circle(point, radius, layerMask, minDepth, maxDepth), results);
 		}
 
 		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
 		{
 			List<Collider2D> list = Overlap(s => s.Contains(point), point, point, layerMask, minDepth, maxDepth);
 			return list.Count > 0 ? list[0] : null;
-		}
-
-		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			return Overlap(s => s.Contains(point), point, point, layerMask, minDepth, maxDepth).ToArray();
-		}
-
-		internal static bool Touching(Collider2D self, Predicate<Collider2D> other)
-		{
-			foreach (Contact c in contacts.Values)
-				if (c.a == self && c.b != null && other(c.b) || c.b == self && c.a != null && other(c.a))
-					return true;
-			return false;
 		}
 
 		static void Run(float dt)
@@ -330,7 +206,7 @@ namespace UnityEngine
 					if (GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) || ignored.Contains(Key(a, b)) || ra != null && rb != null && jointed.Contains(Key(ra, rb)))
 						continue;
 					Contact k = new Contact { a = a, b = b, ra = ra, rb = rb };
-					if (Shape2D.Overlap(sa, sb, out k.point, out k.normal, out k.sep))
+					if (Shape2D.Overlap(sa, sb, out k.point, out k.normal, out _))
 						now[(a.GetInstanceID(), b.GetInstanceID(), trigger)] = k;
 				}
 
@@ -369,14 +245,14 @@ namespace UnityEngine
 				return;
 			}
 			Vector2 va = ra != null ? ra.velocity : Vector2.zero, vb = rb != null ? rb.velocity : Vector2.zero;
-			Send(messages, k.a, ra, "OnCollision" + stage, Collide(k.b, rb, k.a, ra, k.point, k.normal, k.sep, vb - va, exit));
-			Send(messages, k.b, rb, "OnCollision" + stage, Collide(k.a, ra, k.b, rb, k.point, -k.normal, k.sep, va - vb, exit));
+			Send(messages, k.a, ra, "OnCollision" + stage, Collide(k.b, rb, k.point, k.normal, vb - va, exit));
+			Send(messages, k.b, rb, "OnCollision" + stage, Collide(k.a, ra, k.point, -k.normal, va - vb, exit));
 		}
 
-		static Collision2D Collide(Collider2D other, Rigidbody2D otherBody, Collider2D self, Rigidbody2D selfBody, Vector2 point, Vector2 normal, float sep, Vector2 relative, bool exit)
+		static Collision2D Collide(Collider2D other, Rigidbody2D otherBody, Vector2 point, Vector2 normal, Vector2 relative, bool exit)
 		{
-			ContactPoint2D[] points = exit ? new ContactPoint2D[0] : new[] { new ContactPoint2D { point = point, normal = normal, separation = sep, collider = other, otherCollider = self, rigidbody = otherBody, otherRigidbody = selfBody } };
-			return new Collision2D { collider = other, rigidbody = otherBody, otherCollider = self, otherRigidbody = selfBody, contacts = points, relativeVelocity = relative };
+			ContactPoint2D[] points = exit ? new ContactPoint2D[0] : new[] { new ContactPoint2D { point = point, normal = normal } };
+			return new Collision2D { collider = other, rigidbody = otherBody, contacts = points, relativeVelocity = relative };
 		}
 
 		static void Send(List<Action> messages, Collider2D self, Rigidbody2D body, string message, object arg)

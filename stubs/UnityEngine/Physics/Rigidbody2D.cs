@@ -3,12 +3,10 @@ namespace UnityEngine
 {
 	public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
 	public enum ForceMode2D { Force = 0, Impulse = 1 }
-	public enum RigidbodyInterpolation2D { None = 0, Interpolate = 1, Extrapolate = 2 }
-	public enum CollisionDetectionMode2D { None = 0, Discrete = 0, Continuous = 1 }
 	public enum RigidbodySleepMode2D { NeverSleep = 0, StartAwake = 1, StartAsleep = 2 }
 
 	[System.Flags]
-	public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
+	public enum RigidbodyConstraints2D { FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
 
 	public class Rigidbody2D : Component
 	{
@@ -22,10 +20,7 @@ namespace UnityEngine
 		public float drag { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
 		public bool simulated { get; set; } = true;
-		public bool useAutoMass { get; set; }
 		public RigidbodyConstraints2D constraints { get; set; }
-		public RigidbodyInterpolation2D interpolation { get; set; }
-		public CollisionDetectionMode2D collisionDetectionMode { get; set; }
 		public Vector2 centerOfMass { get; set; }
 		public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
 
@@ -133,11 +128,6 @@ namespace UnityEngine
 		public bool IsSleeping()
 		{
 			return sleeping;
-		}
-
-		public bool IsAwake()
-		{
-			return !sleeping;
 		}
 
 		public void Sleep()

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the UI event system (no pointer is ever over UI; ExecuteEvents calls handlers for real).
+// Stand-in for the Unity engine: the UI event system (no pointer is ever over UI).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -10,11 +10,6 @@ namespace UnityEngine.EventSystems
 		protected virtual void Start() { }
 		protected virtual void OnDisable() { }
 		protected virtual void OnDestroy() { }
-
-		public virtual bool IsActive()
-		{
-			return isActiveAndEnabled;
-		}
 	}
 
 	public class EventSystem : UIBehaviour
@@ -36,11 +31,6 @@ namespace UnityEngine.EventSystems
 		public void SetSelectedGameObject(GameObject selected)
 		{
 			m_CurrentSelected = selected;
-		}
-
-		public bool IsPointerOverGameObject()
-		{
-			return false;
 		}
 
 		public bool IsPointerOverGameObject(int pointerId)
@@ -73,19 +63,11 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton
-		{
-			Left,
-			Right,
-			Middle
-		}
-
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
 		{
 		}
 
 		public Vector2 position { get; set; }
-		public InputButton button { get; set; }
 	}
 
 	public struct RaycastResult
@@ -102,11 +84,6 @@ namespace UnityEngine.EventSystems
 		void OnPointerDown(PointerEventData eventData);
 	}
 
-	public interface IPointerClickHandler : IEventSystemHandler
-	{
-		void OnPointerClick(PointerEventData eventData);
-	}
-
 	public interface IBeginDragHandler : IEventSystemHandler
 	{
 		void OnBeginDrag(PointerEventData eventData);
@@ -115,31 +92,5 @@ namespace UnityEngine.EventSystems
 	public interface IEndDragHandler : IEventSystemHandler
 	{
 		void OnEndDrag(PointerEventData eventData);
-	}
-
-	public static class ExecuteEvents
-	{
-		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
-
-		public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, e) => h.OnPointerDown((PointerEventData)e);
-		public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
-		public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, e) => h.OnBeginDrag((PointerEventData)e);
-		public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, e) => h.OnEndDrag((PointerEventData)e);
-
-		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
-		{
-			if (target == null)
-				return false;
-			bool handled = false;
-			foreach (Component c in target.GetComponents<Component>())
-			{
-				if (c is T handler && (!(c is Behaviour b) || b.isActiveAndEnabled))
-				{
-					functor(handler, eventData);
-					handled = true;
-				}
-			}
-			return handled;
-		}
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	[Serializable]
 	public abstract class UnityEventBase
@@ -31,16 +30,6 @@ namespace UnityEngine.Events
 		internal Delegate[] Snapshot()
 		{
 			return Calls.ToArray();
-		}
-
-		public int GetPersistentEventCount()
-		{
-			return 0;
-		}
-
-		public void RemoveAllListeners()
-		{
-			Calls.Clear();
 		}
 	}
 
@@ -71,28 +60,9 @@ namespace UnityEngine.Events
 	}
 
 	[Serializable]
-	public abstract class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-
-		public void Invoke(T0 arg0, T1 arg1)
-		{
-			foreach (UnityAction<T0, T1> c in Snapshot())
-				c(arg0, arg1);
-		}
-	}
-
-	[Serializable]
 	public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1, T2> call) { Add(call); }
 		public void RemoveListener(UnityAction<T0, T1, T2> call) { Remove(call); }
-
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-		{
-			foreach (UnityAction<T0, T1, T2> c in Snapshot())
-				c(arg0, arg1, arg2);
-		}
 	}
 }

@@ -39,18 +39,13 @@ namespace UnityEngine.UI
 		public enum Type
 		{
 			Simple,
-			Sliced,
 			Tiled,
 			Filled
 		}
 
 		public enum FillMethod
 		{
-			Horizontal,
-			Vertical,
-			Radial90,
-			Radial180,
-			Radial360
+			Horizontal
 		}
 
 		Sprite m_Sprite;

@@ -18,26 +18,9 @@ namespace UnityEngine.UI
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
-
-		public virtual bool IsInteractable()
-		{
-			if (!m_Interactable)
-				return false;
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
-				{
-					if (g.enabled && !g.interactable)
-						return false;
-					if (g.ignoreParentGroups)
-						return true;
-				}
-			}
-			return true;
-		}
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		[Serializable]
 		public class ButtonClickedEvent : UnityEvent
@@ -47,15 +30,9 @@ namespace UnityEngine.UI
 		ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
 		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable())
-				m_OnClick.Invoke();
-		}
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler
+	public class Toggle : Selectable
 	{
 		[Serializable]
 		public class ToggleEvent : UnityEvent<bool>
@@ -76,12 +53,6 @@ namespace UnityEngine.UI
 				onValueChanged.Invoke(value);
 			}
 		}
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable())
-				isOn = !isOn;
-		}
 	}
 
 	public class Slider : Selectable
@@ -97,11 +68,7 @@ namespace UnityEngine.UI
 		float m_Value;
 		SliderEvent m_OnValueChanged = new SliderEvent();
 
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value); } }
 		public virtual float value { get { return m_Value; } set { Set(value); } }
-		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		public float normalizedValue
 		{
@@ -159,8 +126,6 @@ namespace UnityEngine.UI
 
 		string m_Text = string.Empty;
 		OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-
-		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		public string text
 		{
