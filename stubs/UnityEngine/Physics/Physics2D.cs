@@ -60,16 +60,6 @@ namespace UnityEngine
 		}
 
 		static Dictionary<(int, int, bool), Contact> contacts = new Dictionary<(int, int, bool), Contact>();
-		static HashSet<(int, int)> ignored = new HashSet<(int, int)>();
-		static int[] layerMatrix = NewMatrix();
-
-		static int[] NewMatrix()
-		{
-			int[] m = new int[32];
-			for (int i = 0; i < 32; i++)
-				m[i] = -1;
-			return m;
-		}
 
 		static (int, int) Key(Object a, Object b)
 		{
@@ -80,15 +70,8 @@ namespace UnityEngine
 		internal static void ResetState()
 		{
 			contacts.Clear();
-			ignored.Clear();
-			layerMatrix = NewMatrix();
 			gravity = new Vector2(0f, -9.81f);
 			queriesHitTriggers = queriesStartInColliders = autoSimulation = true;
-		}
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			return (layerMatrix[layer1] & (1 << layer2)) == 0;
 		}
 
 		internal static void Step(float dt)
@@ -203,7 +186,7 @@ namespace UnityEngine
 						continue;
 					if (ra == rb || sa.Empty || sb.Empty || !sa.Near(sb.min, sb.max))
 						continue;
-					if (GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) || ignored.Contains(Key(a, b)) || ra != null && rb != null && jointed.Contains(Key(ra, rb)))
+					if (ra != null && rb != null && jointed.Contains(Key(ra, rb)))
 						continue;
 					Contact k = new Contact { a = a, b = b, ra = ra, rb = rb };
 					if (Shape2D.Overlap(sa, sb, out k.point, out k.normal, out _))
