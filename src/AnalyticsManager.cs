@@ -351,7 +351,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
     }
 
     // Page View
-    public void PageView(string location, string page_url = "", string message = "")
+    public void PageView(string location, string page_url, string message)
     {
         if (!initialized)
         {

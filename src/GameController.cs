@@ -373,7 +373,7 @@ public class GameController : Originator, ITargetFrameRateDefiner
 		else {
 			attemptsNeeded++;
 		}
-		Singleton<AnalyticsManager>.Instance.PageView ("level_" + Level.Instance.SelectedLevel.AnalyticsCodifiedIndex ());
+		Singleton<AnalyticsManager>.Instance.PageView ("level_" + Level.Instance.SelectedLevel.AnalyticsCodifiedIndex (), string.Empty, string.Empty);
 	
 		Messenger.Broadcast ("GameControllerStart");
 	

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Application (paths, platform, language, log event) and its enums.
+// Stand-in for the Unity engine: Application (paths, platform, language) and its enums.
 using System;
 using System.IO;
 using UnityEngine.SceneManagement;
@@ -34,20 +34,6 @@ namespace UnityEngine
 
 	public class Application
 	{
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-		public static event LogCallback logMessageReceived;
-
-		internal static void Reset()
-		{
-			logMessageReceived = null;
-		}
-
-		internal static void RaiseLog(string condition, string stackTrace, LogType type)
-		{
-			logMessageReceived?.Invoke(condition, stackTrace, type);
-		}
-
 		static string Dir(string path)
 		{
 			Directory.CreateDirectory(path);

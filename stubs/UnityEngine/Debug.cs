@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Debug (log lines to the console and to Debug.Lines, Application.logMessageReceived).
+// Stand-in for the Unity engine: Debug (log lines to the console and to Debug.Lines).
 using System;
 using System.Collections.Generic;
 
@@ -7,8 +7,6 @@ namespace UnityEngine
 	public class Debug
 	{
 		public static readonly List<string> Lines = new List<string>();
-		[ThreadStatic]
-		static bool raising;
 
 		// A release player: debug-only paths of the game (simulated payments, debug buttons) stay off.
 		public static bool isDebugBuild
@@ -16,26 +14,12 @@ namespace UnityEngine
 			get { return false; }
 		}
 
-		static void Write(LogType type, string message, string stackTrace)
+		static void Write(LogType type, string message)
 		{
 			string line = type == LogType.Log ? message : type + ": " + message;
 			lock (Lines)
 				Lines.Add(line);
 			Console.Out.WriteLine(line);
-			if (raising)
-				return;
-			raising = true;
-			try
-			{
-				Application.RaiseLog(message, stackTrace, type);
-			}
-			catch (Exception)
-			{
-			}
-			finally
-			{
-				raising = false;
-			}
 		}
 
 		static string Text(object message)
@@ -45,22 +29,22 @@ namespace UnityEngine
 
 		public static void Log(object message, Object context = null)
 		{
-			Write(LogType.Log, Text(message), "");
+			Write(LogType.Log, Text(message));
 		}
 
 		public static void LogWarning(object message, Object context = null)
 		{
-			Write(LogType.Warning, Text(message), "");
+			Write(LogType.Warning, Text(message));
 		}
 
 		public static void LogError(object message, Object context = null)
 		{
-			Write(LogType.Error, Text(message), "");
+			Write(LogType.Error, Text(message));
 		}
 
 		public static void LogException(Exception exception, Object context = null)
 		{
-			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message);
 			Console.Out.WriteLine(exception.StackTrace);
 		}
 	}

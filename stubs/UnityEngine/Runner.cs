@@ -161,7 +161,6 @@ namespace UnityEngine
 			Input.ResetState();
 			PlayerPrefs.Reload();
 			Resources.Reset();
-			Application.Reset();
 			lock (Debug.Lines)
 				Debug.Lines.Clear();
 		}
