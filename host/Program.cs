@@ -33,23 +33,8 @@ public static class Program
 		PlayerPrefs.SetString("S3_PREFIX", "http://127.0.0.1:" + server.Port + "/s3/");
 
 		// The start scene's root objects, built inactive so that their inspector values are set before
-		// Awake, as a scene load does. The persistent overlay: a canvas with its fade image first, and its
-		// transition panel, a blank prefab.
-		Overlay overlay = Add<Overlay>("Overlay", null);
-		overlay.gameObject.AddComponent<Canvas>();
-		Add<Image>("Fade", overlay.transform);
-		TransitionTooltip tooltip = Add<TransitionTooltip>("TooltipPanel", null);
-		tooltip.gameObject.AddComponent<CanvasGroup>();
-		tooltip.animator = tooltip.gameObject.AddComponent<Animator>();
-		tooltip.tooltip = Add<Image>("Tooltip", tooltip.transform).gameObject;
-		tooltip.assetBundleSlider = Add<Slider>("Slider", tooltip.transform);
-		tooltip.backButton = Add<Button>("Back", tooltip.transform);
-		tooltip.acceptButton = Add<Button>("Accept", tooltip.transform);
-		tooltip.acceptButtonText = Add<Text>("AcceptText", tooltip.transform);
-		tooltip.connectionErrorText = Add<Text>("Error", tooltip.transform);
-		overlay.tooltipPanelPrefabPath = "UI/TooltipPanel";
-		Resources.Register(overlay.tooltipPanelPrefabPath, tooltip.gameObject);
-
+		// Awake, as a scene load does.
+		MakeOverlay();
 		LoadingInitial loading = Add<LoadingInitial>("LoadingInitial", null);
 		loading.userId = Add<Text>("UserId", loading.transform);
 		loading.downloadingText = Add<Text>("DownloadingText", loading.transform);
@@ -64,13 +49,39 @@ public static class Program
 		wait.LoadLevelAsync = true;
 		initializer.FacebookDataLoadedEvent.AddListener(() => wait.LoadNextLevelDelayed());
 
-		overlay.gameObject.SetActive(true);
 		loading.gameObject.SetActive(true);
 		initializer.gameObject.SetActive(true);
 		return Runner.RunUntil(() => SceneManager.GetActiveScene().buildIndex != 0, maxFrames);
 	}
 
-	static T Add<T>(string name, Transform parent) where T : Component
+	/// <summary>
+	/// The start scene's persistent overlay, woken: a canvas with its fade image first, and its transition
+	/// panel, a blank prefab.
+	/// </summary>
+	public static Overlay MakeOverlay()
+	{
+		Overlay overlay = Add<Overlay>("Overlay", null);
+		overlay.gameObject.AddComponent<Canvas>();
+		Add<Image>("Fade", overlay.transform);
+		TransitionTooltip tooltip = Add<TransitionTooltip>("TooltipPanel", null);
+		tooltip.gameObject.AddComponent<CanvasGroup>();
+		tooltip.animator = tooltip.gameObject.AddComponent<Animator>();
+		tooltip.tooltip = Add<Image>("Tooltip", tooltip.transform).gameObject;
+		tooltip.assetBundleSlider = Add<Slider>("Slider", tooltip.transform);
+		tooltip.backButton = Add<Button>("Back", tooltip.transform);
+		tooltip.acceptButton = Add<Button>("Accept", tooltip.transform);
+		tooltip.acceptButtonText = Add<Text>("AcceptText", tooltip.transform);
+		tooltip.connectionErrorText = Add<Text>("Error", tooltip.transform);
+		overlay.tooltipPanelPrefabPath = "UI/TooltipPanel";
+		Resources.Register(overlay.tooltipPanelPrefabPath, tooltip.gameObject);
+		overlay.gameObject.SetActive(true);
+		return overlay;
+	}
+
+	/// <summary>
+	/// A scene object: a root one is built inactive, to be woken once its inspector values are set.
+	/// </summary>
+	public static T Add<T>(string name, Transform parent) where T : Component
 	{
 		GameObject go = new GameObject(name);
 		if (parent == null)

@@ -74,7 +74,7 @@ public class BundleTests : GameTest
 	public void AMapPieceWhoseBundleCannotBeDownloadedOffersTheRetryThatLoadsIt()
 	{
 		Bundles(new(), new() { ["Piece"] = "missing" }, false, "missing");
-		Overlay overlay = EventTests.MakeOverlay();
+		Overlay overlay = Program.MakeOverlay();
 		GameObject menu = new GameObject("Menu");
 		menu.SetActive(false);
 		EventTests.Held<MapUIController>().menuController = menu.AddComponent<MenuController>();

@@ -36,31 +36,6 @@ public class EventTests : GameTest
 		Assert.True(Runner.RunUntil(() => Singleton<AppConfig>.Instance.ConfigLoaded, 600));
 	}
 
-	// The overlay of the start scene, with its transition panel prefab.
-	internal static Overlay MakeOverlay()
-	{
-		GameObject panel = new GameObject("TooltipPanel");
-		panel.SetActive(false);
-		panel.AddComponent<CanvasGroup>();
-		TransitionTooltip tip = panel.AddComponent<TransitionTooltip>();
-		tip.animator = panel.AddComponent<Animator>();
-		tip.assetBundleSlider = Make<Slider>("Slider", panel.transform);
-		tip.backButton = Make<Button>("Back", panel.transform);
-		tip.acceptButton = Make<Button>("Accept", panel.transform);
-		tip.acceptButtonText = Make<Text>("AcceptText", panel.transform);
-		tip.connectionErrorText = Make<Text>("Error", panel.transform);
-		tip.tooltip = new GameObject("Tooltip");
-		Resources.Register("TooltipPanel", panel);
-		GameObject go = new GameObject("Overlay");
-		go.SetActive(false);
-		go.AddComponent<Canvas>();
-		Make<Image>("Fade", go.transform);
-		Overlay overlay = go.AddComponent<Overlay>();
-		overlay.tooltipPanelPrefabPath = "TooltipPanel";
-		go.SetActive(true);
-		return overlay;
-	}
-
 	// A prefab of the event bundles (the bundle stand-in finds a prefab by its name among the registered ones).
 	internal static T Prefab<T>(string name, Action<T, Transform> fill) where T : Component
 	{
@@ -76,7 +51,7 @@ public class EventTests : GameTest
 	// The event map scene's objects: overlay, sound, the popovers' parent and the UI controller.
 	static EventMapUIController EventMap()
 	{
-		MakeOverlay();
+		Program.MakeOverlay();
 		Make<SoundManager>();
 		new GameObject("Popovers");
 		return Make<EventMapUIController>();

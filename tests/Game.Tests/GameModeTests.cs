@@ -101,12 +101,7 @@ public class GameModeTests : GameTest
 		GameController.playWithSnowgies = false;
 		GameController.generateLevelWithoutWaiting = true;
 
-		Prefab("Test/Tooltip", typeof(CanvasGroup), typeof(TransitionTooltip));
-		GameObject overlay = new GameObject("Overlay", typeof(Canvas));
-		overlay.SetActive(false);
-		Node(overlay.transform, 0f, 0f, typeof(UnityEngine.UI.Image));
-		overlay.AddComponent<Overlay>().tooltipPanelPrefabPath = "Test/Tooltip";
-		overlay.SetActive(true);
+		Program.MakeOverlay();
 
 		GameObject root = new GameObject("GameScene");
 		root.SetActive(false);

@@ -113,16 +113,7 @@ public class GameplayTests : GameTest
 		GameController.startingPowerUps = new List<PowerUpType>(preLevel);
 		GameController.playWithSnowgies = false;
 
-		GameObject tip = new GameObject("Tooltip");
-		Resources.Register("Test/Tooltip", tip);
-		tip.AddComponent<CanvasGroup>();
-		Fill(tip.AddComponent<TransitionTooltip>());
-		GameObject overlay = new GameObject("Overlay");
-		overlay.SetActive(false);
-		overlay.AddComponent<Canvas>();
-		Add<Image>("Fade", overlay.transform);
-		overlay.AddComponent<Overlay>().tooltipPanelPrefabPath = "Test/Tooltip";
-		overlay.SetActive(true);
+		Program.MakeOverlay();
 
 		GameObject root = new GameObject("LevelScene");
 		root.SetActive(false);

@@ -94,12 +94,7 @@ public class ScreenTests : GameTest
 		Assert.True(Runner.RunUntil(() => AppConfig.Instance.ConfigLoaded, 600));
 		SaveManager.Instance.Init();
 		new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
-		Prefab<TransitionTooltip>(t => t.gameObject.AddComponent<CanvasGroup>(), "Tooltip");
-		Build<Overlay>(o =>
-		{
-			o.tooltipPanelPrefabPath = "Tooltip";
-			Node(o.transform, typeof(Image));
-		});
+		Program.MakeOverlay();
 		Build<SoundManager>(m => m.starCollectedPopover.AddRange(new AudioClip[3]));
 		canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).transform;
 		new GameObject("Popovers").transform.SetParent(canvas, false);

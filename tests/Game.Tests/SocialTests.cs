@@ -150,12 +150,7 @@ public class SocialTests : GameTest
 	// popover and the picker's popover.
 	static FacebookRequestsList Picker()
 	{
-		Prefab<TransitionTooltip>("Tooltip").gameObject.AddComponent<CanvasGroup>();
-		Build<Overlay>(o =>
-		{
-			o.tooltipPanelPrefabPath = "Tooltip";
-			new GameObject("Fade", typeof(Image)).transform.SetParent(o.transform, false);
-		});
+		Program.MakeOverlay();
 		Build<SoundManager>();
 		FacebookRequestsList list = null;
 		GameObject ui = new GameObject("UI");

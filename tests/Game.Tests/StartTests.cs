@@ -26,16 +26,6 @@ public class StartTests : GameTest
 		base.Dispose();
 	}
 
-	static T Add<T>(string name, Transform parent) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		if (parent == null)
-			go.SetActive(false);
-		else
-			go.transform.SetParent(parent, false);
-		return go.AddComponent<T>();
-	}
-
 	// A new session: the world is emptied and the saved user is read again.
 	static void Restart()
 	{
@@ -198,15 +188,15 @@ public class StartTests : GameTest
 			local.SetScore(1, 3500);
 			local.SetStar(1, 2);
 
-			AlertsLoadingPopover popover = Add<AlertsLoadingPopover>("Alerts", null);
+			AlertsLoadingPopover popover = Program.Add<AlertsLoadingPopover>("Alerts", null);
 			popover.gameObject.AddComponent<Animator>();
 			popover.genericLoading = new GameObject("Loading");
 			popover.messagePanel = new GameObject("Message");
 			popover.conflictPanel = new GameObject("Conflict");
-			popover.localCoins = Add<Text>("LocalCoins", popover.transform);
-			popover.localProgress = Add<Text>("LocalProgress", popover.transform);
-			popover.cloudCoins = Add<Text>("CloudCoins", popover.transform);
-			popover.cloudProgress = Add<Text>("CloudProgress", popover.transform);
+			popover.localCoins = Program.Add<Text>("LocalCoins", popover.transform);
+			popover.localProgress = Program.Add<Text>("LocalProgress", popover.transform);
+			popover.cloudCoins = Program.Add<Text>("CloudCoins", popover.transform);
+			popover.cloudProgress = Program.Add<Text>("CloudProgress", popover.transform);
 			popover.gameObject.SetActive(true);
 
 			PlayerPrefs.SetString("GAME_FB_USER", "fb1");

@@ -26,12 +26,7 @@ public class StoreTests : GameTest
 		SaveManager.Instance.Init();
 		Messenger.AddListener<string, Action>("ShowMessage", (m, a) => told.Add(m));
 		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-		Component tip = Build<TransitionTooltip>();
-		tip.gameObject.AddComponent<CanvasGroup>();
-		Resources.Register("Tooltip", tip.gameObject);
-		Overlay overlay = Build<Overlay>();
-		overlay.tooltipPanelPrefabPath = "Tooltip";
-		Make<Image>("Fade", overlay.transform).transform.SetAsFirstSibling();
+		Program.MakeOverlay();
 		UIController ui = Build<UIController>();
 		ui.alertsLoadingPopover = Build<AlertsLoadingPopover>(ui.transform);
 		ui.alertsLoadingPopover.gameObject.AddComponent<Animator>();
@@ -40,7 +35,7 @@ public class StoreTests : GameTest
 		shop.hangingEffect = Make<HangingItemEffect>("Hanging", shop.transform);
 		shop.coinsShopElementPrefab = Build<CoinsShopElement>().gameObject;
 		shop.coinsShopElementPrefab.AddComponent<LayoutElement>();
-		foreach (Component c in new Component[] { Build<SoundManager>(), overlay, ui })
+		foreach (Component c in new Component[] { Build<SoundManager>(), ui })
 			c.gameObject.SetActive(true);
 		// The map asks the store first (MapUIController: CanMakePurchases); it starts billing on its first frame.
 		Assert.True(InAppsManager.Instance.CanMakePurchases);
