@@ -999,11 +999,11 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
             {
                 // The float amount becomes an integer count of hundredths and is floored, not
                 // rounded. For example, 2.5 becomes 250 and 0.015 becomes 1.
-                analytics.SpendMoney(Mathf.FloorToInt(amount * 100f), itemName, "0");
+                analytics.SpendMoney((int)System.Math.Floor((decimal)amount * 100m), itemName, "0");
             }
             else
             {
-                analytics.SpendMoney(Mathf.FloorToInt(amount * 100f), itemName, GetLevelName(level));
+                analytics.SpendMoney((int)System.Math.Floor((decimal)amount * 100m), itemName, GetLevelName(level));
             }
             
             if (enableLogs)
