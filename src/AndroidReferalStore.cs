@@ -23,8 +23,14 @@ public class AndroidReferalStore : ReferalStore
 		// The bundle key is the activity's own APP_ID constant, and the value is this app's
 		// package name.
 		bundle.Call ("putString", rsActivityClass.GetStatic<string>("APP_ID"), currentActivity.Call<string>("getPackageName"));
-		rsIntent.Call<AndroidJavaObject>("putExtras",bundle);
+		rsIntent.Call<AndroidJavaObject>("putExtras",bundle).Dispose();
 		currentActivity.Call ("startActivity", rsIntent);
+
+		bundle.Dispose();
+		rsIntent.Dispose();
+		rsActivityClass.Dispose();
+		currentActivity.Dispose();
+		unityPlayerActivity.Dispose();
 	}
 
 	/// <summary>
