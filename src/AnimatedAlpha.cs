@@ -11,6 +11,8 @@ public class AnimatedAlpha : MonoBehaviour
 	public float animationTime;
 
 	private Image _myImage;
+	private Color _originalColor;
+	private bool _animating;
 
 	private void Awake()
 	{
@@ -24,6 +26,15 @@ public class AnimatedAlpha : MonoBehaviour
 		StartCoroutine(Animate());
 	}
 
+	private void OnDisable()
+	{
+		if (_animating)
+		{
+			_myImage.color = _originalColor;
+			_animating = false;
+		}
+	}
+
 	private IEnumerator Animate()
 	{
 		float accum = 0;
@@ -33,6 +44,8 @@ public class AnimatedAlpha : MonoBehaviour
 		}
 
 		Color originalColor = _myImage.color;
+		_originalColor = originalColor;
+		_animating = true;
 		Color tempColor = originalColor;
 		tempColor.a = 0;
 
@@ -47,5 +60,6 @@ public class AnimatedAlpha : MonoBehaviour
 		}
 
 		_myImage.color = originalColor;
+		_animating = false;
 	}
 }
