@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -93,7 +94,7 @@ public class AnimationEvents : StateMachineBehaviour
         {
             animator.SendMessage(animEvent.method, paramInt);
         }
-        else if (float.TryParse(animEvent.param, out paramFloat))
+        else if (float.TryParse(animEvent.param, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out paramFloat))
         {
             animator.SendMessage(animEvent.method, paramFloat);
         }
