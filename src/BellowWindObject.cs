@@ -73,7 +73,7 @@ public class BellowWindObject : TriggerUnbreakableObject {
 	public override bool BounceVelocityModifier(Ball ball, Vector2 collisionNormal, Vector2 incomingVelocity,
 		Vector2 contactPoint, CollisionableObject previousCurvedObject, out Vector2 velocityResult, out bool recalculatePrediction)
 	{
-		float contactPointNormalized = transform.InverseTransformPoint(contactPoint).x;
+		float contactPointNormalized = transform.localPosition.x + transform.InverseTransformPoint(contactPoint).x;
 		// Outside the zone the ball keeps its incoming velocity, and a new prediction is still
 		// asked for.
 		if(contactPointNormalized >= minZone && contactPointNormalized <= maxZone)
