@@ -151,6 +151,8 @@ public class BoostersPackPowerUpButton : PowerUpButton {
 	public void AnimateBoosters(bool preLevel, List<Booster> boosterTypes, Vector2 initialPosition) {
 		List<Transform> boosters = new List<Transform>();
 		List<Vector3> destinationBalls = new List<Vector3>();
+		List<int> targetIndexes = new List<int>();
+		List<Booster> assignedTypes = new List<Booster>();
 		int i;
 
 		// Booster i aims at pool ball i. Balls that fail the candidate check, or yield no tile,
@@ -169,6 +171,8 @@ public class BoostersPackPowerUpButton : PowerUpButton {
 
 					boosters.Add (booster);
 					destinationBalls.Add (destinationBall.transform.position);
+					targetIndexes.Add (i);
+					assignedTypes.Add (boosterTypes[i]);
 				}
 			}
 		}
@@ -183,7 +187,7 @@ public class BoostersPackPowerUpButton : PowerUpButton {
 			// degrees, leaving a small gap.
 			int angle = (360 / boosters.Count) * i;
 			Vector2 direction = Quaternion.Euler (0f, 0f, -angle) * Vector2.up;
-			StartCoroutine (AnimateBooster (preLevel, i, boosters [i], direction, initialPosition, destinationBalls [i], boosterTypes[i]));
+			StartCoroutine (AnimateBooster (preLevel, targetIndexes [i], boosters [i], direction, initialPosition, destinationBalls [i], assignedTypes [i]));
 			// Each coroutine decrements this when it lands. The last one to land runs the shared
 			// callback.
 			animationsPending++;
