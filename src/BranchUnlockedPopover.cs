@@ -74,7 +74,7 @@ public class BranchUnlockedPopover : Popover
         }
 
         if (scrollRect != null)
-            scrollRect.enabled = itemsParent.transform.childCount > 4;
+            scrollRect.enabled = itemsDictionary.Count > 4;
     }
 
     IEnumerator UpdateCounter(Treasure treasure)
