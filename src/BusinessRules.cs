@@ -249,9 +249,9 @@ public class BusinessRules : Singleton<BusinessRules>
 		{
 			int end = condition.IndexOf("}", pos);
 			string subCondition = condition.Substring(pos + key.Length, end - pos - key.Length);
-			// The id is inserted into a regex pattern without escaping, so ids that contain regex
-			// metacharacters will not match.
-			condition = Regex.Replace(condition, key + subCondition + "}", (completed)? Singleton<SaveManager>.Instance.User.HasCompletedEvent(subCondition).ToString() : Singleton<SaveManager>.Instance.User.HasPlayedEvent(subCondition).ToString());
+			// The id is escaped before it goes into the regex pattern, so it is always matched
+			// literally.
+			condition = Regex.Replace(condition, Regex.Escape(key + subCondition + "}"), (completed)? Singleton<SaveManager>.Instance.User.HasCompletedEvent(subCondition).ToString() : Singleton<SaveManager>.Instance.User.HasPlayedEvent(subCondition).ToString());
 			pos = condition.IndexOf(key);
 		}
 

@@ -28,6 +28,17 @@ public class CoreTests : GameTest
 	}
 
 	[Fact]
+	public void BusinessRulesTakeAnEventIdAsWritten()
+	{
+		LoadConfig();
+		SaveManager.Instance.User.SetEventPlayed("spring+");
+		Assert.False(BusinessRules.Instance.CheckCondition("{PlayedEvent_summer}"));
+		// Run aside, so that a condition that never resolves fails the test instead of stopping the run.
+		var played = System.Threading.Tasks.Task.Run(() => BusinessRules.Instance.CheckCondition("{PlayedEvent_spring+}"));
+		Assert.True(played.Wait(5000) && played.Result);
+	}
+
+	[Fact]
 	public void QualityComesFromTheStoredBenchmarkAndABenchmarkStoresItsChoice()
 	{
 		PlayerPrefs.SetInt("LastQualityBenchmark", (int)QualityLevel.MEDIUM);
