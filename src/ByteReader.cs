@@ -143,8 +143,7 @@ public class ByteReader
 				}
 				nextLine = nextLine.Replace("\\n", "\n");
 				line = line + "\n" + nextLine;
-				// This skips the "\n" that was just appended so that scanning resumes after it.
-				++wordStart;
+				// wordStart still marks the start of the open field, so scanning resumes from there.
 			}
 			else
 			{
