@@ -15,7 +15,7 @@ public class Candy : DroppableObject
                 particle.transform.position = transform.position - new Vector3(0, GetComponent<Collider2D>().bounds.extents.y, 10);
                 Destroy(particle, 2f);
             }
-            Die();
+            base.Die();
         }
     }
 
@@ -42,7 +42,7 @@ public class Candy : DroppableObject
     }
 
     protected override void Die() {
-        // A candy that dies always leaves a new ball, counted alive and announced as
+        // A candy that dies in the box leaves a new ball, counted alive and announced as
         // "BallInTheBox".
         var ball = (GameObject)Instantiate(GameController.instance.cannon.pool.ball, transform.position, Quaternion.identity);
         GameController.instance.numBallsAlive++;
