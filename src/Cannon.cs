@@ -588,8 +588,8 @@ public class Cannon : MonoBehaviour
 			}
 		}
 		
-		if(index < shotAngles.Length - 1)
-			while(index < shotAngles.Length - 1)
+		if(index < shotAngles.Length)
+			while(index < shotAngles.Length)
 		{
 			ShootBall();
 			index++;

@@ -419,6 +419,19 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void AWinWithManyBallsLeftShootsEveryOneOfThem()
+	{
+		Play(l => Peg(l, 0f, 0f).category = "goal", 30);
+		Shot();
+		Assert.True(Runner.RunUntil(() => gc.GameWon, 200));
+		Assert.True(Runner.RunUntil(() => Time.timeScale < 0.01f, 100));
+		gc.gameWinSequence.RestoreTimeScale();
+		gc.gameWinSequence.SendMessage("GameWinSequenceFinished");
+		Assert.True(Runner.RunUntil(() => gc.cannon.RemainingBalls() == 0, 600));
+		Assert.Equal(550 + 29 * 250, gc.scoreManager.Score);
+	}
+
+	[Fact]
 	public void AtAWinTheGoalReminderTellsTheGoalReached()
 	{
 		Play(l => Peg(l, 0f, 0f).category = "goal");
