@@ -91,6 +91,7 @@ public class CoinsPopover : Popover {
 		if(Singleton<InAppsManager>.Instance.PendingPayments > 0) {
 			if(null != paymentsWarnings) {
 				paymentsWarnings.text = string.Format(Singleton<Localization>.Instance.Get("pending_payments"), Singleton<InAppsManager>.Instance.PendingPayments);
+				paymentsWarnings.gameObject.SetActive(true);
 			}
 		} else {
 			if(null != paymentsWarnings) {
@@ -162,9 +163,9 @@ public class CoinsPopover : Popover {
 			coinsElement.inApp = inApp;
 			hangingEffect.AddShopElement (t);
 			populated++;
+			// ShowMoreOffers resumes from the index after the last built pack.
+			minShownIndex = i+1;
 			if(populated == 3) {
-				// ShowMoreOffers resumes from the index after the third built pack.
-				minShownIndex = i+1;
 				break;
 			}
 		}
@@ -222,7 +223,11 @@ public class CoinsPopover : Popover {
 			}
 		}
 		StartCoroutine(FadeOutShowAllOffers());
-		StartCoroutine(AnimateNewOffers());
+		if(first) {
+			StartCoroutine(AnimateNewOffers());
+		} else {
+			hangingItemEffect.enabled = true;
+		}
 		SoundManager.Instance.PlayClickSound();
 	}
 
