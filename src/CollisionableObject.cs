@@ -392,6 +392,12 @@ public abstract class CollisionableObject : Originator, IScoreObject
 				}
 				else if (distance > bigAreaRadius)
 				{
+					if (inSmallArea.Contains(ball))
+					{
+						inSmallArea.Remove(ball);
+						Messenger.Broadcast<CollisionableObject, Ball>("SmallAreaLeft", this, ball);
+					}
+
 					if (inBigArea.Contains(ball))
 					{
 						inBigArea.Remove(ball);
@@ -489,7 +495,7 @@ public abstract class CollisionableObject : Originator, IScoreObject
 	{
 		// Curved sliding needs a curve without gaps and a speed above SLIDE_SPEED_THRESHOLD.
 		// Slower or gapped contacts go to the joint bounce below.
-		if (Curve != null && !Curve.hasGap && incomingVelocity.magnitude > SLIDE_SPEED_THRESHOLD)
+		if (Curve != null && Index != null && !Curve.hasGap && incomingVelocity.magnitude > SLIDE_SPEED_THRESHOLD)
 		{
 			if (Curve.piecePoints[(int)Index].bezier != null)
 			{
@@ -660,7 +666,7 @@ public abstract class CollisionableObject : Originator, IScoreObject
 				}
 
 				// Logic to bend the snow if the platter has a curve segment
-				if (Curve != null && bend)
+				if (Curve != null && Index != null && bend)
 					BendCover(cover);
 				else
 				{
