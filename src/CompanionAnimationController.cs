@@ -47,6 +47,10 @@ public class CompanionAnimationController : CharacterAnimationController
                         {
                             runtimeAnimatorController = (RuntimeAnimatorController)Resources.Load("OnDemand/Controllers/Kristoff_With_Sven_Intro", typeof(RuntimeAnimatorController));
                         }
+                        else
+                        {
+                            runtimeAnimatorController = (RuntimeAnimatorController)Resources.Load("OnDemand/Controllers/Kristoff_AnimationController", typeof(RuntimeAnimatorController));
+                        }
                         break;
                     case Character.OLAF:
                         runtimeAnimatorController = (RuntimeAnimatorController)Resources.Load("OnDemand/Controllers/Olaf_With_Holes_Intro", typeof(RuntimeAnimatorController));
