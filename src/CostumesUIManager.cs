@@ -136,7 +136,7 @@ public class CostumesUIManager : MonoBehaviour {
 
         // The select button is hidden for a costume that is already selected; ActivateCostume
         // reads that state to show the tick.
-        if (selectedCostumes.Contains(availableCostumes[costumeViewedByUserIndex])) {
+        if (availableCostumes.Count == 0 || selectedCostumes.Contains(availableCostumes[costumeViewedByUserIndex])) {
             selectButton.SetActive(false);
         } else {
             selectButton.SetActive(true);
@@ -182,7 +182,7 @@ public class CostumesUIManager : MonoBehaviour {
         }
         // Must run after RefreshUI has set selectButton, because the tick mirrors its hidden
         // state.
-        tickSelection.SetActive(!selectButton.activeSelf);
+        tickSelection.SetActive(availableCostumes.Count > 0 && !selectButton.activeSelf);
     }
 
     public void Show(bool show) {
