@@ -106,6 +106,11 @@ public class DraggableBomb : Bomb
 		drag = false;
 	}
 
+	void OnMouseUp()
+	{
+		mouseDown = false;
+	}
+
 	void OnMouseUpAsButton()
 	{
 		mouseDown = false;
