@@ -69,6 +69,6 @@ public class DynamicDifficultyConfig
 
     public override int GetHashCode()
     {
-        return minTries.GetHashCode() * 3 + maxTries * 27 + config.GetHashCode() * 53 << 26;
+        return minTries.GetHashCode() * 3 + maxTries * 27 << 26;
     }
 }
