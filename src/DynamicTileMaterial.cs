@@ -39,7 +39,7 @@ public class DynamicTileMaterial : MonoBehaviour {
 					selectedConfig = tmc;
 					break;
 				}
-				else if (selectedConfig == null || tmc.tries < actualTries && tmc.tries >= selectedConfig.tries) {
+				else if (selectedConfig == null || tmc.tries < actualTries && (selectedConfig.tries > actualTries || tmc.tries >= selectedConfig.tries)) {
 					selectedConfig = tmc;
 				}
 			}
