@@ -15,12 +15,14 @@ namespace ElmeNex
 		public static int AvailableSpaceKb
 		{
 			get {
-				AndroidJavaClass ajc = new AndroidJavaClass("com.elmenex.diskspace.DiskSpace");
+				using (AndroidJavaClass ajc = new AndroidJavaClass("com.elmenex.diskspace.DiskSpace"))
+				{
 				// The flag false asks for internal space and true for external space. The value is
 				// treated as kilobytes, since the megabyte properties divide it by 1024.
 				int space = ajc.CallStatic<int>("availableSpace", false);
 				
 				return space;
+				}
 			}
 		}
 		
@@ -36,10 +38,12 @@ namespace ElmeNex
 		public static int AvailableExternalSpaceKb
 		{
 			get {
-				AndroidJavaClass ajc = new AndroidJavaClass("com.elmenex.diskspace.DiskSpace");
+				using (AndroidJavaClass ajc = new AndroidJavaClass("com.elmenex.diskspace.DiskSpace"))
+				{
 				int space = ajc.CallStatic<int>("availableSpace", true);
 				
 				return space;
+				}
 			}
 		}
 
@@ -89,7 +93,7 @@ namespace ElmeNex
 			catch (System.Exception) {   
 			}    
 			
-			return (int)appSize;
+			return (int)System.Math.Min(appSize, int.MaxValue);
 		}
 		
 
