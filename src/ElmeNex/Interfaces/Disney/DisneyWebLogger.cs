@@ -58,7 +58,7 @@ namespace ElmeNex.Interfaces.Disney
 		{
 			get { return _trackURL; }
 			// Parses the query of an absolute URL into a dictionary. new Uri throws on null or
-			// relative input, and ToDictionary throws if a key appears twice.
+			// relative input, and only the first value of a repeated key is kept.
 			set 
 			{
 				if (Debug.isDebugBuild)
@@ -70,7 +70,7 @@ namespace ElmeNex.Interfaces.Disney
 				// Splitting on '=' drops empty pieces. So "a=b=c" keeps "b=c" as the value, "k"
 				// alone gets an empty value, and "a==b" yields "b".
 				var dict = myUri.Query.TrimStart('?').Split(new char[] { '&', ';' }, StringSplitOptions.RemoveEmptyEntries)
-					.Select(kvp => kvp.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries))
+					.Select(kvp => kvp.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries)).GroupBy(kvp => kvp[0]).Select(g => g.First())
 						.ToDictionary(kvp => kvp[0], kvp => kvp.Length > 2 ? string.Join("=", kvp, 1, kvp.Length - 1) : kvp.Length > 1 ? kvp[1] : string.Empty);
 
 				string formattedUrl = string.Empty;
@@ -153,7 +153,7 @@ namespace ElmeNex.Interfaces.Disney
 
 		#region WRAPPER
 		protected override void LogGameAction (string context, string action, string message){
-			LogInfo("game_action", string.Format("action={0}&context={1}&message={2}&transaction_id={3}&browser_id={4}", action, context, message, _sessionId, _browserId));
+			LogInfo("game_action", string.Format("action={0}&context={1}&message={2}&transaction_id={3}&browser_id={4}", WWW.EscapeURL(action ?? string.Empty), WWW.EscapeURL(context ?? string.Empty), WWW.EscapeURL(message ?? string.Empty), _sessionId, _browserId));
 		}
 
 		protected override void LogSpendMoney (string currency, string amount, string type, string source, string subType, string level){
@@ -254,7 +254,7 @@ namespace ElmeNex.Interfaces.Disney
 		private static string getTimeStamp()
 		{
 			DateTime dtNow = DateTime.UtcNow;
-			DateTime result2 = Convert.ToDateTime("1/1/1970 0:00:00 AM");
+			DateTime result2 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 			TimeSpan result = dtNow.Subtract(result2);
 			
 			return ((long)(((result.Days * 24 + result.Hours) * 60 + result.Minutes) * 60 + result.Seconds)).ToString();
