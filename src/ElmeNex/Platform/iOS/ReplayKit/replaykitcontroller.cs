@@ -128,12 +128,12 @@ namespace ElmeNex.Platform.iOS.ReplayKit
 		{
 			float time = 0;
 			
-			// Polls once per frame for up to two seconds of scaled time; with Time.timeScale at 0
-			// the deltas are zero, so only an available recording ends the wait.
+			// Polls once per frame for up to two seconds of unscaled time, so the wait also ends
+			// while Time.timeScale is 0.
 			while(!Binding.HaveRecordingAvailable && time < 2)
 			{
 				yield return null;
-				time += Time.deltaTime;
+				time += Time.unscaledDeltaTime;
 			}
 			
 			// Runs even if the wait ran out without a recording.
