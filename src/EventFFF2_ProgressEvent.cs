@@ -158,11 +158,11 @@ public class ProgressEventSavegame {
     }
 
     /// <summary>
-    /// Leaves configuration as an empty, non-null list. ToDict then writes it and the constructor
-    /// reads it back as non-null.
+    /// Leaves configuration as null. ToDict then omits it and the constructor reads it back as
+    /// null.
     /// </summary>
     public void Delete() {
-        configuration = new List<int>();
+        configuration = null;
         checkpointsRewarded = new List<int>();
         Save();
     }
