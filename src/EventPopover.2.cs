@@ -180,7 +180,7 @@ public class EventPopover : Popover {
 
         if(scrollRect != null)
         {
-            scrollRect.enabled = itemsParent.transform.childCount > 4;
+            scrollRect.enabled = rewards.Count > 4;
         }
     }
 }
