@@ -163,6 +163,6 @@ public class EventPopover : Popover
         }
 
         if (scrollRect != null)
-            scrollRect.enabled = itemsParent.transform.childCount > 4;
+            scrollRect.enabled = rewards.Count > 4;
     }
 }
