@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,6 +17,7 @@ public class EventProgressDrawer : MonoBehaviour {
     public float unlockSpritesSizeRatio = 0.856f;
 
     ObjectiveElement actual;
+    List<GameObject> spawned = new List<GameObject>();
 
 
     /// <summary>
@@ -24,6 +26,13 @@ public class EventProgressDrawer : MonoBehaviour {
     /// currentLevel 7: small slots 5, 6, 8, 9, a big slot 7 and a big right slot 10.
     /// </summary>
     public void Init(bool levelWon = false){
+
+        StopAllCoroutines();
+        foreach (GameObject old in spawned)
+        {
+            if (old != null) Destroy(old);
+        }
+        spawned.Clear();
 
         EventFFF2CheckPoint finish = null, start = null;
         for(int i = 0; i < Singleton<EventsManager>.Instance.WeekendEvent.checkpoints.Length; i++){
@@ -37,9 +46,13 @@ public class EventProgressDrawer : MonoBehaviour {
             }
         }
 
+        // Needs a checkpoint whose level is above currentLevel; without one nothing is drawn.
+        if (finish == null)
+        {
+            return;
+        }
+
         int n0 = start != null ? start.level : 0;
-        // Needs a checkpoint whose level is above currentLevel; without one finish stays null and
-        // this line throws.
         int n1 = finish.level;
 
         ObjectiveElement previous = null;
@@ -68,6 +81,7 @@ public class EventProgressDrawer : MonoBehaviour {
             }
 
             // Children are added in level order, which gives their order in the row.
+            spawned.Add(instance.gameObject);
             instance.transform.SetParent(this.transform);
             instance.transform.localScale = Vector3.one;
             instance.transform.localPosition = UnityEngine.Vector3.zero;
@@ -76,6 +90,7 @@ public class EventProgressDrawer : MonoBehaviour {
 
         ObjectiveElement right = Instantiate(this.objectiveElement_BigRight).GetComponent<ObjectiveElement>();
         right.Configure(n1, false, false);
+        spawned.Add(right.gameObject);
         right.transform.SetParent(this.transform);
         right.transform.localScale = Vector3.one;
         right.transform.localPosition = UnityEngine.Vector3.zero;
