@@ -8,6 +8,7 @@
  */
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine.UI;
 
 public class EventProgressDrawer : MonoBehaviour
@@ -19,6 +20,7 @@ public class EventProgressDrawer : MonoBehaviour
     public GameObject objectiveElement_SmallCentre;
 
     ObjectiveElement actual;
+    List<GameObject> spawned = new List<GameObject>();
 
     public float unlockAnimationTime = 0.7f;
     public float unlockAnimationDelay = 0.5f;
@@ -26,6 +28,13 @@ public class EventProgressDrawer : MonoBehaviour
 
     public void Init( bool levelWon = false )
     {
+        StopAllCoroutines();
+        foreach (GameObject old in spawned)
+        {
+            if (old != null) Destroy(old);
+        }
+        spawned.Clear();
+
         EventFFF2CheckPoint end = null;
         EventFFF2CheckPoint start = null;
 
@@ -45,6 +54,11 @@ public class EventProgressDrawer : MonoBehaviour
             }
         }
             
+        if(end == null)
+        {
+            return;
+        }
+
         int startLevel = start != null ? start.level : 0;
         int endLevel = end.level;
 
@@ -74,6 +88,7 @@ public class EventProgressDrawer : MonoBehaviour
                     winned = li;
                 }
             }
+            spawned.Add(li.gameObject);
             // SetParent keeps world values by default, so scale, position and rotation are reset
             // to those of a plain child.
             li.transform.SetParent(transform);
@@ -85,6 +100,7 @@ public class EventProgressDrawer : MonoBehaviour
         //For final level paint it like the intermediate levels
         li = GameObject.Instantiate(objectiveElement_BigRight).GetComponent<ObjectiveElement>();
         li.Configure(endLevel, false, false);
+        spawned.Add(li.gameObject);
         li.transform.SetParent(transform);
         li.transform.localScale = Vector3.one;
         li.transform.localPosition = Vector3.zero;

@@ -197,6 +197,44 @@ public class EventTests : GameTest
 		Assert.Equal(new[] { false, true, false }, pedestals.Select(p => p.nextLevelParticles.activeSelf));
 	}
 
+	// The popover's strip runs from the last checkpoint passed up to the next one, drawn anew at each show.
+	[Fact]
+	public void AWeekendLevelPopoverDrawsItsStripOnceAndOpensPastTheLastCheckpoint()
+	{
+		Serve("AssetBundle/1.0.0/Android/weekend", "ASSETBUNDLE\nLevelPopoverEventMap");
+		Serve("Events/1.0.0/Events.json", Weekend("""[{"level":2,"prizes":{"Coins":50}}]"""));
+		LoadConfig();
+		EventsManager events = LoadEvents();
+		EventMapUIController ui = EventMap();
+		GameObject marker = Prefab<ObjectiveElement>("Marker", (m, t) => { }).gameObject;
+		Prefab<LevelPopoverEventMap>("LevelPopoverEventMap", (p, t) =>
+		{
+			p.levelName = Make<Text>("Name", t);
+			p.objetiveMessage = Make<Text>("Goal", t);
+			p.preLevelPowerUps = Make<PreLevelPowerUps>("PowerUps", t);
+			p.preLevelPowerUps.buttons = new Button[0];
+			p.goalImage = Make<Image>("GoalImage", t);
+			p.goalSprites = new GoalImageEntry[0];
+			p.progressDrawer = Make<EventProgressDrawer>("Strip", t);
+			p.progressDrawer.objectiveElement_BigLeft = p.progressDrawer.objectiveElement_BigCentre = p.progressDrawer.objectiveElement_BigRight = marker;
+			p.progressDrawer.objectiveElement_SmallLeft = p.progressDrawer.objectiveElement_SmallCentre = marker;
+		});
+		LevelPopoverEventMap popover = null;
+		ui.ShowEventLevelPopover(events.WeekendEvent.levels[0]);
+		Assert.True(Runner.RunUntil(() => (popover = UnityEngine.Object.FindObjectOfType<LevelPopoverEventMap>()) != null && popover.IsShowed, 300));
+		ui.ShowEventLevelPopover(events.WeekendEvent.levels[0]);
+		Runner.Frame();
+		// Levels 0 and 1, and the checkpoint at 2.
+		Assert.Equal(3, popover.progressDrawer.transform.childCount);
+
+		// Level 2 reached: no checkpoint is left ahead, and the popover still opens.
+		popover.Deactivate();
+		events.WeekendEvent.Progress.currentLevel = 2;
+		ui.ShowEventLevelPopover(events.WeekendEvent.levels[2]);
+		Assert.True(popover.IsShowed);
+		Assert.EndsWith(" 3", popover.levelName.text);
+	}
+
 	[Fact]
 	public void AReachedChestGrantsItsPrizesOnceAndALostLevelRestartsFromIt()
 	{
