@@ -28,6 +28,10 @@ public class FacebookFriendAvatarImage : MonoBehaviour
             if (userData != value)
             {
                 userData = value;
+                if (userData == null)
+                {
+                    return;
+                }
                 FacebookId = userData.FBUserID;
 
                 // The logged-in user's avatar is never fetched through GetFriendAvatar. It goes
@@ -61,6 +65,7 @@ public class FacebookFriendAvatarImage : MonoBehaviour
                 // OnDestroy.
                 if( UserData == null )
                 {
+                    FacebookManager.Instance.OnFriendsInfoReceivedEvent -= OnFriendsInfoReceived;
                     FacebookManager.Instance.OnFriendsInfoReceivedEvent += OnFriendsInfoReceived;
                 }
             }
@@ -101,6 +106,7 @@ public class FacebookFriendAvatarImage : MonoBehaviour
         if( FacebookManager.Instance != null )
         {
             FacebookManager.Instance.OnFriendsInfoReceivedEvent -= OnFriendsInfoReceived;
+            FacebookManager.Instance.OnUserAvatarReceived -= OnRenderAvatar;
         }
     }
 
