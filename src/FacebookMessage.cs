@@ -161,6 +161,7 @@ public class FacebookMessage : MonoBehaviour
 								error =>
 								{
 									Messenger.Broadcast<System.Action>("CloseLoading", null);
+									acceptBtn.interactable = true;
 									Debug.LogError("REQUEST ERROR");
 								});
 						}
@@ -168,6 +169,7 @@ public class FacebookMessage : MonoBehaviour
 					else
 					{
 						Messenger.Broadcast<string, System.Action>("ShowMessage", Localization.Instance.Get("full_lives"), null);
+						acceptBtn.interactable = true;
 					}
 				}
 				else if (actionType == Facebook.Unity.OGActionType.ASKFOR)
@@ -188,11 +190,13 @@ public class FacebookMessage : MonoBehaviour
 					error =>
 					{
 						Messenger.Broadcast<System.Action>("CloseLoading", null);
+						acceptBtn.interactable = true;
 						Debug.LogError("REQUEST ERROR");
 					},
 					() =>
 					{
 						Messenger.Broadcast<System.Action>("CloseLoading", null);
+						acceptBtn.interactable = true;
 						Debug.LogError("REQUEST CANCELLED");
 					});
 				}
@@ -237,6 +241,7 @@ public class FacebookMessage : MonoBehaviour
 						error =>
 						{
 							Messenger.Broadcast<System.Action>("CloseLoading", null);
+							acceptBtn.interactable = true;
 							Debug.LogError("REQUEST ERROR");
 						});
 				}
@@ -257,6 +262,7 @@ public class FacebookMessage : MonoBehaviour
 					error =>
 					{
 						Messenger.Broadcast<System.Action>("CloseLoading", null);
+						acceptBtn.interactable = true;
 						Debug.LogError("REQUEST ERROR");
 					});
 				}
