@@ -38,7 +38,7 @@ public class ForceField : NoScoreUnbreakableObject
 			Vector3 ballPosition = ball.transform.position;
 	        Vector3 forcefieldPosition = myTransform.position;
 			forcefieldPosition.z = ballPosition.z;
-			myTransform.rotation = Quaternion.LookRotation(- ballPosition - forcefieldPosition, -Vector3.forward);
+			myTransform.rotation = Quaternion.LookRotation(ballPosition - forcefieldPosition, -Vector3.forward);
 		}
 
         // A new hit restarts the ripple from the beginning instead of layering animations.
