@@ -405,6 +405,7 @@ public class GameController : Originator, ITargetFrameRateDefiner
 		Messenger.RemoveListener ("GenerateLevel", OnGenerateLevel);
 		Messenger.RemoveListener<CollisionableObject, CollisionableObject> ("ObjectConverted", ObjectConverted);
 		Messenger.RemoveListener<CollisionableObject> ("ObjectCreated", ObjectCreated);
+		Messenger.RemoveListener<Vector3> ("Tap", AccelerateWinSequence);
 		
 		instance = null;
 	}
