@@ -439,7 +439,8 @@ public static class GameElementsPrefabUtility
 		newGameObject.transform.localScale = oldGameObject.transform.localScale;
 
         // Unrecognised objects map to BALL_BLUE here and so also get their rotation reset below.
-        GameElement element = PrefabToEnum(RetrieveOriginalPrefab(newGameObject));
+        GameObject originalPrefab = RetrieveOriginalPrefab(newGameObject);
+        GameElement element = originalPrefab != null ? PrefabToEnum(originalPrefab) : GameElement.BALL_BLUE;
 		if (element == GameElement.BOUNCER || element == GameElement.ICE_SPIKE)
 		{
 			newGameObject.transform.localScale = oldGameObject.transform.localScale;
