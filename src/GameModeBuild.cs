@@ -12,6 +12,9 @@ public class GameModeBuild : GameMode
 
 	private List<int> sculpture;
 
+	// Copies of the placed pieces, kept per memento
+	private Dictionary<Memento, List<int>> sculptureSnapshots = new Dictionary<Memento, List<int>>();
+
 	// Register the last time an object has been hit
 	private float lastHit = -1;
 	
@@ -187,8 +190,9 @@ public class GameModeBuild : GameMode
 
 	protected override void OnSaveToMemento(Caretaker caretaker) 
 	{
-		// Only the two counters go into the memento.
+		// Only the two counters go into the memento; the placed pieces are kept alongside it.
 		GameModeBuildMemento memento = new GameModeBuildMemento ();
+		sculptureSnapshots[memento] = new List<int>(this.sculpture);
 		memento.numBuildingGoals = this._numBuildingGoals;
 		memento.totalBuildingGoals = this._totalBuildingGoals;
 		caretaker.AddMemento (this, memento);
@@ -199,6 +203,11 @@ public class GameModeBuild : GameMode
 		GameModeBuildMemento gameModeBuildMemento = memento as GameModeBuildMemento;
 		_numBuildingGoals = gameModeBuildMemento.numBuildingGoals;
 		_totalBuildingGoals = gameModeBuildMemento.totalBuildingGoals;
+		List<int> savedSculpture;
+		if (sculptureSnapshots.TryGetValue(memento, out savedSculpture))
+		{
+			sculpture = new List<int>(savedSculpture);
+		}
 		UpdateGoal();
 	}
 }

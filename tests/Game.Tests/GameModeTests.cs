@@ -354,6 +354,31 @@ public class GameModeTests : GameTest
 		Assert.True(won);
 	}
 
+	// An undone shot takes back the pieces it placed, so placing them again counts.
+	[Fact]
+	public void BuildLevelShotUndoneTakesBackThePiecesItPlaced()
+	{
+		List<BuildingObject> bricks = new List<BuildingObject>();
+		GameMode mode = Play(LevelType.BUILD_A_SCULPTURE, l =>
+		{
+			for (int i = 1; i <= 3; i++)
+			{
+				BuildingObject brick = Piece<BuildingObject>(l, 2f * i);
+				brick.order = i;
+				brick.piece = Prefab("Test/Piece" + i);
+				bricks.Add(brick);
+			}
+		});
+		Caretaker caretaker = gc.GetComponent<Caretaker>();
+		caretaker.SaveMementos();
+		Hit(bricks[0]);
+		Assert.Equal(2, mode.GetRemainingGoals());
+		caretaker.RestoreMementos();
+		Assert.Equal(3, mode.GetRemainingGoals());
+		bricks.ForEach(Hit);
+		Assert.True(won);
+	}
+
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
