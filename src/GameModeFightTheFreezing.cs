@@ -110,7 +110,10 @@ public class GameModeFightTheFreezing : GameMode
 	{
 		// Example: 3 destroyed and 7 still covered gives 3/10, so 30 is rounded and 70 is
 		// returned.
-		return (100 - Mathf.Round(Mathf.Clamp01((float)_numCoversDestroyed / (float)(_numCoversDestroyed + GetTrueRemainingGoals())) * 100));
+		int coversSeen = _numCoversDestroyed + GetTrueRemainingGoals();
+		if (coversSeen <= 0)
+			return 0;
+		return (100 - Mathf.Round(Mathf.Clamp01((float)_numCoversDestroyed / (float)coversSeen) * 100));
 	}
 
     /// <summary>
@@ -314,7 +317,7 @@ public class GameModeFightTheFreezing : GameMode
         }
 
         // A duplicate of an already credited group is credited as well.
-        if (ballsInstances.Contains(id))
+        if (ballsInstances.Contains(id) || ballsInstances.Contains(original.GetInstanceID()))
         {
             ballsInstances.Add(duplicate.GetInstanceID());
         }
