@@ -73,6 +73,7 @@ public class GameModeHoles : GameMode
         base.OnDestroy();
         Messenger.RemoveListener("HoleHit", UpdateGoal);
         Messenger.RemoveListener<HoleCover>("HoleUncovered", OnHoleUncovered);
+        Messenger.RemoveListener<float>("StartAnimationInProgress", StartAnimationInProgress);
     }
 
     public override bool CanWinInOneMove()
