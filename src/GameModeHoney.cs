@@ -311,7 +311,7 @@ public class GameModeHoney : GameMode
 
         if (target == null)
         {
-            target = SelectRandomTarget();
+            target = SelectRandomTarget(beePositionX);
         }
 
         if (target != null)
@@ -490,6 +490,10 @@ public class GameModeHoney : GameMode
         honeySpreaded = mem.honeySpreaded;
         beesCounter = mem.beesCounter;
         finishedBeesFlights = mem.finishedBeesFlights;
+        if (totalBees > 0)
+        {
+            honeyByBee = totalHoneys / totalBees;
+        }
         honeyCandidates.Clear();
         for (int i = 0, Length = mem.honeyCandidates.Count; i < Length; i++)
         {
