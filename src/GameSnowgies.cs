@@ -87,6 +87,7 @@ public class GameSnowgies : MonoBehaviour
     {
         Messenger.RemoveListener("GameWon", new Messenger.Callback(OnGameWon));
         Messenger.RemoveListener<int, float>("GameLost", new Messenger.Callback<int, float>(OnGameLost));
+        Messenger.RemoveListener("SnowgiesTutorialFinished", new Messenger.Callback(OnSnowgiesTutorialFinished));
     }
 
     void OnGameWon()
