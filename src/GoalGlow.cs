@@ -31,6 +31,7 @@ public class GoalGlow : MonoBehaviour
         {
             // EmissionModule is a struct view over the system, so setting enabled on it changes
             // the particle system itself.
+            if (Particles[i] == null) continue;
             _emissionModule = Particles[i].emission;
             _emissionModule.enabled = true;
             if (Particles[i] != null)
@@ -46,6 +47,7 @@ public class GoalGlow : MonoBehaviour
 	{
         for (int i = 0; i < Particles.Count; i++)
         {
+            if (Particles[i] == null) continue;
             _emissionModule = Particles[i].emission;
             _emissionModule.enabled = false;
         }

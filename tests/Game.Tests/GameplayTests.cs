@@ -300,6 +300,20 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void GoalGlowWithItsParticlesOnChildrenStopsAtAShotAndGlowsAgainWhenTheBallIsLost()
+	{
+		Play(l => Peg(l, 5f, -5f));
+		GoalGlow glow = new GameObject("Glow").AddComponent<GoalGlow>();
+		ParticleSystem sparks = Add<ParticleSystem>("Sparks", glow.transform);
+		gc.goalGlows.Add(glow);
+		Ball ball = Shot();
+		Assert.False(sparks.emission.enabled);
+		Assert.True(Runner.RunUntil(() => ball == null, 300));
+		Runner.Frame();
+		Assert.True(sparks.emission.enabled);
+	}
+
+	[Fact]
 	public void BallBouncingOnAPegScoresEachHitAndBreaksItAtItsResistance()
 	{
 		Play(l => { Peg(l, 0f, 0f, 2, false); Peg(l, 5f, -5f); });
