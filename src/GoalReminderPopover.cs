@@ -29,6 +29,8 @@ public class GoalReminderPopover : Popover, IPointerDownHandler
 
     private List<Image> childImages;
     private bool isInitialReminder;
+    private Vector2 goalImageBasePosition;
+    private bool goalImageBaseStored;
 
     public void OnPointerDown(PointerEventData eventData)
     {
@@ -203,7 +205,12 @@ public class GoalReminderPopover : Popover, IPointerDownHandler
         RectTransform t = goalImage.transform as RectTransform;
         // On branch levels an empty summer entry falls back to the regular goal sprite.
         goalImage.sprite = Resources.Load<Sprite>("OnDemand/Sprites/Goals/" + (isBranch ? (summerGoalSprites[index] == string.Empty ? goalSprites[index] : summerGoalSprites[index]) : goalSprites[index]));
-        // The offset is added, so each OnEnable moves the image again by yOffset.
-        t.anchoredPosition += new Vector2(0, yOffset);
+        // The offset is applied to the image's original position, so repeated OnEnable calls do not accumulate it.
+        if (!goalImageBaseStored)
+        {
+            goalImageBasePosition = t.anchoredPosition;
+            goalImageBaseStored = true;
+        }
+        t.anchoredPosition = goalImageBasePosition + new Vector2(0, yOffset);
     }
 }
