@@ -36,14 +36,13 @@ public class GridLayoutResizer : UnityEngine.MonoBehaviour
             float wcell = (myHeight - layout.padding.top - layout.padding.bottom - layout.spacing.y * (numRowsOrColumns - 1)) / numRowsOrColumns;
             layout.cellSize = new Vector2(wcell * aspect, wcell);
         }
-        // Width is recorded even for horizontal scrolling, so height changes alone never trigger a
-        // resize.
-        previousWidth = myWidth;
+        // The cross-axis size is recorded: height for horizontal scrolling, width otherwise.
+        previousWidth = scrollDirection == Direction.HORIZONTAL ? myHeight : myWidth;
     }
 
     void Update()
     {
-        width = GetComponent<RectTransform>().rect.width;
+        width = scrollDirection == Direction.HORIZONTAL ? GetComponent<RectTransform>().rect.height : GetComponent<RectTransform>().rect.width;
         if (width != previousWidth)
         {
             Resize();
