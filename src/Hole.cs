@@ -17,7 +17,7 @@ public class Hole : MonoBehaviour
     public void Illuminate()
     {
         // Coroutines cannot start on an inactive object, so inactive holes are skipped.
-        if (gameObject.activeSelf)
+        if (gameObject.activeInHierarchy)
         {
             illuminatedEffect.SetActive(true);
             StartCoroutine(IlluminateCoroutine());
