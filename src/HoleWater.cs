@@ -94,6 +94,7 @@ public class HoleWater : MonoBehaviour {
     {
         Messenger.RemoveListener<Hole, Ball>("BallInTheHole", OnBallInTheHole);
         Messenger.RemoveListener<DroppableObject>("DroppableInTheHole", OnDroppableInTheHole);
+        Messenger.RemoveListener<GummyHoleCover>("GummyHoleCoverDestroyed", OnGummyHoleCoverDestroyed);
     }
 
     void OnBallInTheHole(Hole hole, Ball ball)
