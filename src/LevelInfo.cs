@@ -466,7 +466,7 @@ public class LevelInfo : ScriptableObject
 		{
 			return false;
 		}
-		if ((this.dynamicDifficulty == null && this.originalDynamicDifficulty != null) || (this.dynamicDifficulty.config == null && this.originalDynamicDifficulty.config != null))
+		if ((this.dynamicDifficulty == null || this.originalDynamicDifficulty == null) || (this.dynamicDifficulty.config == null && this.originalDynamicDifficulty.config != null))
 		{
 			return true;
 		}
