@@ -147,7 +147,7 @@ public class LinearMovement : Movement
     {
         if (transform.parent)
         {
-            return Application.isPlaying ? _localRotation * transform.parent.rotation : transform.localRotation * transform.parent.rotation;
+            return Application.isPlaying ? transform.parent.rotation * _localRotation : transform.parent.rotation * transform.localRotation;
         }
         return Application.isPlaying ? _localRotation : transform.localRotation;
     }
