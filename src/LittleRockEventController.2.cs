@@ -49,13 +49,11 @@ public class LittleRockEventController : Event3DUserIndicator
             {
                 // if not reachable, just collect a gem
                 StartCoroutine( ProgressionAnimation(fromPedestal, toPedestal, false));
-                SoundManager.Instance.PlayOneShot(collectGemAudioClip);
                 return;
             }
             // Start animation
             bool collectGem = toPedestal.number >= fromPedestal.number;
             
-            SoundManager.Instance.PlayOneShot(collectGemAudioClip);
             // A gem is taken only when the target number is not below the current one; moving back
             // just jumps.
             StartCoroutine( ProgressionAnimation(fromPedestal, toPedestal, true, collectGem));
@@ -223,7 +221,7 @@ public class LittleRockEventController : Event3DUserIndicator
         
         var renderer = handGem.GetComponentInChildren<Renderer>();
         // Intensity changes go to a material assigned to this renderer only.
-        var tempMaterial = new Material(renderer.material);
+        var tempMaterial = renderer.material;
         
         renderer.material = tempMaterial;
         
