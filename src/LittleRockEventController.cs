@@ -222,14 +222,15 @@ public class LittleRockEventController : Event3DUserIndicator
 		float duration = this.gemIntensityCurve.keys[this.gemIntensityCurve.keys.Length - 1].time;
 
 		Renderer myRenderer = handGem.GetComponentInChildren<Renderer>();
-		// A copied material is assigned so the property changes stay on this gem.
-		Material tempMaterial = new Material(myRenderer.material);
-		myRenderer.material = tempMaterial;
+		// A property block keeps the property changes on this gem.
+		MaterialPropertyBlock block = new MaterialPropertyBlock();
 
 		while (t < duration)
 		{
-			tempMaterial.SetFloat("_matcapIntensity", gemIntensityCurve.Evaluate(t));
-			tempMaterial.SetColor("_ambient", Color.Lerp(Color.gray, Color.white, gemIntensityCurve.Evaluate(t)));
+			myRenderer.GetPropertyBlock(block);
+			block.SetFloat("_matcapIntensity", gemIntensityCurve.Evaluate(t));
+			block.SetColor("_ambient", Color.Lerp(Color.gray, Color.white, gemIntensityCurve.Evaluate(t)));
+			myRenderer.SetPropertyBlock(block);
 
 			t += Time.deltaTime;
 			yield return null;
