@@ -71,10 +71,12 @@ public class LiveRequestMessage : MonoBehaviour
 		error =>
 		{
 			Debug.LogError("REQUEST ERROR");
+			acceptBtn.interactable = true;
 		},
 		() =>
 		{
 			Debug.LogError("REQUEST ERROR");
+			acceptBtn.interactable = true;
 		});
 	}
 }
