@@ -15,6 +15,9 @@ public class LoadingDots : MonoBehaviour {
     int _tick;
     string text = null;
     string lastLanguage;
+    float baseShortCount;
+    float baseLongCount;
+    bool boundsSaved;
 
     /// <summary>
     /// Text-length bounds that RepositionText maps onto the matching pair of offsets.
@@ -32,6 +35,14 @@ public class LoadingDots : MonoBehaviour {
     {
         text = Singleton<Localization>.Instance.Get("loading");
         lastLanguage = Singleton<Localization>.Instance.language;
+        if (!boundsSaved)
+        {
+            baseShortCount = shortCount;
+            baseLongCount = longCount;
+            boundsSaved = true;
+        }
+        shortCount = baseShortCount;
+        longCount = baseLongCount;
         foreach (string language in bigCharacterLanguages)
         {
             if (lastLanguage == language)
