@@ -22,6 +22,7 @@ public class Localization : Singleton<Localization>
         {
             localizationHasBeenSet = false;
             mLanguageIndex = -1;
+            mLanguage = string.Empty;
             mDictionary.Clear();
         }
     }
