@@ -99,6 +99,7 @@ public class MapBoxController : MonoBehaviour
 
         FrozenPeggleFacebookManager.OnUserLoggedInEvent -= OnUserLoggedIn;
         FrozenPeggleFacebookManager.OnUserLoggedOutEvent -= OnUserLoggedOut;
+        Singleton<SaveManager>.Instance.OnUserInfoReceived -= RefreshMessagesAfterLogin;
 
 		FingerGestures.OnGestureEvent -= OnGesture;  
 	}
@@ -334,7 +335,7 @@ public class MapBoxController : MonoBehaviour
 			{
 				NoLogIn.SetActive(true);
 
-				if (PendingIMessagesLives.Count >= 0)
+				if (PendingIMessagesLives.Count > 0)
 				{
 					(messagesList.transform as RectTransform).offsetMax = new Vector2(0f, isIpad ? -160 : -200f);
 					(NoLogIn.transform as RectTransform).offsetMax = new Vector2(isIpad ? -16 : -20, isIpad ? 124.8f : 156f);
@@ -614,5 +615,6 @@ public class MapBoxController : MonoBehaviour
 		{
 			Destroy(ScrollContent.transform.GetChild(i).gameObject);
 		}
+		ScrollContent.transform.DetachChildren();
 	}
 }

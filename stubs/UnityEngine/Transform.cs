@@ -133,6 +133,12 @@ namespace UnityEngine
 			return children[index];
 		}
 
+		public void DetachChildren()
+		{
+			while (children.Count > 0)
+				children[children.Count - 1].SetParent(null);
+		}
+
 		public IEnumerator GetEnumerator()
 		{
 			for (int i = 0; i < children.Count; i++)
