@@ -55,7 +55,7 @@ public class MapButton : MonoBehaviour {
                         // Distance is measured in screen pixels to a point 0.8 world units above
                         // the marker's pivot, not to the collider hit.
                         var screenPos = (Vector2)(Camera.main.WorldToScreenPoint(btn.transform.position + Vector3.up * 0.8f));
-                        btns.Add(btn, (screenPos - pointerData.position).magnitude);
+                        btns[btn] = (screenPos - pointerData.position).magnitude;
                     }
                 }
                 // Starts with this marker at a distance of a full screen width, so any
