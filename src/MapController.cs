@@ -471,7 +471,7 @@ public class MapController : MonoBehaviour, ITargetFrameRateDefiner
 		// Re-initialize any weekend or progress event after user has been loaded from another user.
 		EventsManager.Instance.RefreshEvents();
 		MapUIController.Instance.menuController.RefreshEventIcon();
-		StartCoroutine (InitializeProgressEvent());
+		ProgressEventInitialized = false;
 		StartCoroutine(WaitForResourcesLoaded(true));
 
 		// Roadblocks
@@ -523,7 +523,7 @@ public class MapController : MonoBehaviour, ITargetFrameRateDefiner
 			return;
 			
 		// if the user data has no information, we will try to put the indicator in the last place unlocked
-		if (!nodesByIndex.ContainsKey(new Level.LevelIndex(nextLevel)) && !nodesByIndex.ContainsKey(new Level.LevelIndex(nextLevel - 1)))
+		if (!nodesByIndex.ContainsKey(new Level.LevelIndex(nextLevel)) && nodesByIndex.ContainsKey(new Level.LevelIndex(nextLevel - 1)))
 		{
 			// Steps back at most one level. The guard below still decides whether any indicator is
 			// placed.

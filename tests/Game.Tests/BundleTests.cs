@@ -84,7 +84,17 @@ public class BundleTests : GameTest
 		MapController controller = map.AddComponent<MapController>();
 		controller.mapCamera = Make<Camera>("Camera", map.transform);
 		LevelNode node = Make<LevelNode>("Node", map.transform);
-		node.buttonPrefab = EventTests.Prefab<ResizableMapButton>("Button", (b, t) => { }).gameObject;
+		node.buttonPrefab = EventTests.Prefab<ResizableMapButton>("Button", (b, t) =>
+		{
+			b.pivot = new GameObject("Pivot").transform;
+			b.pivot.SetParent(t, false);
+			new GameObject("Marker").transform.SetParent(b.pivot, false);
+		}).gameObject;
+		controller.friendIndicatorPrefab = EventTests.Prefab<PlayerIndicator>("Indicator", (p, t) =>
+		{
+			p.userFrame = p.friendFrame = p.arrow = p.userDefaultImage = new GameObject("Part");
+			p.userImage = Make<FacebookFriendAvatarImage>("Avatar", t);
+		}).gameObject;
 		map.AddComponent<PedestalsManager>();
 		MapDragLinear drag = Make<MapDragLinear>("Drag", map.transform);
 		drag.scrollRect = Make<ScrollRect>("Scroll", map.transform);

@@ -76,6 +76,8 @@ public class MapTests : GameTest
 		map.SetActive(true);
 		Assert.True(Runner.RunUntil(() => controller.ResourcesLoaded, 600));
 		Runner.Frames(2);
+		// The map holds no node for the next level: the player's marker stands on the last one won.
+		Assert.Contains(SaveManager.Instance.User, node.users);
 		Level.LevelIndex? selected = null;
 		Messenger.AddListener<Level.LevelIndex>("LevelSelected", i => selected = i);
 		Vector3 tapped = Vector3.one;
