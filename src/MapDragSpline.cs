@@ -42,7 +42,7 @@ public class MapDragSpline : MapDragLinear
 				prevPointIndex ++ ;
 			}
 			// Key time is the path distance reached, and its value is the target Z.
-			zCurve.AddKey(prevPointIndex, pathStartPos + zSampleFreq * i) ;
+			zCurve.AddKey(prevPointIndex, pathStartPos + Mathf.Sign(pathEndPos - pathStartPos) * zSampleFreq * i) ;
 		}
 		
 	}
