@@ -51,6 +51,7 @@ public class MapUIController : UIController
 
     private bool anyPopupShowed;
     bool _messagesShown = false;
+    BoxContent _shownContent;
     /// <summary>
     /// True only while the CoverCameraAnimEnded listener is registered.
     /// </summary>
@@ -700,7 +701,7 @@ public class MapUIController : UIController
         if (boxTransform.pivot.x == 1)
         {
             // if showed content is the same, close it, if not change content
-            if ((boxContent == BoxContent.Messages) == _messagesShown)
+            if (boxContent == _shownContent)
             {
                 // Hide runs at once, while Hidden runs after the 0.3 s slide-out.
                 StartCoroutine(hideBox(() => boxController.Hidden()));
@@ -714,6 +715,7 @@ public class MapUIController : UIController
                     boxController.Show(boxContent);
                     StartCoroutine(showBox());
                     _messagesShown = boxContent == BoxContent.Messages;
+                    _shownContent = boxContent;
                 }));
             }
         }
@@ -724,6 +726,7 @@ public class MapUIController : UIController
             boxController.Show(boxContent);
             StartCoroutine(showBox());
             _messagesShown = boxContent == BoxContent.Messages;
+            _shownContent = boxContent;
         }
     }
 
@@ -907,7 +910,7 @@ public class MapUIController : UIController
 
     public void CloseOakenPopover()
     {
-        PopoverAction(true, oakenPopover.Hide);
+        PopoverAction(false, oakenPopover.Hide);
     }
     #endregion
 
