@@ -152,7 +152,7 @@ public class MenuController : MonoBehaviour {
         {
             // The load is asynchronous, so the button is only built if the map scene is still
             // active when the load finishes.
-            if (String.Compare(AppConfig.MAP_SCENE, SceneManager.GetActiveScene().name, StringComparison.InvariantCultureIgnoreCase) == 0)
+            if (clipObject != null && String.Compare(AppConfig.MAP_SCENE, SceneManager.GetActiveScene().name, StringComparison.InvariantCultureIgnoreCase) == 0)
             {
                 specialOfferBtn.transform.localScale = Vector3.one;
                 GameObject button = Instantiate(clipObject);
