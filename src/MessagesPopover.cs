@@ -98,11 +98,12 @@ public class MessagesPopover : Popover
             }
 
             // Only the first min(slots, requests) avatars are set. With 5 slots and 2 requests,
-            // slots 2 to 4 keep their previous state.
-            for (int i = 0; i < Mathf.Min(pendingLivesFriends.Length, pendingLives.Length); ++i)
+            // slots 2 to 4 are hidden.
+            for (int i = 0; i < pendingLivesFriends.Length; ++i)
             {
-                pendingLivesFriends[i].gameObject.SetActive(true);
-                pendingLivesFriends[i].SetFriendId(pendingLives[i].fromId);
+                pendingLivesFriends[i].gameObject.SetActive(i < pendingLives.Length);
+                if (i < pendingLives.Length)
+                    pendingLivesFriends[i].SetFriendId(pendingLives[i].fromId);
             }
         }
         else
@@ -135,10 +136,11 @@ public class MessagesPopover : Popover
                 livesRequestsText.text = string.Format(Singleton<Localization>.Instance.Get("send_lives_plural"), livesRequests[0].fromName, livesRequests.Length - 1, (livesRequests.Length > 2 ? "s" : string.Empty));
             }
 
-            for (int i = 0; i < Mathf.Min(livesRequestsFriends.Length, livesRequests.Length); ++i)
+            for (int i = 0; i < livesRequestsFriends.Length; ++i)
             {
-                livesRequestsFriends[i].gameObject.SetActive(true);
-                livesRequestsFriends[i].SetFriendId(livesRequests[i].fromId);
+                livesRequestsFriends[i].gameObject.SetActive(i < livesRequests.Length);
+                if (i < livesRequests.Length)
+                    livesRequestsFriends[i].SetFriendId(livesRequests[i].fromId);
             }
         }
         else
@@ -158,9 +160,9 @@ public class MessagesPopover : Popover
         // when a non-empty list arrives.
         acceptLivesButton.interactable = false;
 
-        if (livesRequests.Length > 0)
+        if (pendingLives.Length > 0)
         {
-            Singleton<AnalyticsManager>.Instance.ReceiveFacebookMessage(livesRequests[0].objectId);
+            Singleton<AnalyticsManager>.Instance.ReceiveFacebookMessage(pendingLives[0].objectId);
         }
 
         FrozenPeggleFacebookManager.AcceptReceivedLives(
