@@ -70,7 +70,11 @@ public class MobileUser : FacebookUser {
 				// grows by 20, and the later rise back to 95 does not reduce it.
 				int difference = this.coins - value;
 				if (difference > 0) {
-					SpentCoins += difference;
+					int spent = SpentCoins;
+					if (Singleton<SaveManager>.Instance.IsSaving && UserPrefsDictPending.ContainsKey("int_spentCoins")) {
+						spent = int.Parse(UserPrefsDictPending["int_spentCoins"].ToString());
+					}
+					SpentCoins = spent + difference;
 				}
 				this.coins = value;
 				Messenger.Broadcast("CoinsUpdated");
