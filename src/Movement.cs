@@ -67,7 +67,7 @@ public abstract class Movement : MonoBehaviour
             Rigidbody2D[] rigidbodies = GetComponentsInChildren<Rigidbody2D>();
             // Falls back to moving transforms when there are no child rigidbodies, in these game
             // modes, or when a WindowObject exists.
-            if (rigidbodies == null || rigidbodies.Length <= 0 || GameController.instance.GetComponent<GameModeHoney>() != null || GameController.instance.GetComponent<GameModeFightTheFreezing>() != null || GameController.instance.GetComponentInChildren<WindowObject>() != null)
+            if (rigidbodies == null || rigidbodies.Length <= 0 || (GameController.instance != null && (GameController.instance.GetComponent<GameModeHoney>() != null || GameController.instance.GetComponent<GameModeFightTheFreezing>() != null || GameController.instance.GetComponentInChildren<WindowObject>() != null)))
             {
                 moveTransforms = true;
             }
