@@ -17,6 +17,7 @@ public class OakenPopover : Popover
 {
 	// Wheel
 	public GameObject Panel;
+	private bool panelChildShifted = false;
 	public Animator oakenAnimator;
 	public Material WheelBorderMaterial;
 	public GameObject wheel;
@@ -140,7 +141,11 @@ public class OakenPopover : Popover
 		{
 			Panel.transform.localScale = Vector3.one * 1.2f;
 			Panel.transform.localPosition = new Vector3(0, -42f, 0);
-			Panel.transform.GetChild(1).localPosition += new Vector3(0, 12f, 0);
+			if(!panelChildShifted)
+			{
+				Panel.transform.GetChild(1).localPosition += new Vector3(0, 12f, 0);
+				panelChildShifted = true;
+			}
 			Panel.transform.GetChild(2).localPosition = new Vector3(0, 7f, 60);
 			WheelBorderMaterial.SetFloat("_MinY", 0f);
 		}
@@ -152,7 +157,7 @@ public class OakenPopover : Popover
 
 		foreach(GameObject objTint in ObjectsToTint)
 		{
-			ImagesToTint.AddRange(objTint.GetComponentsInChildren<Image>());
+			ImagesToTint.AddRange(objTint.GetComponentsInChildren<Image>().Except(ImagesToTint).ToArray());
 		}
 		TextsToTint = new List<TextMeshProUGUI>();
 		foreach(GameObject objTint in ObjectsToTint)
@@ -228,6 +233,7 @@ public class OakenPopover : Popover
 			bool newSpinAvailable = Singleton<WheelManager>.Instance.SpinAvailable;
 			if(newSpinAvailable != spinAvailable)
 			{
+				spinAvailable = newSpinAvailable;
 				UpdateWheel();
 			}
 			spinAvailable = newSpinAvailable;
@@ -575,6 +581,8 @@ public class OakenPopover : Popover
 			animTimeAcum += Time.deltaTime;
 			yield return null;
 		}
+
+		image.color = originalColor * tintColor;
 	}
 
 	private void TintText(TextMeshProUGUI text, Color color)
