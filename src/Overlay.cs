@@ -25,6 +25,7 @@ public class Overlay : PersistentSingleton<Overlay>
 	private Image _fade;
 	private string _level;
     private Coroutine downloadProgressCoroutine;
+    private Coroutine fadeCoroutine;
     private TransitionTooltip defaultTooltip;
 	private TransitionTooltip summerTooltip;
     private Animator _dreamEffectsAnimator;
@@ -73,14 +74,14 @@ public class Overlay : PersistentSingleton<Overlay>
 
 	public void Show()
 	{
-		StopCoroutine("AnimateFade");
-		StartCoroutine(AnimateFade(0.6f));
+		if (fadeCoroutine != null) StopCoroutine(fadeCoroutine);
+		fadeCoroutine = StartCoroutine(AnimateFade(0.6f));
         Messenger.Broadcast("SetPause", true);
     }
 
 	public void Hide()
 	{
-		StartCoroutine(AnimateFade(0f));
+		fadeCoroutine = StartCoroutine(AnimateFade(0f));
 	}
 
 	public void ShowLevel(bool additive = true, bool showEffect = true, string assetBundle = null, Action<float> progressCallback = null)

@@ -531,6 +531,20 @@ public class ScreenTests : GameTest
 	}
 
 	[Fact]
+	public void FeedbackOpenedFromTheSettingsKeepsTheDarkBackground()
+	{
+		MapUIController map = Map();
+		Prefab<FeedbackPopover>();
+		Overlay.Instance.transitionTime = 0.3f;
+		map.SettingsButtonClicked();
+		Runner.Frames(60);
+		map.ShowFeedbackPopoverSettings();
+		Runner.Frames(60);
+		Assert.True(Shown(map.feedbackPopover));
+		Assert.True(Overlay.Instance.IsShowed);
+	}
+
+	[Fact]
 	public void RateNotificationsFeedbackHowToPlayAndQuit()
 	{
 		MapUIController map = Map();
