@@ -51,6 +51,7 @@ public class PendingLivesMessage : MonoBehaviour {
 			Destroy(gameObject);
 		}, delegate(string error) {
 			Debug.LogError("REQUEST ERROR");
+			acceptBtn.interactable = true;
 		});
 	}
 }
