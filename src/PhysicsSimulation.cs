@@ -324,7 +324,8 @@ public static class PhysicsSimulation
                         out lastDistanceInSpline,
                         out lastIndexInSpline,
                         out incrementalSlide,
-                        isFixedVelocity ? fixedBounceVelocity : (Vector2?)null);
+                        isFixedVelocity ? fixedBounceVelocity : (Vector2?)null,
+                        timeStep);
 
                     previousCurvedObject = collisionableObject != null && collisionableObject.Curve != null ? collisionableObject : null;
 
@@ -336,7 +337,7 @@ public static class PhysicsSimulation
 
                     // Restarts from the ball's centre at the contact, not from positionResult, so
                     // a position modifier's result is overwritten by the recursion.
-                    CalculateFinalPositionRecursively(gravityScale, result.point + (result.centroid - result.point).normalized * ballRadius, velocityResult, fractionConsumed, ballRadius, layerMask, previousCurvedObject, lastDistanceInSpline, lastIndexInSpline, incrementalSlide, recursionLevel, out velocityResult, out positionResult, out lastDistanceInSpline, out lastIndexInSpline, out incrementalSlide);
+                    CalculateFinalPositionRecursively(gravityScale, result.point + (result.centroid - result.point).normalized * ballRadius, velocityResult, fractionConsumed, ballRadius, layerMask, previousCurvedObject, lastDistanceInSpline, lastIndexInSpline, incrementalSlide, recursionLevel, out velocityResult, out positionResult, out lastDistanceInSpline, out lastIndexInSpline, out incrementalSlide, timeStep);
                 }
             }
         }
