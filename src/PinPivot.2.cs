@@ -53,9 +53,9 @@ public class PinPivot : MonoBehaviour
             {
                 if (spriteRenderer.name != "relief" && !spriteRenderer.name.Contains("Grass"))
                 {
-                    // Reading .material clones the renderer's material, but the clone keeps the
-                    // source name plus a suffix, so the Contains test still matches.
-                    if (spriteRenderer.material.name.Contains("PaintableCanvas"))
+                    // The shared material is read so no per-renderer clone is created before the
+                    // renderer is pointed at the group copy.
+                    if (spriteRenderer.sharedMaterial.name.Contains("PaintableCanvas"))
                     {
                         spriteRenderer.sharedMaterial = shineMaterialInstancePaintable;
                     }
@@ -74,7 +74,7 @@ public class PinPivot : MonoBehaviour
             {
                 if (meshRenderer.name != "relief" && !meshRenderer.name.Contains("Grass"))
                 {
-                    if (meshRenderer.material.name.Contains("PaintableCanvas"))
+                    if (meshRenderer.sharedMaterial.name.Contains("PaintableCanvas"))
                     {
                         meshRenderer.sharedMaterial = shineMaterialInstancePaintable;
                     }
@@ -104,6 +104,15 @@ public class PinPivot : MonoBehaviour
     void OnDestroy()
     {
         Messenger.RemoveListener<bool>("PausePhysics", OnPausePhysics);
+
+        if (shineMaterialInstance != null)
+        {
+            Destroy(shineMaterialInstance);
+        }
+        if (shineMaterialInstancePaintable != null)
+        {
+            Destroy(shineMaterialInstancePaintable);
+        }
     }
 
 	#region Level configuration
@@ -237,8 +246,8 @@ public class PinPivot : MonoBehaviour
         // non-paintable value is read and applied to both copies.
         var previousAlpha = shineMaterialInstance.GetFloat("_EffectAlpha");
 
-        // The loop ends after the last frame past 0.5 s, so the final alpha can be just above
-        // zero.
+        // The loop's last frame can leave the alpha just above zero, so it is set to zero after
+        // the loop.
         while (elapsedTime <= fadeOutTime)
         {
             shineMaterialInstance.SetFloat("_EffectAlpha", Mathf.Lerp(previousAlpha, 0, elapsedTime / fadeOutTime));
@@ -249,6 +258,8 @@ public class PinPivot : MonoBehaviour
 
             yield return null;
         }
+        shineMaterialInstance.SetFloat("_EffectAlpha", 0f);
+        shineMaterialInstancePaintable.SetFloat("_EffectAlpha", 0f);
     }
 
     /// <summary>
@@ -274,9 +285,9 @@ public class PinPivot : MonoBehaviour
         if (!_rigidbody2D.isKinematic && angularVelocityCopy != 0f)
         {
 
-            // The stored velocity is turned back into spin as an impulse scaled by mass, angular
-            // drag and the fixed time step, then cleared so it is applied only once.
-            _rigidbody2D.AddTorque(angularVelocityCopy * _rigidbody2D.mass * _rigidbody2D.angularDrag * Time.fixedDeltaTime, ForceMode2D.Impulse);
+            // The stored velocity is given back to the body as its spin, then cleared so it is
+            // applied only once.
+            _rigidbody2D.angularVelocity = angularVelocityCopy;
             angularVelocityCopy = 0f;
         }
     }
