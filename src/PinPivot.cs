@@ -4,7 +4,7 @@
  * CollisionableObject child to the pivot, all on one physics layer. Start swaps the child
  * renderers onto two per-pivot shine materials. StartGlow and StopGlow drive those materials
  * through coroutines, and each call cancels the coroutine already running. A PausePhysics message
- * freezes the spin, and FixedUpdate gives some of it back once physics resumes.
+ * freezes the spin, and FixedUpdate gives it back once physics resumes.
  */
 using UnityEngine;
 
@@ -57,7 +57,7 @@ public class PinPivot : MonoBehaviour {
             if (renderers[i].gameObject != this.pinCentre.gameObject && renderers[i].name != "relief" && !renderers[i].name.Contains("Grass")) {
                 // The renderer's current material name decides which copy it gets, so paintable
                 // renderers keep a paintable variant.
-                if (renderers[i].material.name.Contains("PaintableCanvas")) {
+                if (renderers[i].sharedMaterial.name.Contains("PaintableCanvas")) {
                     renderers[i].sharedMaterial = shineMaterialInstancePaintable;
                 } else {
                     renderers[i].sharedMaterial = shineMaterialInstance;
@@ -69,7 +69,7 @@ public class PinPivot : MonoBehaviour {
 
         for (int i = 0; i < mRenderers.Length; i++) {
             if (mRenderers[i].gameObject != this.pinCentre.gameObject && mRenderers[i].name != "relief" && !mRenderers[i].name.Contains("Grass")) {
-                if (mRenderers[i].material.name.Contains("PaintableCanvas")) {
+                if (mRenderers[i].sharedMaterial.name.Contains("PaintableCanvas")) {
                     mRenderers[i].sharedMaterial = shineMaterialInstancePaintable;
                 } else {
                     mRenderers[i].sharedMaterial = shineMaterialInstance;
@@ -92,6 +92,12 @@ public class PinPivot : MonoBehaviour {
 
     void OnDestroy() {
         Messenger.RemoveListener<bool>("PausePhysics", OnPausePhysics);
+        if (shineMaterialInstance != null) {
+            Destroy(shineMaterialInstance);
+        }
+        if (shineMaterialInstancePaintable != null) {
+            Destroy(shineMaterialInstancePaintable);
+        }
     }
 
     public void Configure() {
@@ -205,6 +211,8 @@ public class PinPivot : MonoBehaviour {
             elapsedTime += Time.deltaTime;
             yield return null;
         }
+        shineMaterialInstance.SetFloat("_EffectAlpha", 0.0f);
+        shineMaterialInstancePaintable.SetFloat("_EffectAlpha", 0.0f);
     }
 
     void OnPausePhysics(bool pause)
@@ -226,9 +234,9 @@ public class PinPivot : MonoBehaviour {
     {
         if(!_rigidbody2D.isKinematic && angularVelocityCopy != 0f)
         {
-            // The impulse is the saved velocity × mass × angular drag × fixed step. For example,
-            // 90 × 1 × 3 × 0.02 = 5.4. The copy is then zeroed, so it is applied only once.
-            _rigidbody2D.AddTorque(angularVelocityCopy * _rigidbody2D.mass * _rigidbody2D.angularDrag * Time.fixedDeltaTime, ForceMode2D.Impulse);
+            // The saved velocity is given back to the body as its spin. The copy is then zeroed,
+            // so it is applied only once.
+            _rigidbody2D.angularVelocity = angularVelocityCopy;
             angularVelocityCopy = 0f;
         }
     }
