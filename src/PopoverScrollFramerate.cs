@@ -7,7 +7,7 @@ public class PopoverScrollFramerate : MonoBehaviour, IBeginDragHandler
 	public ITargetFrameRateDefiner framerateDefiner;
 
 	private bool dragging = false;
-	private float timeStamp = Time.time;
+	private float timeStamp;
 
 	public static void AddTo(ScrollRect scrollRect, ITargetFrameRateDefiner framerateDefiner)
 	{
