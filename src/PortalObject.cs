@@ -29,7 +29,7 @@ public class PortalObject : UnbreakableObject
 {
     /// <summary>
     /// Shared by every portal. Each portal's Start creates a new dictionary, and each OnDestroy
-    /// sets the reference to null.
+    /// removes the records that point to that portal.
     /// </summary>
     private static Dictionary<Ball, PortalObject> _travellingBalls;
 
@@ -147,7 +147,21 @@ public class PortalObject : UnbreakableObject
     {
         base.OnDestroy();
 
-        _travellingBalls = null;
+        if(_travellingBalls != null)
+        {
+            List<Ball> arrivedBalls = new List<Ball>();
+            foreach(KeyValuePair<Ball, PortalObject> entry in _travellingBalls)
+            {
+                if(entry.Value == this)
+                {
+                    arrivedBalls.Add(entry.Key);
+                }
+            }
+            foreach(Ball arrivedBall in arrivedBalls)
+            {
+                _travellingBalls.Remove(arrivedBall);
+            }
+        }
     }
 
     public override bool BounceVelocityModifier(Ball ball, Vector2 collisionNormal, Vector2 incomingVelocity, Vector2 contactPoint, CollisionableObject previousCurvedObject, out Vector2 velocityResult, out bool recalculatePrediction)
