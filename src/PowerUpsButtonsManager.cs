@@ -134,7 +134,7 @@ public class PowerUpsButtonsManager : MonoBehaviour
             return;
 
         PowerUpButton currentPowerUp;
-        for (int i = 0; i < Singleton<AppConfig>.Instance.PowerUpsAvailable.Length; i++)
+        for (int i = 0; i < Mathf.Min(Singleton<AppConfig>.Instance.PowerUpsAvailable.Length, powerUpSlots.Length); i++)
         {
             // Unlocking is checked against the next level after the user's highest, not against
             // the level being loaded.
