@@ -44,9 +44,9 @@ public class PowerupCandidate:Candidate
 		get 
 		{ 			
 			bool cantDoBooster = false;
-			// A zero-distance cast with layer mask 0 checks the circle's overlap only against
-			// layer 0. Any hit that is not this object blocks spawning.
-			RaycastHit2D[] allHitsFound = Physics2D.CircleCastAll(transform.position, 0.2f, Vector2.zero, 0, 0);
+			// A zero-distance cast with the default raycast layers checks the circle's overlap only.
+			// Any hit that is not this object blocks spawning.
+			RaycastHit2D[] allHitsFound = Physics2D.CircleCastAll(transform.position, 0.2f, Vector2.zero, 0, Physics2D.DefaultRaycastLayers);
 			
 			foreach (RaycastHit2D aHit in allHitsFound)
 			{
