@@ -133,20 +133,20 @@ public class PresentationCameraUtil : MonoBehaviour {
 
 	// devuelve la camara a su estado original. Si es bajada de suelo sube gradualmente y si es zoom deshace
 	private IEnumerator RestoreCameraCo(){
-		// Halves the stored duration itself, so each restore in paint mode also shortens later
-		// animations.
+		// Halves the duration for this restore only when in paint mode.
+		float duration = animationDuration;
 		if (GameController.instance.gameMode is GameModePaint)
-			this.animationDuration /= 2;
+			duration /= 2;
 		
 		float accum = 0;
-		float durationPercent = 1 / animationDuration;
+		float durationPercent = 1 / duration;
 		Vector3 tmpLocalPosition = myTransform.localPosition;
 		float origPosY = tmpLocalPosition.y;
 		float tmpPosY = 0;
 		float tmpSize = 0;
 		Vector3 origPos = myTransform.localPosition;
 		float origSize = myCamera.orthographicSize;
-		while (accum < animationDuration) {
+		while (accum < duration) {
 			accum += Time.deltaTime;
 			if (cameraMoved) {
 				tmpPosY = Mathf.Lerp (origPosY, posYBackup, animationCurve.Evaluate (accum * durationPercent));
