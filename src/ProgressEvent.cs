@@ -110,7 +110,7 @@ public class ProgressEventSavegame {
 	}
 
 	public void Delete(){
-		this.configuration = new List<int>();
+		this.configuration = null;
 		this.checkpointsRewarded = new List<int>();
 		
 		Save();
