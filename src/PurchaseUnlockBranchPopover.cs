@@ -39,6 +39,7 @@ public class PurchaseUnlockBranchPopover : Popover
 		if ( summerLimitation.reopenConditions.ContainsKey( SoftCurrency.KEYS ) )
 		{
 			keysButton.SetActive( true );
+			keysLeftParent.SetActive( true );
 			keysQuantity.text = summerLimitation.reopenConditions[SoftCurrency.KEYS].ToString();
 			// The player's current key balance appears only next to the keys option.
 			keysLeft.text = Singleton<SaveManager>.Instance.User.Keys.ToString();
