@@ -240,13 +240,16 @@ public class QualityBenchmark : Singleton<QualityBenchmark>, ITargetFrameRateDef
 				List<float> filteredFramerate = fpsReadings.GetLowPassFilteredCollection(lowPassFilterThreshold);
 
 				// Build score
-				currentBenchmarks[id].score = Remap01(filteredFramerate.Average(), zeroFramerate, oneFramerate);
+				if (filteredFramerate.Count > 0)
+				{
+					currentBenchmarks[id].score = Remap01(filteredFramerate.Average(), zeroFramerate, oneFramerate);
+				}
 			}
 
  			yield return null;
 
 			// Scaled time, so scoring pauses while timeScale is 0.
-			accum += Time.timeScale * Time.deltaTime;
+			accum += Time.deltaTime;
  		}
 	}
 

@@ -54,4 +54,23 @@ public class CoreTests : GameTest
 		Assert.Equal(QualityLevel.HIGH, AppConfig.Instance.Quality);
 		Assert.Equal((int)QualityLevel.HIGH, PlayerPrefs.GetInt("LastQualityBenchmark"));
 	}
+
+	[Fact]
+	public void ABenchmarkWhoseFirstSecondIsTooSlowToReadScoresTheFramesAfterIt()
+	{
+		PlayerPrefs.SetInt("LastQualityBenchmark", (int)QualityLevel.MEDIUM);
+		Assert.Equal(QualityLevel.MEDIUM, AppConfig.Instance.Quality);
+
+		// Five frames a second, under the 10 fps cutoff, for the first two seconds; then 60.
+		Runner.FrameTime = 0.2f;
+		Runner.Frame();
+		QualityBenchmark.Instance.StartBenchmark(10f, 0.02f, 20f, 50f, "Map");
+		Runner.Frames(10);
+		Runner.FrameTime = 1f / 60f;
+		Runner.Frames(90);
+		SceneManager.LoadScene("BufferScene");
+		Runner.Frame();
+
+		Assert.Equal(QualityLevel.HIGH, AppConfig.Instance.Quality);
+	}
 }
