@@ -91,6 +91,8 @@ public class RERewardsPopover : Popover
 				}
 				i++;
 			}
+
+			loading.SetActive(false);
 		}, true);
 	}
 
