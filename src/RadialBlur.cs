@@ -78,6 +78,13 @@ public class RadialBlur : MonoBehaviour
 
     void OnDestroy()
     {
+        if (renderTex != null)
+        {
+            cam.targetTexture = null;
+            renderTex.Release();
+            Destroy(renderTex);
+            Destroy(material);
+        }
         Destroy(cam.gameObject);
     }
 

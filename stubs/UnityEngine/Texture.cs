@@ -27,6 +27,8 @@ namespace UnityEngine
 			this.width = width;
 			this.height = height;
 		}
+
+		public void Release() { }
 	}
 
 	public class Sprite : Object
