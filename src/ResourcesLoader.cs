@@ -41,7 +41,7 @@ public static class ResourcesLoader
 			// Check if it's a resource inside an AssetBundle
 			if (Singleton<AppConfig>.Instance.ResourcesInAssetBundles.ContainsKey(AssetName))
 			{
-				if (AssetIsDownloaded(Singleton<AppConfig>.Instance.ResourcesInAssetBundles[AssetName]))
+				if (AssetIsDownloaded(AssetName))
 				{
                     return Singleton<ABManager>.Instance.LoadAsset<Object>(Singleton<AppConfig>.Instance.ResourcesInAssetBundles[AssetName], AssetName);
 				}
@@ -123,7 +123,7 @@ public static class ResourcesLoader
 
         if (Singleton<AppConfig>.Instance.ResourcesInAssetBundles.ContainsKey(resourceName))
         {
-            if (AssetIsDownloaded(Singleton<AppConfig>.Instance.ResourcesInAssetBundles[resourceName]))
+            if (AssetIsDownloaded(resourceName))
             {
                 yield return Singleton<ABManager>.Instance.LoadAssetWithSubAssetsAsync<T>(Singleton<AppConfig>.Instance.ResourcesInAssetBundles[resourceName], resourceName, doneCallback, onDownloadProgressCallback, onErrorCallback);
 
