@@ -74,7 +74,7 @@ public class RewardPedestal : EventPedestal
             animator.Play("OpenChestEvent");
         }
 
-		while (!openAnimationFinished)
+		while (animator != null && !openAnimationFinished)
 			yield return null;
 
 		yield return new WaitForSeconds(popoverDelay);

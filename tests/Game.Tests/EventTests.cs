@@ -279,6 +279,26 @@ public class EventTests : GameTest
 		Assert.Equal(new[] { false, true, false }, events.WeekendEvent.levels.Select(l => l.IsAvailable()));
 	}
 
+	// A chest without an animator plays no animation whose event would end the wait.
+	[Fact]
+	public void AReachedChestWithoutAnimatorStillShowsItsPrizes()
+	{
+		Serve("AssetBundle/1.0.0/Android/weekend", "ASSETBUNDLE\nCheckPointPopover");
+		Serve("Events/1.0.0/Events.json", Weekend("""[{"level":1,"prizes":{"Coins":50}}]"""));
+		PlayerPrefs.SetString("w_progress_Anonymous", """{"currentLevel":1,"levelWon":true}""");
+		LoadConfig();
+		LoadEvents();
+		EventMap();
+		Prefab<CheckpointPopover>("CheckPointPopover", (p, t) => p.chestImages = new CheckpointPopover.CheckpointChestImage[0]);
+		Pedestals<EventPedestal>(0, 1, 2);
+		RewardPedestal chest = Pedestals<RewardPedestal>(1)[0];
+		chest.animatorDelay = chest.popoverDelay = 0f;
+		Scene();
+
+		CheckpointPopover popover = null;
+		Assert.True(Runner.RunUntil(() => (popover = UnityEngine.Object.FindObjectOfType<CheckpointPopover>()) != null && popover.IsShowed, 300));
+	}
+
 	// The map scene's controllers, held still: only their instances are needed here.
 	internal static T Held<T>() where T : MonoBehaviour
 	{
