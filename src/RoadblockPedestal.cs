@@ -144,7 +144,7 @@ public class RoadblockPedestal : ResizableMapButton
         newPartice.transform.localScale = Vector3.one;
 
         Quaternion rotation = Quaternion.LookRotation(Camera.main.transform.position - transform.position);
-        newPartice.transform.rotation = Quaternion.Euler(0, rotation.y, 0);
+        newPartice.transform.rotation = Quaternion.Euler(0, rotation.eulerAngles.y, 0);
         // Unparenting after placement leaves the particles in world space at the spawn point.
         newPartice.transform.SetParent(null);
         yield return new WaitForSeconds(0.6f);
