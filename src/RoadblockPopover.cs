@@ -368,10 +368,11 @@ public class RoadblockPopover : Popover
 		// The animation resumes from what was already seen. Each earlier flower skips a third of
 		// the time and 0.33 of progress, so 1 earlier flower over 1.5 s starts at 0.5 s.
 		float elapsedTime = animationTime / 3 * FlowersCompletedPreviously;
+		float startTime = elapsedTime;
 		SetFlowersState (0.33f * FlowersCompletedPreviously);
 
 		while (elapsedTime < animationTime) {
-			float currentPercentage = Mathf.Lerp (0.33f * FlowersCompletedPreviously, percentageCompleted, elapsedTime / animationTime);
+			float currentPercentage = Mathf.Lerp (0.33f * FlowersCompletedPreviously, percentageCompleted, (elapsedTime - startTime) / (animationTime - startTime));
 			Progress = currentPercentage;
 			SetFlowersState (currentPercentage);
 
