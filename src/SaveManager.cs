@@ -312,7 +312,9 @@ public class SaveManager : Singleton<SaveManager> {
                     User.SetDefaultConsumableItems();
 
                 if (!User.FillStars()) 
-                    SaveLocalUser();
+                    SaveLocalUser(false);
+                if (User.IsDirty)
+                    SaveRemoteUser();
             
                 SetUserId(User.FBUserID);
                 PlayerPrefs.SetInt(LOGOUT_PLAYER_PREFS_KEY, 0);
