@@ -97,8 +97,9 @@ public class SettingsPopover : Popover {
 			if (Singleton<AppConfig>.Instance.ReplayKitEnabled && ReplayKitController.IsAvailable () && Singleton<AgeGate>.Instance.AgeGatePassed())
             {
                 // Resize panel to show ReplayKit button
-                panelTransform.localPosition = new Vector3 (panelTransform.localPosition.x - 181, panelTransform.localPosition.y, panelTransform.localPosition.z);
-                // The panel was shifted 181 units left just above to make room for this section.
+                if (!replayKitPanel.activeSelf)
+                    panelTransform.localPosition = new Vector3 (panelTransform.localPosition.x - 181, panelTransform.localPosition.y, panelTransform.localPosition.z);
+                // The panel is shifted 181 units left once, when this section first shows, to make room for it.
                 replayKitPanel.SetActive (true);
 			}
         }
