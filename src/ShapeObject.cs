@@ -47,6 +47,7 @@ public class ShapeObject : MonoBehaviour {
 	}
 
 	void OnDestroy() {
+		Messenger.RemoveListener("StartAnimationEnded", ShowShape);
 		Messenger.RemoveListener<CollisionableObject,CollisionableObject>("ObjectConverted",ObjectConverted);
 	}
 
