@@ -133,7 +133,7 @@ public class Snowgie : MortalObject
     protected virtual void OnObjectHit(CollisionableObject tileHit, Ball ball)
     {
         // Dying through the tile skips base.Hit, unlike a direct hit.
-        if (!dead && _tile == tileHit)
+        if (!dead && !_jumping && _tile == tileHit)
         {
             _hits++;
             dead = true;
@@ -411,7 +411,7 @@ public class Snowgie : MortalObject
     public virtual void JumpAndStop()
     {
 
-        this.gameObject.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        this.gameObject.transform.localRotation = Quaternion.identity;
 
         animator.Play("Jump_In");
         
@@ -524,6 +524,8 @@ public class Snowgie : MortalObject
         }
 
         dead = mem.dead;
+        if (!dead)
+            this.GetComponent<Collider2D>().enabled = true;
 
         // Ends any running floor animation so it does not move the restored position.
         startExitAnimation = false;
