@@ -66,7 +66,7 @@ public class SnowgieHole : Snowgie {
 		// Cleared only when JumpAnimation finishes, so GameWon during the jump leaves the idle
 		// choice to the end of the jump.
 		_jumping = true;
-		gameObject.transform.localRotation = new Quaternion( 0f, 0, 0f, 0f );
+		gameObject.transform.localRotation = Quaternion.identity;
 		animator.SetTrigger( "IceIdleStop" );
 		// Random.Range with ints excludes the upper bound, so this picks IceJump1 to IceJump3.
 		animator.Play( "IceJump" + Random.Range( 1, 4 ) );
