@@ -381,10 +381,15 @@ public class SoundManager : MonoBehaviour
             // The string overloads are required here: StopCoroutine(string) only halts coroutines
             // started by name, and that form passes one argument, hence the object[] pair. A new
             // request cuts off a fade that is still running. Passing the same clip while it plays
-            // does nothing.
+            // keeps it playing and drops any pending fade.
             StopCoroutine("MusicCrossfade");
             object[] parameter = new object[] { newClip, wait };
             StartCoroutine("MusicCrossfade", parameter);
+        }
+        else
+        {
+            StopCoroutine("MusicCrossfade");
+            audioMusic.volume = Mathf.Max(audioMusic.volume, originalMusicVolume);
         }
     }
 
@@ -487,7 +492,7 @@ public class SoundManager : MonoBehaviour
 
     public void StopFireLoop()
     {
-        if (soundFxOff || GameSounds == null)
+        if (GameSounds == null)
             return;
 
         // The count only decrements while the fire clip is actually playing. Otherwise it drops to
@@ -696,8 +701,8 @@ public class SoundManager : MonoBehaviour
             {
                 mutedByMusicDevice = false;
 
-                TurnMusic(true);
-                TurnSoundFx(true);
+                TurnMusic(PlayerPrefs.GetInt("MusicOff") == 0);
+                TurnSoundFx(PlayerPrefs.GetInt("SoundFxOff") == 0);
             }
         }
     }
@@ -759,6 +764,10 @@ public class SoundManager : MonoBehaviour
 
                 yield return null;
             }
+        }
+        else
+        {
+            audioMusic.volume = originalMusicVolume;
         }
     }
     #endregion
