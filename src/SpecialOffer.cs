@@ -120,7 +120,7 @@ public class SpecialOffer
             bundle.version = (int) (long) bundleDico["version"];
             bundle.crc = (uint) (long) bundleDico["crc"];
 
-            price = (float) (double) dico["price"];
+            price = (float) Convert.ToDouble(dico["price"]);
             discount = dico["discount"] as string;
             if (!String.IsNullOrEmpty(dico["initTime"] as string))
             {

@@ -260,6 +260,8 @@ public class StoreTests : GameTest
 		PlayerPrefs.SetInt("unbiasedOffset", 2 * 86400 + 60);
 		map.SpecialOffers();
 		Assert.Equal("basic", PlayerPrefs.GetString("CurrentSpecialOffer"));
+		// Its stored copy (a whole-number price) reads back.
+		Assert.Equal("basic", new SpecialOffer("basic").id);
 	}
 
 	[Fact]
