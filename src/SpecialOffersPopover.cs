@@ -85,6 +85,9 @@ public class SpecialOffersPopover : Popover {
                 asset = _asset;
         }));
 
+        if (asset == null)
+            yield break;
+
         foreach (KeyValuePair<FrozenUserProperty, int> element in specialOffer.elements) {
             items[element.Key] = Instantiate(asset) as GameObject;
         }
