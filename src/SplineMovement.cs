@@ -28,8 +28,8 @@ public class SplineMovement : Movement
         // period must be non-zero.
         periodInverse = 1.0f / period;
 
-        if (startOffset < 0)
-            i++;
+        if (direction == SplineBase.EndPoint.GREEN ? startOffset <= -1 : startOffset >= 1)
+            i += direction == SplineBase.EndPoint.GREEN ? 1 : -1;
         Wait(startDelay);
     }
 
@@ -85,9 +85,9 @@ public class SplineMovement : Movement
             }
 
 
-            if (normalizedTime > i && _isMoving)
+            if ((direction == SplineBase.EndPoint.GREEN ? normalizedTime > i : normalizedTime < i - 1) && _isMoving)
             {
-                i++;
+                i += direction == SplineBase.EndPoint.GREEN ? 1 : -1;
                 Wait(timeToStop);
             }
             else if (_isMoving)
