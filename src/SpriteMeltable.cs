@@ -118,7 +118,7 @@ public class SpriteMeltable : Meltable
             // Kept in a field so OnDisable can finish the melt if the coroutine is cut short.
             onDisableCallback = () =>
             {
-	            var meltMeshFilter = meltSpriteObject.GetComponent<MeshFilter>();
+	            var meltMeshFilter = meltSpriteObject != null ? meltSpriteObject.GetComponent<MeshFilter>() : null;
 
 	            // Mesh parts are stripped only when the overlay took the mesh path.
 	            if (meltRenderer != null && meltRenderer is MeshRenderer && spriteMeshRenderer != null && meltMeshFilter != null)
@@ -169,7 +169,7 @@ public class SpriteMeltable : Meltable
         // The disappear delay also stops counting while physics is paused.
         elapsedTime = 0f;
         
-        while (elapsedTime < delayToDisappear)
+        while (elapsedTime < delayToDissapear)
         {
 					yield return null;
 					
