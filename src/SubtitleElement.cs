@@ -70,9 +70,9 @@ public class SubtitleElement : MonoBehaviour {
 	void Update()
 	{
 		RemoveIfOutsideBounds();
-		// Dividing by timeScale keeps lifetime in real seconds while the game is slowed; a
-		// timeScale of zero divides by zero.
-		_timeAlive += Time.deltaTime/Time.timeScale;
+		// Unscaled delta time keeps lifetime in real seconds while the game is slowed or
+		// paused.
+		_timeAlive += Time.unscaledDeltaTime;
 		if (_timeAlive > duration)
 		{
 			// Only the current line advances the controller, and it shrinks back only if a next
