@@ -280,7 +280,7 @@ public class SubtitlesController : MonoBehaviour
         else
         {
             container.anchoredPosition = new Vector2(container.anchoredPosition.x, container.anchoredPosition.y - height);
-            _initialY += height;
+            _initialY -= height;
         }
     }
 
