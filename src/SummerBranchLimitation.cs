@@ -22,6 +22,6 @@ public class SummerBranchLimitation {
 	}
 	
 	public override int GetHashCode(){
-		return reopenConditions.GetHashCode()*3 + timeToComplete*27 + canBeReopened.GetHashCode()*53<<26;
+		return reopenConditions.Count*3 + timeToComplete*27 + canBeReopened.GetHashCode()*53<<26;
 	}
 }
