@@ -67,7 +67,8 @@ public class SurpriseBox : UnbreakableObject
         if (!_empty)
             return;
         
-        SoundManager.Instance.PlayOneShot(SoundManager.Instance.GameSounds.surpriseBoxOpening);
+        if (SoundManager.Instance.GameSounds != null)
+            SoundManager.Instance.PlayOneShot(SoundManager.Instance.GameSounds.surpriseBoxOpening);
         
         GetComponent<Collider2D>().enabled = false;
         _empty = false;

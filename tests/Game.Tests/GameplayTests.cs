@@ -583,6 +583,32 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void BallEnteringASurpriseBoxIsSwallowedAndTheBoxOpens()
+	{
+		SurpriseBox box = null;
+		Play(l =>
+		{
+			box = Add<SurpriseBox>("SurpriseBox", l);
+			box.tag = "CollisionableObject";
+			box.gameObject.AddComponent<CircleCollider2D>().radius = 0.3f;
+			box.gameObject.AddComponent<SpriteRenderer>();
+			box.gameObject.AddComponent<Animator>();
+			box.lid = Add<Transform>("Lid", box.transform).gameObject;
+			box.lid.SetActive(false);
+			box.box = Add<Transform>("Box", box.transform).gameObject;
+			box.randomElementsParent = Add<Transform>("Elements", box.transform);
+			box.idleParticles = Add<ParticleSystem>("Idle", box.transform);
+			Add<SurpriseBoxCandidate>("Candidate", box.randomElementsParent);
+			Peg(l, 5f, -5f);
+		});
+		Ball ball = Shot();
+		Assert.True(Runner.RunUntil(() => box.lid.activeSelf, 200));
+		Assert.False(box.GetComponent<Collider2D>().enabled);
+		Assert.True(Runner.RunUntil(() => ball == null, 300));
+		Assert.True(Runner.RunUntil(() => box.randomElementsParent.GetChild(0).gameObject.activeSelf, 200));
+	}
+
+	[Fact]
 	public void UndoOfferedForTheLastBallRewindsTheShot()
 	{
 		Play(l => { Peg(l, 0f, 0f, 2, false); Peg(l, 5f, -5f); }, 1);
