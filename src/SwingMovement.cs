@@ -22,6 +22,7 @@ public class SwingMovement : Movement
 
     float _angle;
     int i = 1;
+    float _lastSentT;
 
     float _offsetCalculation;
     float _angleOffsetCalculation;
@@ -90,9 +91,9 @@ public class SwingMovement : Movement
                 }
                 else
                 {
-                    // Combined bodies sum several movements, so only the change since the last
-                    // frame is sent.
-                    float oldNormalizedTime = (((_t - Time.deltaTime) / period) + _offsetCalculation);
+                    // Combined bodies sum several movements, so only the change since the last sent
+                    // pose is sent.
+                    float oldNormalizedTime = ((_lastSentT / period) + _offsetCalculation);
                     float oldNormalizedPos = GetNormalizedPos(oldNormalizedTime);
                     Vector2 oldMovPos;
                     float oldRotation;
@@ -130,6 +131,7 @@ public class SwingMovement : Movement
                             diffRotation = 0;
                         childAccumulatedRigidbodyMovements[i].MoveByAccumulation(sumMovPos, diffRotation, MovementType.SWING);
                     }
+                    _lastSentT = _t;
                 }
             }
             else
