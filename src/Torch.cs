@@ -26,11 +26,12 @@ public class Torch : MortalObject {
 			if ( _myTorchSpriteRenderer == null ) _myTorchSpriteRenderer = GetComponent< SpriteRenderer >();
 		}
 
-		if ( IsAlive ) base.Hit( ball, contactPoint, incomingVelocity );
+		bool wasAlive = IsAlive;
+		if ( wasAlive ) base.Hit( ball, contactPoint, incomingVelocity, hitPower );
 
 		// Covers a fireball hitting a torch that is already out; Die starts the burn when the hit
 		// is the one that kills it.
-		if ( burnWood && !IsAlive ) StartCoroutine( BurnWood() );
+		if ( burnWood && !wasAlive ) StartCoroutine( BurnWood() );
 	}
 
 	protected override void GetHit() {
@@ -75,6 +76,7 @@ public class Torch : MortalObject {
 		MortalObjectMemento m = memento as MortalObjectMemento;
 
 		_hits = m.hits;
+		burnWood = false;
 
 		bool isAlive = _hits < hitsResistance;
 
