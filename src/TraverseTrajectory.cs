@@ -94,6 +94,8 @@ public class TraverseTrajectory : MonoBehaviour
                 {
                     em = particleSystems[i].emission;
                     em.enabled = false;
+                    if (particles.Length < particleSystems[i].particleCount)
+                        particles = new ParticleSystem.Particle[particleSystems[i].particleCount];
                     var numParticlesAlive = particleSystems[i].GetParticles(particles);
                     // Reduce lifetime of particles to 0 
                     for (var j = 0; j < numParticlesAlive; j++)

@@ -37,6 +37,7 @@ namespace UnityEngine
 		public EmissionModule emission { get { return new EmissionModule { system = this }; } }
 		public ShapeModule shape { get { return new ShapeModule { system = this }; } }
 		public bool isPlaying { get; private set; }
+		public int particleCount { get { return particles.Count; } }
 		public float time { get; set; }
 		public Color startColor { get; set; } = Color.white;
 		public float startLifetime { get; set; } = 5f;
