@@ -91,6 +91,6 @@ public class Treasure{
 	}
 
 	public override int GetHashCode(){
-		return id.GetHashCode() + branch*27 + level*13 + message.GetHashCode() + elements.GetHashCode()<<26;
+		return id.GetHashCode() + branch*27 + level*13 + message.GetHashCode() + elements.Length<<26;
 	}
 }
