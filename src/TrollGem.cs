@@ -65,9 +65,9 @@ public class TrollGem : DroppableObject
 		illuminatedSprite.sprite = illuminated [index];
 		for (int i = 0; i< colliders.Count; i++) {
 			colliders[i].enabled = (i == index);
-			// Only the collider matching index is enabled, yet _collider ends on the last list
-			// entry, not the enabled one.
-			_collider = colliders [i];
+			// Only the collider matching index is enabled, and _collider refers to that one.
+			if (i == index)
+				_collider = colliders [i];
 		}
 		this._index = index;
 
