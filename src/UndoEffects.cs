@@ -221,7 +221,8 @@ public class UndoEffects : MonoBehaviour
 		// The aim line is drawn only while balls remain.
 		gameController.cannon.DrawLine = gameController.cannon.RemainingBalls() > 0;
 
-		particles.gameObject.SetActive(false);
+		if (particles != null)
+			particles.gameObject.SetActive(false);
 
 		GameController.instance.cannon.drawer.ChangeConfig(GameController.instance.cannon.pool.GetFirstBall().type, false);
 	}

@@ -627,6 +627,19 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void UndoWithoutRewindParticlesEndsAndLoadsTheNextBall()
+	{
+		Play(l => { Peg(l, 0f, 0f, 2, false); Peg(l, 5f, -5f); }, 1);
+		gc.undoEffects.particles = null;
+		Shot();
+		Assert.True(Runner.RunUntil(() => gc.uIController.undoScreen.IsShowed, 600));
+		PowerUpsManager.Instance.AddPowerUp(PowerUpType.UNDO, 1);
+		gc.uIController.undoScreen.UndoButtonClicked();
+		Assert.True(Runner.RunUntil(() => !gc.undoInProgress && gc.cannon.RemainingBalls() == 1, 600));
+		Assert.NotNull(Shot());
+	}
+
+	[Fact]
 	public void PreLevelFireballLoadsTheFirstBallAndIsSpentByTheFirstShot()
 	{
 		Play(l => Peg(l, 5f, -5f), 10, PowerUpType.FIREBALL_PRE_LEVEL);
