@@ -10,8 +10,9 @@ public class ZoomingGlassOptimization : MonoBehaviour {
 		    _rawImage = GetComponent<RawImage>();
 		
 		    if (_rawImage != null) {
-		        // Reading material gives this image its own copy, so the light shader does not
+		        // Copying the material gives this image its own copy, so the light shader does not
 		        // spread to other images.
+		        _rawImage.material = new Material(_rawImage.material);
 		        _rawImage.material.shader = Shader.Find("Custom/LensDistortionLight");
 		    }	
 		}
