@@ -247,7 +247,7 @@ public class EventPedestal : MonoBehaviour
                 if (pedestal != null && pedestal.interactable)
                 {
                     Vector2 pos = (Vector2)Camera.main.WorldToScreenPoint(pedestal.transform.position + Vector3.up * 0.8f);
-                    mapPedestals.Add(pedestal, (pos - ped.position).magnitude);
+                    mapPedestals[pedestal] = (pos - ped.position).magnitude;
                 }
             }
 
