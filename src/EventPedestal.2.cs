@@ -222,7 +222,7 @@ public class EventPedestal : MonoBehaviour
                 if (element != null && element.interactable)
                 {
                     Vector2 screenPosition = UnityEngine.Camera.main.WorldToScreenPoint(element.transform.position + Vector3.up * 0.8f);
-                    dict.Add(element, (screenPosition - pointerData.position).magnitude);
+                    dict[element] = (screenPosition - pointerData.position).magnitude;
                 }
             }
 
