@@ -118,16 +118,14 @@ public class PortalObject : UnbreakableObject
         
         transform.GetChild(0).gameObject.SetActive(true);
 
-        // Each portal's Start resets the shared map, and each OnDestroy nulls it. After any portal
-        // is destroyed, other portals that look up a ball will throw.
+        // Each portal's Start resets the shared map. OnDestroy leaves it, so the other portals can
+        // still look up their balls.
         _travellingBalls = new Dictionary<Ball, PortalObject>();
     }
 
     protected override void OnDestroy()
     {
         base.OnDestroy();
-
-        _travellingBalls = null;
     }
 
     public override bool BounceVelocityModifier(Ball ball, Vector2 collisionNormal, Vector2 incomingVelocity, Vector2 contactPoint, CollisionableObject previousCurvedObject, out Vector2 velocityResult, out bool recalculatePrediction)
