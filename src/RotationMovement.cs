@@ -111,7 +111,7 @@ public class RotationMovement : Movement
     {
         if (transform.parent)
         {
-            return Application.isPlaying ? _localRotation * transform.parent.rotation : transform.localRotation * transform.parent.rotation;
+            return Application.isPlaying ? transform.parent.rotation * _localRotation : transform.parent.rotation * transform.localRotation;
         }
         return Application.isPlaying ? _localRotation : transform.localRotation;
     }
