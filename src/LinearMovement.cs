@@ -19,6 +19,7 @@ public class LinearMovement : Movement
     Quaternion _localRotation;
 
     int i = 1;
+    float _lastSentT;
 
     Vector3 _angleCalculationTransforms;
     Vector3 _angleCalculationRigidbodies;
@@ -30,9 +31,9 @@ public class LinearMovement : Movement
         base.Start();
         _localRotation = _myTransform.localRotation;
         _origin = _myTransform.localPosition;
-        // i is the next whole value of normalizedTime where a timeToStop pause begins. A negative
-        // startOffset starts the phase above 0.5, so the first pause moves to 2.
-        if (startOffset < 0)
+        // i is the next whole value of normalizedTime where a timeToStop pause begins. A
+        // startOffset of -1 starts the phase on the end at 1, so the first pause moves to 2.
+        if (startOffset <= -1)
             i++;
         Wait(startDelay);
 
@@ -69,11 +70,12 @@ public class LinearMovement : Movement
                 {
                     float oldNormalizedPos;
                     Vector2 sumResult;
-                    // Combined bodies sum several movements, so only this frame's change is sent.
+                    // Combined bodies sum several movements, so only the change since the last sent
+                    // pose is sent.
                     // The first frame sends the full position from _origin.
                     if (_t > 0)
                     {
-                        oldNormalizedPos = GetNormalizedPos(((_t - Time.deltaTime) / period) + _directionAndOffsetCalculation);
+                        oldNormalizedPos = GetNormalizedPos((_lastSentT / period) + _directionAndOffsetCalculation);
                         sumResult = (Vector3)(_angleCalculationRigidbodies * normalizedPos * _parentLossyScale - _angleCalculationRigidbodies * oldNormalizedPos * _parentLossyScale);
                     }
                     else
@@ -83,6 +85,7 @@ public class LinearMovement : Movement
 
                     for (int i = 0; i < childAccumulatedRigidbodyMovements.Count; i++)
                         childAccumulatedRigidbodyMovements[i].MoveByAccumulation(sumResult, 0, MovementType.LINEAR);
+                    _lastSentT = _t;
                 }
             }
             else
