@@ -81,7 +81,7 @@ public abstract class Cover : Originator, IExplodeObject, IScoreObject
 			return true;
 		}
 
-		if (collisionableObject.Curve == null)
+		if (collisionableObject.Curve == null || collisionableObject.Index == null)
 		{
 			contactPoint = transform.InverseTransformPoint(contactPoint);
 			// The comparisons are strict, so a contact exactly on an edge is out of range.
