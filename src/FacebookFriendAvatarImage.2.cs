@@ -72,6 +72,8 @@ public class FacebookFriendAvatarImage : MonoBehaviour
                 {
                     // The friend is not known yet, so it is retried when friend info arrives.
                     // OnDestroy removes this handler.
+                    ElmeNex.Interfaces.Facebook.FacebookManager.Instance.OnFriendsInfoReceivedEvent -=
+                        this.OnFriendsInfoReceived;
                     ElmeNex.Interfaces.Facebook.FacebookManager.Instance.OnFriendsInfoReceivedEvent +=
                         this.OnFriendsInfoReceived;
                 }
@@ -120,6 +122,7 @@ public class FacebookFriendAvatarImage : MonoBehaviour
         {
             ElmeNex.Interfaces.Facebook.FacebookManager.Instance.OnFriendsInfoReceivedEvent -=
                 this.OnFriendsInfoReceived;
+            ElmeNex.Interfaces.Facebook.FacebookManager.Instance.OnUserAvatarReceived -= this.OnRenderAvatar;
         }
     }
 
