@@ -61,7 +61,7 @@ public class SpriteMeltable : Meltable
 	    }
 		}
     
-    private IEnumerator MeltCoroutine(float target, float delayToDissapear, Action callback)
+    private IEnumerator MeltCoroutine(float target, float delay, Action callback)
     {
         // Without a melt sprite nothing happens, including the callback, so Melted is never
         // reached through this path.
@@ -169,7 +169,7 @@ public class SpriteMeltable : Meltable
         // The disappear delay also stops counting while physics is paused.
         elapsedTime = 0f;
         
-        while (elapsedTime < delayToDissapear)
+        while (elapsedTime < delay)
         {
 					yield return null;
 					
