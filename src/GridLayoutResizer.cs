@@ -8,12 +8,12 @@ using ElmeNex;
 public class GridLayoutResizer : UnityEngine.MonoBehaviour
 {
     public Direction scrollDirection;
-    private float previousWidth;
-    private float width;
+    private float previousCrossSize;
+    private float crossSize;
 
     void Start()
     {
-        // Runs the width check at once so the first frame already has sized cells.
+        // Runs the size check at once so the first frame already has sized cells.
         Update();
     }
 
@@ -37,13 +37,13 @@ public class GridLayoutResizer : UnityEngine.MonoBehaviour
             layout.cellSize = new Vector2(wcell * aspect, wcell);
         }
         // The cross-axis size is recorded: height for horizontal scrolling, width otherwise.
-        previousWidth = scrollDirection == Direction.HORIZONTAL ? myHeight : myWidth;
+        previousCrossSize = scrollDirection == Direction.HORIZONTAL ? myHeight : myWidth;
     }
 
     void Update()
     {
-        width = scrollDirection == Direction.HORIZONTAL ? GetComponent<RectTransform>().rect.height : GetComponent<RectTransform>().rect.width;
-        if (width != previousWidth)
+        crossSize = scrollDirection == Direction.HORIZONTAL ? GetComponent<RectTransform>().rect.height : GetComponent<RectTransform>().rect.width;
+        if (crossSize != previousCrossSize)
         {
             Resize();
         }
