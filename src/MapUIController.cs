@@ -50,7 +50,6 @@ public class MapUIController : UIController
     public MapBoxController boxController;
 
     private bool anyPopupShowed;
-    bool _messagesShown = false;
     BoxContent _shownContent;
     /// <summary>
     /// True only while the CoverCameraAnimEnded listener is registered.
@@ -714,7 +713,6 @@ public class MapUIController : UIController
                                        {
                     boxController.Show(boxContent);
                     StartCoroutine(showBox());
-                    _messagesShown = boxContent == BoxContent.Messages;
                     _shownContent = boxContent;
                 }));
             }
@@ -725,7 +723,6 @@ public class MapUIController : UIController
                                                   "open");
             boxController.Show(boxContent);
             StartCoroutine(showBox());
-            _messagesShown = boxContent == BoxContent.Messages;
             _shownContent = boxContent;
         }
     }
