@@ -165,15 +165,7 @@ public class EventTests : GameTest
 		LoadConfig();
 		EventsManager events = LoadEvents();
 		EventMap();
-		Prefab<LevelPopoverEventMap>("LevelPopoverEventMap", (p, t) =>
-		{
-			p.levelName = Make<Text>("Name", t);
-			p.objetiveMessage = Make<Text>("Goal", t);
-			p.preLevelPowerUps = Make<PreLevelPowerUps>("PowerUps", t);
-			p.preLevelPowerUps.buttons = new Button[0];
-			p.goalImage = Make<Image>("GoalImage", t);
-			p.goalSprites = new GoalImageEntry[0];
-		});
+		LevelPopover();
 		EventPedestal[] pedestals = Pedestals<EventPedestal>(0, 1, 2);
 		Runner.Frame();
 		Assert.Equal(new[] { true, false, false }, pedestals.Select(p => p.nextLevelParticles.activeSelf));
@@ -197,6 +189,21 @@ public class EventTests : GameTest
 		Assert.Equal(new[] { false, true, false }, pedestals.Select(p => p.nextLevelParticles.activeSelf));
 	}
 
+	// The weekend level popover of the event bundle, with its texts, power-ups and goal image.
+	static void LevelPopover(Action<LevelPopoverEventMap, Transform> more = null)
+	{
+		Prefab<LevelPopoverEventMap>("LevelPopoverEventMap", (p, t) =>
+		{
+			p.levelName = Make<Text>("Name", t);
+			p.objetiveMessage = Make<Text>("Goal", t);
+			p.preLevelPowerUps = Make<PreLevelPowerUps>("PowerUps", t);
+			p.preLevelPowerUps.buttons = new Button[0];
+			p.goalImage = Make<Image>("GoalImage", t);
+			p.goalSprites = new GoalImageEntry[0];
+			more?.Invoke(p, t);
+		});
+	}
+
 	// The popover's strip runs from the last checkpoint passed up to the next one, drawn anew at each show.
 	[Fact]
 	public void AWeekendLevelPopoverDrawsItsStripOnceAndOpensPastTheLastCheckpoint()
@@ -207,14 +214,8 @@ public class EventTests : GameTest
 		EventsManager events = LoadEvents();
 		EventMapUIController ui = EventMap();
 		GameObject marker = Prefab<ObjectiveElement>("Marker", (m, t) => { }).gameObject;
-		Prefab<LevelPopoverEventMap>("LevelPopoverEventMap", (p, t) =>
+		LevelPopover((p, t) =>
 		{
-			p.levelName = Make<Text>("Name", t);
-			p.objetiveMessage = Make<Text>("Goal", t);
-			p.preLevelPowerUps = Make<PreLevelPowerUps>("PowerUps", t);
-			p.preLevelPowerUps.buttons = new Button[0];
-			p.goalImage = Make<Image>("GoalImage", t);
-			p.goalSprites = new GoalImageEntry[0];
 			p.progressDrawer = Make<EventProgressDrawer>("Strip", t);
 			p.progressDrawer.objectiveElement_BigLeft = p.progressDrawer.objectiveElement_BigCentre = p.progressDrawer.objectiveElement_BigRight = marker;
 			p.progressDrawer.objectiveElement_SmallLeft = p.progressDrawer.objectiveElement_SmallCentre = marker;

@@ -329,16 +329,7 @@ public class GameModeTests : GameTest
 	public void BuildLevelIsWonWhenThePiecesArePlacedInOrder(bool win)
 	{
 		List<BuildingObject> bricks = new List<BuildingObject>();
-		GameMode mode = Play(LevelType.BUILD_A_SCULPTURE, l =>
-		{
-			for (int i = 1; i <= 3; i++)
-			{
-				BuildingObject brick = Piece<BuildingObject>(l, 2f * i);
-				brick.order = i;
-				brick.piece = Prefab("Test/Piece" + i);
-				bricks.Add(brick);
-			}
-		});
+		GameMode mode = PlaySculpture(bricks);
 		Assert.IsType<GameModeBuild>(mode);
 		if (!win)
 		{
@@ -354,12 +345,10 @@ public class GameModeTests : GameTest
 		Assert.True(won);
 	}
 
-	// An undone shot takes back the pieces it placed, so placing them again counts.
-	[Fact]
-	public void BuildLevelShotUndoneTakesBackThePiecesItPlaced()
+	// A sculpture level of three pieces, ordered 1 to 3.
+	GameMode PlaySculpture(List<BuildingObject> bricks)
 	{
-		List<BuildingObject> bricks = new List<BuildingObject>();
-		GameMode mode = Play(LevelType.BUILD_A_SCULPTURE, l =>
+		return Play(LevelType.BUILD_A_SCULPTURE, l =>
 		{
 			for (int i = 1; i <= 3; i++)
 			{
@@ -369,6 +358,14 @@ public class GameModeTests : GameTest
 				bricks.Add(brick);
 			}
 		});
+	}
+
+	// An undone shot takes back the pieces it placed, so placing them again counts.
+	[Fact]
+	public void BuildLevelShotUndoneTakesBackThePiecesItPlaced()
+	{
+		List<BuildingObject> bricks = new List<BuildingObject>();
+		GameMode mode = PlaySculpture(bricks);
 		Caretaker caretaker = gc.GetComponent<Caretaker>();
 		caretaker.SaveMementos();
 		Hit(bricks[0]);
