@@ -56,6 +56,13 @@ public class CoinsShopElement : MonoBehaviour {
 	}
 	#endregion
 
+	private void OnEnable() {
+		// Hiding stops the timer, so each show configures the element again and restarts it.
+		if (_inApp != null) {
+			ConfigElements();
+		}
+	}
+
 	private void ConfigElements() {
 		if (_updateTime_c != null) {
 			StopCoroutine(_updateTime_c);
@@ -157,13 +164,16 @@ public class CoinsShopElement : MonoBehaviour {
 			shopOfferElement.upText.text = inApp.offer.upText;
 			shopOfferElement.downText.text = Singleton<Localization>.Instance.Get(inApp.offer.downText);
 			shopOfferElement.oldPrice.text = inApp.offer.oldFormattedPrice;
+			// An element configured while hidden starts its timer when it is shown (OnEnable).
+			if (gameObject.activeInHierarchy)
+				_updateTime_c = StartCoroutine(UpdateTimer_c(shopOfferElement.timerText));
 		}
 	}
 
 	#region PanelValues
 
 	/// <summary>
-	/// Refreshes every second; after expiry it reconfigures on every tick.
+	/// Refreshes every second; at expiry it reconfigures the element, which stops this timer.
 	/// </summary>
 	private IEnumerator UpdateTimer_c(Text timerText) {
 		while(true) {

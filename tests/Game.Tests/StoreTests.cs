@@ -111,6 +111,27 @@ public class StoreTests : GameTest
 		}
 	}
 
+	[Fact]
+	public void APackOnOfferCountsDownAndShowsItsOldPriceOnceTheOfferEnds()
+	{
+		UIController ui = Boot();
+		InAppConfig pack = AppConfig.Instance.InApps.Find(i => !i.isSpecialOffer);
+		pack.icon = "icon1";
+		pack.offer = new InAppConfigOffer { upText = "-50%", downText = "offer", oldId = "old", oldFormattedPrice = "1,99 €", initTime = DateTime.Now.AddMinutes(-1), endTime = DateTime.Now.AddHours(2) };
+		ui.coinsPopover.coinsShopElementPrefab.SetActive(true);
+		// The pack's offer panel, as the prefab holds it.
+		CoinsShopElement prefab = ui.coinsPopover.coinsShopElementPrefab.GetComponent<CoinsShopElement>();
+		Fill(prefab.offer1, prefab.transform);
+		ui.coinsPopover.ShowCoinsPopUp();
+		CoinsShopElement element = ui.coinsPopover.scrollContent.GetChild(0).GetComponent<CoinsShopElement>();
+		Assert.StartsWith("01:59:", element.offer1.timerText.text);
+		Assert.Equal(pack.formattedPrice, element.priceText.text);
+		// The offer ends: the next tick shows the pack at its old price.
+		pack.offer.endTime = DateTime.Now;
+		Runner.Frames(120);
+		Assert.Equal("1,99 €", element.priceText.text);
+	}
+
 	// The backend's payment check (the game's server answers "pending" only): each check gets status().
 	static HttpListener PaymentsBackend(Func<string> status)
 	{
