@@ -20,6 +20,7 @@ public class FragileObject : PhysicsObject
 			if (collision.gameObject.CompareTag("Hole"))
 			{
 				gameObject.SetActive(false);
+				return;
 			}
 			else
 			{

@@ -286,6 +286,27 @@ public class GameModeTests : GameTest
 		Assert.False(offered);
 	}
 
+	[Fact]
+	public void AfterAWinAFragileObjectFallingIntoAHoleIsOnlyHiddenAndTheLevelStaysWon()
+	{
+		MultiStateMortalObject goal = null;
+		FragileObject fragile = null;
+		Play(LevelType.COLORED, l =>
+		{
+			goal = Piece<MultiStateMortalObject>(l, 0f);
+			fragile = Node(l, 3f, 0f, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D)).AddComponent<FragileObject>();
+			fragile.GetComponent<Rigidbody2D>().isKinematic = true;
+			Fill(fragile);
+		});
+		Hit(goal);
+		Assert.True(Runner.RunUntil(() => won, 600));
+		fragile.GetComponent<Rigidbody2D>().isKinematic = false;
+		Node(fragile.transform.parent, 3f, 0f, typeof(BoxCollider2D)).tag = "Hole";
+		Assert.True(Runner.RunUntil(() => !fragile.gameObject.activeSelf, 100));
+		Runner.Frames(5);
+		Assert.False(lost);
+	}
+
 	// Gems (crystal balls) rest on the board until the shot frees them; each one that falls to the floor counts.
 	[Theory]
 	[InlineData(LevelType.DROP_HEART, true)]
