@@ -223,6 +223,7 @@ public class MapOptimizationDynamic : OptimizationManager {
             if (resource.coroutineContainer == null)
                 resource.coroutineContainer = new GameObject(resource.name + "CouroutineCointainer").AddComponent<SortingLayerExposed>();
         }
+		StopCoroutine(_firstLoadCoroutine);
 		_firstLoadCoroutine = StartCoroutine(FirstLoadCoroutine());
     }
 
@@ -353,6 +354,10 @@ public class MapOptimizationDynamic : OptimizationManager {
         }
         catch (System.Exception)
         {
+            // A piece whose bundle is still downloading is polled again; any other failure is
+            // reported.
+            if (onErrorCallback != null && ResourcesLoader.AssetIsDownloaded(path + resource.name))
+                onErrorCallback(null, ABError.UNKNOW);
         }
         if (mapModel == null)
         {

@@ -70,15 +70,13 @@ public class BundleTests : GameTest
 		Assert.Equal(new[] { 0f, 1 / 3f, 2 / 3f, 1f }, seen.Distinct());
 	}
 
-	[Fact]
-	public void AMapPieceWhoseBundleCannotBeDownloadedOffersTheRetryThatLoadsIt()
+	// The map scene: its controller and camera, the first level's node, the pedestals, the scroll and the streamed piece.
+	static (Overlay, MapController, MapOptimizationDynamic) MapScene(MapOptimizationDynamic.MapObjectOnDemand piece)
 	{
-		Bundles(new(), new() { ["Piece"] = "missing" }, false, "missing");
 		Overlay overlay = Program.MakeOverlay();
 		GameObject menu = new GameObject("Menu");
 		menu.SetActive(false);
 		EventTests.Held<MapUIController>().menuController = menu.AddComponent<MenuController>();
-		// The map scene: its controller and camera, the first level's node, the pedestals, the scroll and the streamed piece.
 		GameObject map = new GameObject("Map");
 		map.SetActive(false);
 		MapController controller = map.AddComponent<MapController>();
@@ -103,8 +101,16 @@ public class BundleTests : GameTest
 		streaming.mapDragLinear = drag;
 		streaming.resources = new ObjectOnDemand[0];
 		streaming.deactivateObjects = new DeactivateObjectInGame[0];
-		streaming.dynamicResources = new[] { new MapOptimizationDynamic.MapObjectOnDemand { name = "Piece", minZ = -1000, maxZ = 1000, quality = QualityLevel.LOWEST } };
+		streaming.dynamicResources = new[] { piece };
 		map.SetActive(true);
+		return (overlay, controller, streaming);
+	}
+
+	[Fact]
+	public void AMapPieceWhoseBundleCannotBeDownloadedOffersTheRetryThatLoadsIt()
+	{
+		Bundles(new(), new() { ["Piece"] = "missing" }, false, "missing");
+		var (overlay, controller, streaming) = MapScene(new MapOptimizationDynamic.MapObjectOnDemand { name = "Piece", minZ = -1000, maxZ = 1000, quality = QualityLevel.LOWEST });
 
 		TransitionTooltip panel = overlay.GetComponentInChildren<TransitionTooltip>(true);
 		Assert.True(Runner.RunUntil(() => panel.acceptButton.gameObject.activeSelf, 300));
@@ -116,5 +122,29 @@ public class BundleTests : GameTest
 		panel.AcceptButtonClicked();
 		Assert.True(Runner.RunUntil(() => controller.ResourcesLoaded, 600));
 		Assert.NotNull(streaming.dynamicResources[0].instantiatedObject);
+	}
+
+	[Fact]
+	public void AMapPieceLoadedAtOnceThatIsNowhereShowsTheFatalError()
+	{
+		Bundles(new(), new());
+		var (overlay, controller, streaming) = MapScene(new MapOptimizationDynamic.MapObjectOnDemand { name = "Nowhere", minZ = -1000, maxZ = 1000, quality = QualityLevel.LOWEST, waitAtLoad = true });
+		TransitionTooltip panel = overlay.GetComponentInChildren<TransitionTooltip>(true);
+		Assert.True(Runner.RunUntil(() => panel.connectionErrorText.gameObject.activeSelf, 300));
+		Assert.Equal(Localization.Instance.Get("fatal_error"), panel.connectionErrorText.text);
+		Assert.False(MapOptimizationDynamic.LoadedCorrectly);
+	}
+
+	[Fact]
+	public void TheUserLoadedWhileTheMapWaitsForItsCameraGivesOneLoadWithOneSetOfClouds()
+	{
+		Bundles(new(), new());
+		Resources.Register("OnDemand/Map/Clouds", new GameObject("Clouds"));
+		Resources.Register("OnDemand/Map/Piece", new GameObject("Piece"));
+		var (overlay, controller, streaming) = MapScene(new MapOptimizationDynamic.MapObjectOnDemand { name = "Piece", minZ = -1000, maxZ = 1000, quality = QualityLevel.LOWEST });
+		Messenger.Broadcast("UserInfoLoaded");
+		Assert.True(Runner.RunUntil(() => controller.ResourcesLoaded, 600));
+		Runner.Frames(30);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Clouds(Clone)");
 	}
 }
