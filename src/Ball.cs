@@ -1529,6 +1529,8 @@ public class Ball : MonoBehaviour
                     fixedVelocity = false;
                 }
 
+                // A position set during the collision wins and skips the recursive continuation.
+                bool positionFixed = fixedPosition;
                 if (fixedPosition)
                 {
                     _positionResult = lastPosition;
@@ -1540,9 +1542,10 @@ public class Ball : MonoBehaviour
                     hit.collider.GetComponent<PhysicsObject>().Push(-(_rigidbody2D.mass * (_velocityResult - _velocity)), hit.point);
                 }
 
-                CalculateFinalPositionRecursively(hit.point + (hit.centroid - hit.point).normalized * _ballRadius, _velocityResult, _fractionConsumed, _ballRadius,
-                                _layerMask, _previousCurvedObject, _lastDistanceInSpline, _lastIndexInSpline, _incrementalSlide, _recursionLevel,
-                                out _velocityResult, out _positionResult, out _lastDistanceInSpline, out _lastIndexInSpline, out _incrementalSlide);
+                if (!positionFixed)
+                    CalculateFinalPositionRecursively(hit.point + (hit.centroid - hit.point).normalized * _ballRadius, _velocityResult, _fractionConsumed, _ballRadius,
+                                    _layerMask, _previousCurvedObject, _lastDistanceInSpline, _lastIndexInSpline, _incrementalSlide, _recursionLevel,
+                                    out _velocityResult, out _positionResult, out _lastDistanceInSpline, out _lastIndexInSpline, out _incrementalSlide);
             }
         }
     }

@@ -333,10 +333,11 @@ public static class PhysicsSimulation
                     if (collisionableObject != null && collisionableObject.BouncePositionModifier(null, result.normal, velocityResult, result.point, out newPosition))
                     {
                         positionResult = newPosition;
+                        return;
                     }
 
-                    // Restarts from the ball's centre at the contact, not from positionResult, so
-                    // a position modifier's result is overwritten by the recursion.
+                    // Restarts from the ball's centre at the contact; a position modifier's result
+                    // ends the prediction above.
                     CalculateFinalPositionRecursively(gravityScale, result.point + (result.centroid - result.point).normalized * ballRadius, velocityResult, fractionConsumed, ballRadius, layerMask, previousCurvedObject, lastDistanceInSpline, lastIndexInSpline, incrementalSlide, recursionLevel, out velocityResult, out positionResult, out lastDistanceInSpline, out lastIndexInSpline, out incrementalSlide, timeStep);
                 }
             }
