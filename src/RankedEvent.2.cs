@@ -196,10 +196,10 @@ public class RankedEvent : EventFFF2 {
 					}
 					ranking				=	list.ToArray();
 					this.Sort(ranking);
-					// Only the padded ranking is cached, so fake names stay the same across
-					// non-reloaded calls.
-					this.cachedRanking	=	ranking;
 				}
+				// The ranking is cached after padding, so fake names stay the same across
+				// non-reloaded calls.
+				this.cachedRanking	=	ranking;
 			}
 
 			if(callback!=null)
