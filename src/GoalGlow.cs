@@ -34,12 +34,9 @@ public class GoalGlow : MonoBehaviour
             if (Particles[i] == null) continue;
             _emissionModule = Particles[i].emission;
             _emissionModule.enabled = true;
-            if (Particles[i] != null)
-            {
-                // Rewinding to 0 restarts the glow from the beginning rather than resuming
-                // mid-cycle.
-                Particles[i].time = 0;
-            }
+            // Rewinding to 0 restarts the glow from the beginning rather than resuming
+            // mid-cycle.
+            Particles[i].time = 0;
         }
 	}
 
